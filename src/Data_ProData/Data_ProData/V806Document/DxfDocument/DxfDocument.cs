@@ -89,7 +89,7 @@ namespace Brimeto.SCS900.Data.DxfData
 
 		public bool LoadShapeObjects(IShapeObjectStore store, IGCUIFactory uiFactory)
 		{
-			SurveyUnits surveyUnits = (SurveyUnits)WorkflowArgs.OpenWOWorkflowArgs.SurveyUnit.IntValue;
+			SurveyUnits surveyUnits = (SurveyUnits)Framework.WorkflowArgs.OpenWOWorkflowArgs.SurveyUnit.IntValue;
 			StringBuilder stringBuilder = new StringBuilder(1024);
 			StringBuilder stringBuilder2 = new StringBuilder(1024);
 			SCS900DxfUnmanaged.NativeDxfObjectIterator nativeDxfObjectIterator = new SCS900DxfUnmanaged.NativeDxfObjectIterator(m_DxfDoc, false);

@@ -1,0 +1,130 @@
+using System;
+using System.Drawing;
+using Brimeto.Notelib;
+using Brimeto.SCS900.UI;
+
+namespace Brimeto.SCS900.Framework.Data
+{
+    public interface IGCShapeObject : IEquatable<IGCShapeObject>, INLFormattableSmartString
+    {
+        NLBoundary Boundary { get; }
+        object this[ShapeAttribute attribute] { get; }
+        IShapeAttributeMap this[params ShapeAttribute[] attributes] { get; }
+        bool IsVisible();
+        IGCShapeObjectDocument OwnerDocument { get; }
+        IGCShapeLayer GetLayer();
+        Color GetColor();
+        double DistanceFrom(NLLocation loc);
+    }
+
+    public interface IGCPoint : IGCShapeObject, INLPointLocation
+    {
+        string Name { get; set; }
+        new NLLocation Location { get; set; }
+        bool IsControlPoint();
+        bool IsStakeoutPoint();
+    }
+
+    public interface IGCSegment
+    {
+        IGCPoint Point1 { get; }
+        IGCPoint Point2 { get; }
+    }
+
+    public interface IGCLineSegment : IGCSegment
+    {
+    }
+
+    public interface IGCPolyline : IGCShapeObject
+    {
+        int PointCount { get; }
+        IGCPoint GetPoint(int index);
+        int SegmentCount { get; }
+        IGCSegment GetSegment(int index);
+    }
+
+    /// <summary>The host's layer of shape objects.</summary>
+    public interface IGCShapeLayer
+    {
+    }
+
+    /// <summary>The host's map of attribute values.</summary>
+    public interface IShapeAttributeMap
+    {
+    }
+
+    /// <summary>The key of a shape object's attribute.</summary>
+    public sealed class ShapeAttribute
+    {
+        public ShapeAttribute(string name)
+        {
+            Name = name;
+        }
+
+        public string Name { get; }
+
+        public override string ToString() => Name;
+    }
+
+    public static class PointAttributes
+    {
+        public static readonly ShapeAttribute Name = new ShapeAttribute("Name");
+        public static readonly ShapeAttribute Description = new ShapeAttribute("Description");
+    }
+
+    public enum GCDocumentType
+    {
+        Dxf,
+        DXFFile,
+    }
+
+    public interface IGCDocument
+    {
+        bool OpenDocument(string fileName, bool readOnly);
+        bool CloseDocument();
+        bool IsReadOnly();
+        GCDocumentType DocumentType { get; }
+        object GetInternalObject();
+        bool LoadShapeObjects(IShapeObjectStore store, IGCUIFactory uiFactory);
+        IGCPoint CreatePoint(NLLocation location);
+        bool DeletePoint(IGCPoint point);
+        bool SavePoint(IGCPoint point);
+        IGCPolyline CreatePolyline();
+        bool SavePolyline(IGCPolyline polyline, bool bSaveHeaderOnly);
+        bool AddPolyline(IGCPolyline polyline);
+        bool DeletePolyline(IGCPolyline polyline);
+        IGCLineSegment CreateLineSegment(IGCPolyline polyline, IGCPoint pt1, IGCPoint pt2, bool bSaveToFile);
+    }
+
+    public interface IGCShapeObjectDocument : IGCDocument
+    {
+        bool SetAttributeValue(IGCShapeObject shapeObj, ShapeAttribute attribute, object attrObj);
+        IShapeAttributeMap CreateAttributeMap(IGCShapeObject shapeObj);
+        bool SetAttributeValues(IGCShapeObject shapeObj, IShapeAttributeMap attrMap);
+        bool RemoveAttribute(IGCShapeObject shapeObj, ShapeAttribute attribute);
+    }
+
+    public interface IGCDxfDocument : IGCShapeObjectDocument
+    {
+    }
+
+    /// <summary>The host's store that receives the shape objects a document loads.</summary>
+    public interface IShapeObjectStore
+    {
+        void AddPoint(IGCPoint point);
+        void AddStakeoutPoint(IGCPoint point);
+        void AddPolyline(IGCPolyline polyline);
+    }
+}
+
+namespace Brimeto.SCS900.UI
+{
+    /// <summary>The host's factory of user-interface parts.</summary>
+    public interface IGCUIFactory
+    {
+    }
+}
+
+namespace Brimeto.SCS900.Resources.Strings
+{
+}
