@@ -1,4 +1,5 @@
 using System;
+using System.Text;
 using Brimeto.Notelib.Units;
 
 namespace Brimeto.Notelib
@@ -24,6 +25,27 @@ namespace Brimeto.Notelib
     public static class NLMath
     {
         public static bool IsZeroDistance(double distance) => Math.Abs(distance) < 1e-6;
+
+        /// <summary>True for a number too near zero to divide by (radii, K values).</summary>
+        public static bool IsSmallNumber(double value) => Math.Abs(value) < 1e-9;
+
+        /// <summary>Wraps an angle in degrees into [0, 360).</summary>
+        public static double Mod360(double degrees)
+        {
+            double result = degrees % 360.0;
+            return result < 0.0 ? result + 360.0 : result;
+        }
+
+        public static double DEG2RAD(double degrees) => degrees * Math.PI / 180.0;
+
+        public static double RAD2DEG(double radians) => radians * 180.0 / Math.PI;
+
+        public static void Swap<T>(ref T a, ref T b)
+        {
+            T t = a;
+            a = b;
+            b = t;
+        }
     }
 
     /// <summary>A display text.</summary>
@@ -39,6 +61,37 @@ namespace Brimeto.Notelib
         public static NLSmartString FromFixedText(string text) => new NLSmartString(text);
 
         public override string ToString() => m_text;
+    }
+
+    /// <summary>Engine text: the string's bytes in an encoding, ending with a NUL.</summary>
+    public static class NLString
+    {
+        public static byte[] StringToByteArray(string text, Encoding encoding)
+        {
+            byte[] bytes = encoding.GetBytes(text ?? "");
+            Array.Resize(ref bytes, bytes.Length + 1);
+            return bytes;
+        }
+
+        /// <summary>A buffer of maxLength bytes: the text cut to maxLength - 1 bytes, padded with NULs.</summary>
+        public static byte[] StringToByteArrayToLength(string text, int maxLength, Encoding encoding)
+        {
+            byte[] bytes = encoding.GetBytes(text ?? "");
+            byte[] buffer = new byte[maxLength];
+            Array.Copy(bytes, buffer, Math.Min(bytes.Length, maxLength - 1));
+            return buffer;
+        }
+
+        /// <summary>The text up to the first NUL; "" for null.</summary>
+        public static string ByteArrayToString(byte[] bytes, Encoding encoding)
+        {
+            if (bytes == null)
+            {
+                return "";
+            }
+            int length = Array.IndexOf(bytes, (byte)0);
+            return encoding.GetString(bytes, 0, length < 0 ? bytes.Length : length);
+        }
     }
 
     public static class NLConvert
@@ -64,5 +117,11 @@ namespace Brimeto.Notelib.Units
         USSurveyFeet = 2,
         UK_International_Feet = Feet,
         US_Survey_Feet = USSurveyFeet,
+    }
+
+    public enum AzimuthFormats
+    {
+        DecimalDegrees,
+        DegreesMinutesSeconds,
     }
 }

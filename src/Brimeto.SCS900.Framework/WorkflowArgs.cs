@@ -13,6 +13,15 @@ namespace Brimeto.SCS900.Framework.WorkflowArgs
     {
         /// <summary>The site's survey unit, as the int of a Notelib SurveyUnits.</summary>
         public static readonly WorkflowArg SurveyUnit = new WorkflowArg();
+
+        /// <summary>The grid coordinate system; 3 and 4 are the reversed ones (curve sides flip).</summary>
+        public static readonly WorkflowArg GridCoord = new WorkflowArg();
+
+        /// <summary>The site's folder under the project path.</summary>
+        public static readonly WorkflowArg SelectedSite = new WorkflowArg();
+
+        /// <summary>The design's folder under the site's folder.</summary>
+        public static readonly WorkflowArg SelectedDesign = new WorkflowArg();
     }
 
     /// <summary>What the map shows.</summary>
