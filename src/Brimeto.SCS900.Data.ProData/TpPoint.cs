@@ -1,6 +1,6 @@
 #nullable disable
 using System;
-using GeoAPI;
+using static GeoAPI;
 
 namespace Brimeto.SCS900.Data.ProData;
 

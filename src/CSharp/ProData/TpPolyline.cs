@@ -93,13 +93,13 @@ namespace Brimeto.SCS900.Data.ProData {
 		}
 
 		public bool DeleteVal(String recName) {
-			int lValInfoRecNum = 0;
+			int lValInfoRecNum = 0, nValFlags = 0;
 			int lValRecNum = -1;
 			byte[] szTpText = ((TpContext)GlobalData.RoadContext).StringToTpText(recName);
-			if (P3EngVcAPI.TM_GetValIndex(szTpText, out lValRecNum) != 0 || lValRecNum < 0)
+			if (P3EngVcAPI.TM_GetValIndex(szTpText, ref lValRecNum) != 0 || lValRecNum < 0)
 				return false;
 			byte[] szRecName = new byte[17];
-			P3EngVcAPI.TM_GetVal(lValRecNum, out lValInfoRecNum, out int _, szRecName);
+			P3EngVcAPI.TM_GetVal(lValRecNum, ref lValInfoRecNum, ref nValFlags, szRecName);
 			if (lValInfoRecNum <= 0)
 				return false;
 			if (P3EngVcAPI.TM_DeleteRecs(lValInfoRecNum) != 0) {
@@ -123,10 +123,10 @@ namespace Brimeto.SCS900.Data.ProData {
 			lValInfoRecNum = 0;
 			lValRecNum = -1;
 			if (bOverwrite) { //Delete Existing Record
-				if (P3EngVcAPI.TM_GetValIndex(szTpText, out lValRecNum) == 0 && lValRecNum >= 0) {
+				if (P3EngVcAPI.TM_GetValIndex(szTpText, ref lValRecNum) == 0 && lValRecNum >= 0) {
 					nValSize = 0;
 					byte[] szRecName = new byte[17];
-					P3EngVcAPI.TM_GetVal(lValRecNum, out lValInfoRecNum, out nValSize, szRecName);
+					P3EngVcAPI.TM_GetVal(lValRecNum, ref lValInfoRecNum, ref nValSize, szRecName);
 				}
 			}
 			P3EngVcAPI.TM_PutRecName(m_lRecord, (int)P3EngVcAPIContants.tmREC.REC_VAL, szTpText);
@@ -154,7 +154,7 @@ namespace Brimeto.SCS900.Data.ProData {
 		}
 
 		public bool StoreAsHAL(String recName, bool bOverwrite) {
-			int lValRecNum, lValInfoRecNum;
+			int lValRecNum, lValInfoRecNum, hValInfoRecNum = 0, hValRecNum = 0;
 			int nValInfoSize, nValSize;
 			double dHorizontalIncrement, dBeginStation, dAngle;
 			bool bResult = false;
@@ -169,7 +169,7 @@ namespace Brimeto.SCS900.Data.ProData {
 			lValRecNum = -1;
 			dBeginStation = 0.0;
 			if (bOverwrite) { //Delete Existing Record
-				if (P3EngVcAPI.TM_GetHalIndex(szTpText, out lValRecNum) == 0 && lValRecNum >= 0) {
+				if (P3EngVcAPI.TM_GetHalIndex(szTpText, ref lValRecNum) == 0 && lValRecNum >= 0) {
 					nValSize = 0;
 					byte[] szRecName = new byte[17];
 					P3EngVcAPIContants.tpDIRECTION ptDirection;
@@ -186,14 +186,14 @@ namespace Brimeto.SCS900.Data.ProData {
 			P3EngVcAPI.TM_PutRecName(m_lRecord, (int)P3EngVcAPIContants.tmREC.REC_VAL, szTpText);
 			if (lValRecNum == -1) {
 				nValInfoSize = 0;
-				if (P3EngVcAPI.TM_SaveHal(dHorizontalIncrement, m_lRecord, szTpText, out int hValInfoRecNum,
-					out nValInfoSize) != 0) {
+				if (P3EngVcAPI.TM_SaveHal(dHorizontalIncrement, m_lRecord, szTpText, ref hValInfoRecNum,
+					ref nValInfoSize) != 0) {
 					m_nError = 7;
 					return false;
 				}
 			}
 			else {
-				if (P3EngVcAPI.TM_EditHal(dHorizontalIncrement, lValRecNum, m_lRecord, szTpText, out int hValRecNum) != 0 || hValRecNum != 0) {
+				if (P3EngVcAPI.TM_EditHal(dHorizontalIncrement, lValRecNum, m_lRecord, szTpText, ref hValRecNum) != 0 || hValRecNum != 0) {
 					m_nError = 9;
 					return false;
 				}
@@ -239,7 +239,7 @@ namespace Brimeto.SCS900.Data.ProData {
 			byte[] szLayerName = new byte[18];
 			int lLayerRec = 0;
 			if (P3EngVcAPI.TM_GetCurrentLayer(szLayerName) == 0)
-				P3EngVcAPI.TM_GetLayerIndex(szLayerName, out lLayerRec);
+				P3EngVcAPI.TM_GetLayerIndex(szLayerName, ref lLayerRec);
 
 			if ((P3EngVcAPI.TM_NewPlineRec(lLayerRec, m_bViewProfile ? 1 : 0, nPoints, nodes, out m_lRecord) != 0)) {
 				m_nError = 2;
@@ -301,7 +301,7 @@ namespace Brimeto.SCS900.Data.ProData {
 					return bResult;
 			}
 			cp = new double[7];
-			P3EngVcAPI.TM_PlineGetCurveCp(m_lRecord, iNode + 1, out nSize, cp);
+			P3EngVcAPI.TM_PlineGetCurveCp(m_lRecord, iNode + 1, ref nSize, cp);
 			if (Math.Abs(TpAPI.TpUnitsToMeters(cp[0]) - dInput) > 0.001) {
 				switch (nSize) {
 				case 3:
