@@ -12,8 +12,9 @@ namespace ProData.Example
             {
                 case "dxf" when args.Length == 2:
                     return DxfHost.Run(args[1]);
+                case "keyin" when args.Length == 2: return KeyInHost.Run(args[1]);
                 default:
-                    Console.Error.WriteLine("usage: example dxf <file.dxf>");
+                    Console.Error.WriteLine("usage: example dxf <file.dxf> | keyin <folder>");
                     return 2;
             }
         }
