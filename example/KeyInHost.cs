@@ -57,7 +57,7 @@ namespace ProData.Example
             // what ProDocument.SaveRoadFile does
             string site = Path.Combine(AllSiteSettings.ProjectPath, OpenWOWorkflowArgs.SelectedSite.StringValue);
             string file = Path.Combine(site, OpenWOWorkflowArgs.SelectedDesign.StringValue, "keyin.pro");
-            if (P3EngVcAPI.TMO_SaveProToFile(site, OpenWOWorkflowArgs.SelectedDesign.StringValue, Path.GetFileName(file), "") != 0)
+            if (!SCS900DxfUnmanaged.SCS900DxfUnmanagedLib.SaveProToFile(site, OpenWOWorkflowArgs.SelectedDesign.StringValue, Path.GetFileName(file), ""))
             {
                 Console.Error.WriteLine($"cannot write {file}");
                 return 1;

@@ -1,8 +1,8 @@
 // DxfNativeMethods, road part: stand-in for the road-template calls that the maker's native DXF library
 // (SCS900DxfUnmanaged native DLL) exports for the road engine: NativeRoadShape_* (template shapes: nodes with
 // offset and elevation, slopes, insertion into a road's template) and zq (SCS900DxfUnmanagedLib.SaveProToFile).
-// They are not DXF work: in a later issue they hand on to the road engine stand-in (P3EngVcAPI: TE_* for shapes,
-// TMO_SaveProToFile for the save). Until then they throw NotImplementedException; the delete is harmless.
+// They are not DXF work: they hand on to the road engine stand-in (P3EngVcAPI): zq to TMO_SaveProToFile; the shapes
+// to the TE_* template calls in a later issue, until then they throw NotImplementedException (the delete is harmless).
 
 using System;
 
@@ -10,7 +10,8 @@ internal static partial class DxfNativeMethods
 {
     static Exception RoadLater(string what) => new NotImplementedException(what + ": hands on to the road engine stand-in (P3EngVcAPI), later issue");
 
-    internal static bool zq(string projectPath, string designName, string proFileName, string roadName) => throw RoadLater("SaveProToFile");
+    internal static bool zq(string projectPath, string designName, string proFileName, string roadName)
+        => Brimeto.SCS900.Data.ProData.P3EngVcAPI.TMO_SaveProToFile(projectPath, designName, proFileName, roadName) == 0;
 
     internal static IntPtr new_NativeRoadShape(int roadIndex, int sideOfTemplate, int use) => throw RoadLater("NativeRoadShape");
     internal static void delete_NativeRoadShape(IntPtr self) { }

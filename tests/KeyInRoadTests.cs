@@ -152,7 +152,7 @@ namespace ProData.Tests
         private static string SaveRoadFile(string name)
         {
             string site = Path.Combine(AllSiteSettings.ProjectPath, OpenWOWorkflowArgs.SelectedSite.StringValue);
-            Assert.Equal(0, P3EngVcAPI.TMO_SaveProToFile(site, OpenWOWorkflowArgs.SelectedDesign.StringValue, name, ""));
+            Assert.True(SCS900DxfUnmanaged.SCS900DxfUnmanagedLib.SaveProToFile(site, OpenWOWorkflowArgs.SelectedDesign.StringValue, name, ""));
             return Path.Combine(site, OpenWOWorkflowArgs.SelectedDesign.StringValue, name);
         }
 
