@@ -1,8 +1,15 @@
 // Stand-in for the maker's native road engine (P3EngVcAPI): the HAL, VAL and road tables. A HAL is a
-// named plan record with its start station (and, to come, its station equations); a VAL a named profile
-// record; a road a named HAL with a description and its roadways (HAL and VAL, -1 = none), its
-// finished-grade templates and, scoped to the HAL and road that are open, its cross-sections. Names are
-// unique within a table and looked up by their bytes up to the NUL.
+// named plan record with its start station and its station equations; a VAL a named profile record; a
+// road a named HAL with a description and its roadways (HAL and VAL, -1 = none), its finished-grade
+// templates and, scoped to the HAL and road that are open, its cross-sections. Names are unique within a
+// table and looked up by their bytes up to the NUL.
+//
+// Stations and lengths: a length is the running distance along the HAL's polyseg (its first node has the
+// HAL's start station). Station equations split it into zones, numbered from 1: zone 1 starts at the
+// HAL's start, where station = length; equation i (0-based) ends zone i + 1 at its back station and starts
+// zone i + 2 at its ahead station, after which the station grows with the length again. Without equations
+// the station is the length, in zone 1. A station of a zone must lie between the zone's first and last
+// stations (the first zone has no first and the last no last: they run on past the HAL's ends).
 using System;
 using System.Collections.Generic;
 
@@ -15,6 +22,15 @@ namespace Brimeto.SCS900.Data.ProData
             public string Name = "";
             public double StartStation;
             public int Rec;
+            public List<Equation> Equations = new List<Equation>();
+        }
+
+        /// <summary>A station equation: the back station (ending a zone), the ahead station (starting the next), a direction.</summary>
+        internal class Equation
+        {
+            public double Back;
+            public double Ahead;
+            public int Dir;
         }
 
         internal class Val
@@ -129,15 +145,75 @@ namespace Brimeto.SCS900.Data.ProData
             return 0;
         }
 
-        /// <summary>Without station equations the station is the length, in zone 1.</summary>
+        /// <summary>The length at which each zone starts: zone 1 at minus infinity, zone k + 1 at equation k - 1.</summary>
+        private static List<double> ZoneStarts(Hal h)
+        {
+            List<double> starts = new List<double> { double.NegativeInfinity };
+            double length = 0.0, station = 0.0;
+            for (int i = 0; i < h.Equations.Count; i++)
+            {
+                length = i == 0 ? h.Equations[0].Back : length + h.Equations[i].Back - station;
+                station = h.Equations[i].Ahead;
+                starts.Add(length);
+            }
+            return starts;
+        }
+
+        /// <summary>The equated station and zone of a length.</summary>
         public static int TM_LengthToStationHal(double length, int hal, ref double station, ref int zone)
         {
-            if (HalOf(hal) == null)
+            Hal h = HalOf(hal);
+            if (h == null)
             {
                 return 1;
             }
-            station = length;
-            zone = 1;
+            List<double> starts = ZoneStarts(h);
+            int k = starts.FindLastIndex(start => length >= start);
+            station = k == 0 ? length : h.Equations[k - 1].Ahead + length - starts[k];
+            zone = k + 1;
+            return 0;
+        }
+
+        /// <summary>The length of a station of a zone; fails for a zone the HAL lacks or a station outside its zone.</summary>
+        public static int TM_StationToLengthHal(double station, int zone, int hal, ref double length)
+        {
+            Hal h = HalOf(hal);
+            if (h == null || zone < 1 || zone > h.Equations.Count + 1)
+            {
+                return 1;
+            }
+            double first = zone == 1 ? double.NegativeInfinity : h.Equations[zone - 2].Ahead;
+            double last = zone == h.Equations.Count + 1 ? double.PositiveInfinity : h.Equations[zone - 1].Back;
+            if (station < first - 1e-9 || station > last + 1e-9)
+            {
+                return 1;
+            }
+            length = zone == 1 ? station : ZoneStarts(h)[zone - 1] + station - first;
+            return 0;
+        }
+
+        public static int TM_GetNumberEquations(int hal, ref int count)
+        {
+            Hal h = HalOf(hal);
+            if (h == null)
+            {
+                return 1;
+            }
+            count = h.Equations.Count;
+            return 0;
+        }
+
+        /// <summary>The back and ahead stations and direction of the HAL's equation (0-based).</summary>
+        public static int TM_GetStationEquation(int hal, int eqIndex, ref double back, ref double ahead, ref int dir)
+        {
+            Hal h = HalOf(hal);
+            if (h == null || eqIndex < 0 || eqIndex >= h.Equations.Count)
+            {
+                return 1;
+            }
+            back = h.Equations[eqIndex].Back;
+            ahead = h.Equations[eqIndex].Ahead;
+            dir = h.Equations[eqIndex].Dir;
             return 0;
         }
 
@@ -294,6 +370,28 @@ namespace Brimeto.SCS900.Data.ProData
         public static bool TE_GetNextTemplateStation(int road, int hal, double station, out double next, ref string name, int fileUnit, int userUnit)
         {
             return NextTemplate(road, station, out next, ref name, fileUnit);
+        }
+
+        /// <summary>The last template before the station (meters).</summary>
+        public static bool TE_GetPreviousTemplateStation(int road, int hal, double station, out double prev, ref string name, int fileUnit, int userUnit)
+        {
+            prev = station;
+            TMFormatUnits.LinearType unit = (TMFormatUnits.LinearType)fileUnit;
+            Template found = null;
+            foreach (Template t in RoadOf(road)?.Templates ?? new List<Template>())
+            {
+                if (TpUnitsApi.TpUnitsToMeters(t.Station, unit) < station - 1e-9 && (found == null || t.Station > found.Station))
+                {
+                    found = t;
+                }
+            }
+            if (found == null)
+            {
+                return false;
+            }
+            prev = TpUnitsApi.TpUnitsToMeters(found.Station, unit);
+            name = found.Name;
+            return true;
         }
 
         private static bool NextTemplate(int road, double after, out double station, ref string name, int fileUnit)

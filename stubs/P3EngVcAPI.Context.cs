@@ -49,6 +49,7 @@ namespace Brimeto.SCS900.Data.ProData
             public List<string> Layers = new List<string> { "0" };
             public string CurrentLayer = "0";
             public Dictionary<string, int> IntVars = new Dictionary<string, int>();
+            public Dictionary<string, KeyValuePair<int, string>> StringVars = new Dictionary<string, KeyValuePair<int, string>>();
 
             public Dictionary<int, Record> Records = new Dictionary<int, Record>();
             public int NextRecord = 1;
@@ -63,6 +64,8 @@ namespace Brimeto.SCS900.Data.ProData
             public List<Road> Roads = new List<Road>();
 
             public List<Xsection> Xsections = new List<Xsection>();
+            public HashSet<int> XsectionBuffers = new HashSet<int>();
+            public int NextXsectionBuffer = 1;
             public bool XsectionsOpen;
             public int XsectionHal = -1;
             public int XsectionRoad = -1;
@@ -97,6 +100,18 @@ namespace Brimeto.SCS900.Data.ProData
             int length = Math.Min(bytes.Length, buffer.Length - 1);
             Array.Copy(bytes, buffer, length);
             Array.Clear(buffer, length, buffer.Length - length);
+        }
+
+        /// <summary>The index of the first b in the bytes; -1 when there is none.</summary>
+        public static int IndexOfBytes(byte[] bytes, byte b)
+        {
+            return bytes == null ? -1 : Array.IndexOf(bytes, b);
+        }
+
+        /// <summary>Whether two names (bytes up to their NUL; null is no name) are the same.</summary>
+        public static bool IsByteArrayEqual(byte[] a, byte[] b)
+        {
+            return NameOf(a) == NameOf(b);
         }
 
         public static int TM_ContextCreate(ref int ctx)
@@ -258,6 +273,27 @@ namespace Brimeto.SCS900.Data.ProData
             {
                 value = v;
                 found = 1;
+            }
+        }
+
+        /// <summary>The type and value (written into a buffer of size bytes) of a string project variable; type is left when there is none.</summary>
+        public static int TM_GetStringProjVar(byte[] name, int size, ref int type, byte[] value)
+        {
+            if (!Ctx.StringVars.TryGetValue(NameOf(name), out KeyValuePair<int, string> v))
+            {
+                return 1;
+            }
+            type = v.Key;
+            PutName(v.Value.Length < size ? v.Value : v.Value.Substring(0, size - 1), value);
+            return 0;
+        }
+
+        /// <summary>The DTM information of a layer: the stand-in's layers have none (zeros).</summary>
+        public static void TM_GetDtmInfo(int layer, ref int dtmLayers, ref int align, ref int place)
+        {
+            if (layer >= 0 && layer < Ctx.Layers.Count)
+            {
+                dtmLayers = align = place = 0;
             }
         }
     }

@@ -348,6 +348,135 @@ namespace Brimeto.SCS900.Data.ProData
 
         private static double Curvature(double radius) => radius == 0.0 ? 0.0 : 1.0 / radius;
 
+        /// <summary>
+        /// The point and azimuth at a running station along a plan polyseg, and the node its segment starts
+        /// at; before the first node and past the last along the tangent there. False for an empty polyseg.
+        /// </summary>
+        private static bool PointAt(Polyseg p, double station, out double x, out double y, out double az, out Node node)
+        {
+            x = y = az = 0.0;
+            node = NodeOf(p.First);
+            if (node == null || node.Next == 0)
+            {
+                x = node?.X ?? 0.0;
+                y = node?.Y ?? 0.0;
+                return node != null;
+            }
+            while (Ctx.Nodes[node.Next].Next != 0 && station > Ctx.Nodes[node.Next].Station)
+            {
+                node = Ctx.Nodes[node.Next];
+            }
+            double s = station - node.Station, length = SegmentLength(node);
+            if (s < 0.0 || s > length || node.SegType == 2)
+            {
+                // on a line, or before the first node or past the last along the tangent there
+                bool past = s > length;
+                Node from = past ? Ctx.Nodes[node.Next] : node;
+                az = SegmentAzimuth(node, past);
+                x = from.X + (past ? s - length : s) * Math.Sin(az * Math.PI / 180.0);
+                y = from.Y + (past ? s - length : s) * Math.Cos(az * Math.PI / 180.0);
+                return true;
+            }
+            if (node.SegType == 3)
+            {
+                double radius = Math.Sqrt((node.X - node.Cx) * (node.X - node.Cx) + (node.Y - node.Cy) * (node.Y - node.Cy));
+                double bearing = Azimuth(node.Cx, node.Cy, node.X, node.Y) + node.Lr * s / radius * 180.0 / Math.PI;
+                x = node.Cx + radius * Math.Sin(bearing * Math.PI / 180.0);
+                y = node.Cy + radius * Math.Cos(bearing * Math.PI / 180.0);
+                az = NLMath.Mod360(bearing + 90.0 * node.Lr);
+                return true;
+            }
+            SpiralPoint(node.X, node.Y, SegmentAzimuth(node, false), Curvature(node.R1), Curvature(node.R2), node.Lc, node.Lr, s, out x, out y, out az);
+            az = NLMath.Mod360(az);
+            return true;
+        }
+
+        /// <summary>
+        /// The point at a running length along a plan polyseg (past its ends along their tangents), the
+        /// 1-based segment and the length into it, and the unit normal to the right of the direction there
+        /// (the direction of positive offsets). 0 when found.
+        /// </summary>
+        public static int TM_LocateStationOnPolyseg(int ps, double length, ref int seg, ref P3EngVcAPIContants.tmPOINT3D pt, ref double d, ref double nx, ref double ny)
+        {
+            Polyseg p = PolysegOf(ps);
+            if (p == null || p.IsProfile || !PointAt(p, length, out double x, out double y, out double az, out Node node))
+            {
+                return 1;
+            }
+            seg = 1;
+            for (Node n = NodeOf(p.First); n != node; n = NodeOf(n.Next))
+            {
+                seg++;
+            }
+            pt.x = x;
+            pt.y = y;
+            pt.z = node.Z;
+            d = length - node.Station;
+            nx = Math.Cos(az * Math.PI / 180.0);
+            ny = -Math.Sin(az * Math.PI / 180.0);
+            return 0;
+        }
+
+        /// <summary>Inserts the point after the node after (0 = first); newNode is its handle; 0 when done.</summary>
+        public static int TM_InsertPointPolyseg(double x, double y, double z, int ps, int after, int i1, int i2, int i3, int i4, int i5, int i6,
+            string code, ref int newNode, ref int err)
+        {
+            newNode = InsertNode(ps, after, x, y, z);
+            err = newNode == 0 ? 3 : 0;
+            return err;
+        }
+
+        /// <summary>
+        /// A new polyseg of the nodes moved square to their segments by the offset (positive to the right of
+        /// the direction of travel; at an inner node along the bisector, so that the moved segments meet);
+        /// every node's xref is the node it came from. The segments are taken as lines. 0 when done.
+        /// </summary>
+        public static int TM_OffsetPolyseg(int src, double offset, ref int dst)
+        {
+            Polyseg from = PolysegOf(src);
+            int ps = from == null || from.First == 0 ? 0 : NewPolyseg(from.IsProfile);
+            if (ps == 0)
+            {
+                return 1;
+            }
+            int after = 0;
+            for (int handle = from.First; handle != 0; handle = Ctx.Nodes[handle].Next)
+            {
+                Node node = Ctx.Nodes[handle], prev = NodeOf(node.Prev), next = NodeOf(node.Next);
+                RightNormal(prev ?? node, prev == null ? next ?? node : node, out double inX, out double inY);
+                RightNormal(next == null ? prev ?? node : node, next ?? node, out double outX, out double outY);
+                double scale = 1.0 + inX * outX + inY * outY;
+                scale = scale < 1e-9 ? 0.0 : offset / scale;
+                after = InsertNode(ps, after, node.X + (inX + outX) * scale, node.Y + (inY + outY) * scale, node.Z);
+                Ctx.Nodes[after].Xref = handle;
+            }
+            dst = ps;
+            return 0;
+        }
+
+        /// <summary>The unit normal to the right of the line from a to b (0, 0 when they meet).</summary>
+        private static void RightNormal(Node a, Node b, out double nx, out double ny)
+        {
+            double length = Math.Sqrt((b.X - a.X) * (b.X - a.X) + (b.Y - a.Y) * (b.Y - a.Y));
+            nx = length > 0.0 ? (b.Y - a.Y) / length : 0.0;
+            ny = length > 0.0 ? -(b.X - a.X) / length : 0.0;
+        }
+
+        /// <summary>The node's point and its name (the stand-in's nodes have none: an empty name).</summary>
+        public static void TM_GetPointPolyseg(int ps, int node, int size, ref double x, ref double y, ref double z,
+            ref int i1, ref int i2, ref int i3, ref int i4, ref int i5, ref int i6, byte[] name)
+        {
+            Node n = NodeOf(node);
+            if (n == null || n.Polyseg != ps)
+            {
+                return;
+            }
+            x = n.X;
+            y = n.Y;
+            z = n.Z;
+            PutName("", name);
+        }
+
         public static void TMO_MarshalPolysegHeader(int ps, out PolysegAPIConstants.POLYSEG_HEADER h)
         {
             Polyseg p = PolysegOf(ps);

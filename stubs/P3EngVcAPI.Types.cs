@@ -79,3 +79,46 @@ namespace Brimeto.SCS900.Data.ProData
         }
     }
 }
+
+namespace Brimeto.SCS900.ProData.IPC.Shared
+{
+    /// <summary>A point the engine hands over, in meters: map coordinates, station, name (NUL-ended bytes), usage (0 = design).</summary>
+    public class PRO_POINT
+    {
+        public double X;
+        public double Y;
+        public double Z;
+        public double Station;
+        public byte[] Name;
+        public int Usage;
+        public bool TieToGround;
+    }
+
+    /// <summary>A chord of a plan alignment (TMO_GetPolyline).</summary>
+    public class PRO_SEGMENT
+    {
+        public PRO_POINT Point1 = new PRO_POINT();
+        public PRO_POINT Point2 = new PRO_POINT();
+    }
+
+    /// <summary>
+    /// A polyline of a cross-section (TMO_GetXSection): its first point, its roadway, side (0 left,
+    /// 1 right), template and SIT indexes, usage (0 design surface, 1 cut, 2 fill, 3 template slope) and
+    /// name; its other points are the Point2 of its segments.
+    /// </summary>
+    public class PRO_XSECTION_POLYLINE
+    {
+        public PRO_POINT FirstPoint = new PRO_POINT();
+        public int RoadwayID;
+        public int Side;
+        public int TemplateIndex;
+        public int SITIndex;
+        public int Usage;
+        public byte[] Name;
+    }
+
+    public class PRO_XSECTION_SEGMENT
+    {
+        public PRO_POINT Point2 = new PRO_POINT();
+    }
+}
