@@ -1,8 +1,8 @@
 using System;
 using System.Runtime.CompilerServices;
-using GeoAPI;
 using Brimeto.SCS900.Data.ProData;
 using Brimeto.SCS900.Framework.Data;
+namespace Brimeto.SCS900.Data.ProData;
 
 internal partial class CrossSectionReader
 {

@@ -9,7 +9,7 @@ using Brimeto.SCS900.Framework.Settings;
 using Brimeto.SCS900.Framework.WorkflowArgs;
 using Brimeto.SCS900.Resources.Strings;
 using Brimeto.SCS900.UI;
-using TMFormatUnits;
+using Brimeto.SCS900.Data.ProData.TMFormatUnits;
 using Brimeto.SCS900.Tools.TestAPI;
 using Brimeto.Notelib.Units;
 

@@ -97,10 +97,15 @@ namespace Brimeto.Notelib
         public NLLocation MinLoc { get; }
         public NLLocation MaxLoc { get; }
 
-        public NLBoundary(NLLocation a, NLLocation b)
+        public NLBoundary(NLLocation a, NLLocation b) : this(a, b, true)
         {
-            MinLoc = new NLLocation(Math.Min(a.x, b.x), Math.Min(a.y, b.y), MinZ(a.z, b.z));
-            MaxLoc = new NLLocation(Math.Max(a.x, b.x), Math.Max(a.y, b.y), MaxZ(a.z, b.z));
+        }
+
+        /// <summary>From two corners in any order; without normalize, a and b are kept as the min and max corners.</summary>
+        public NLBoundary(NLLocation a, NLLocation b, bool normalize)
+        {
+            MinLoc = normalize ? new NLLocation(Math.Min(a.x, b.x), Math.Min(a.y, b.y), MinZ(a.z, b.z)) : a;
+            MaxLoc = normalize ? new NLLocation(Math.Max(a.x, b.x), Math.Max(a.y, b.y), MaxZ(a.z, b.z)) : b;
         }
 
         public NLBoundary(NLBoundary boundary, NLLocation add) : this(new NLBoundary(boundary.MinLoc, add).MinLoc, new NLBoundary(boundary.MaxLoc, add).MaxLoc)
@@ -115,5 +120,36 @@ namespace Brimeto.Notelib
         private static double MinZ(double a, double b) => NLConstants.IsMissingValue(a) ? b : NLConstants.IsMissingValue(b) ? a : Math.Min(a, b);
 
         private static double MaxZ(double a, double b) => NLConstants.IsMissingValue(a) ? b : NLConstants.IsMissingValue(b) ? a : Math.Max(a, b);
+    }
+
+    /// <summary>A 2D box that grows with the points added to it; empty until the first.</summary>
+    public class NLExtents
+    {
+        public double Left { get; private set; } = double.MaxValue;
+        public double Right { get; private set; } = double.MinValue;
+        public double Bottom { get; private set; } = double.MaxValue;
+        public double Top { get; private set; } = double.MinValue;
+
+        public void AddPoint(NLLocation loc)
+        {
+            if (loc == null || !loc.IsValid())
+            {
+                return;
+            }
+            Left = Math.Min(Left, loc.x);
+            Right = Math.Max(Right, loc.x);
+            Bottom = Math.Min(Bottom, loc.y);
+            Top = Math.Max(Top, loc.y);
+        }
+
+        public void UnionExtents(NLExtents other)
+        {
+            Left = Math.Min(Left, other.Left);
+            Right = Math.Max(Right, other.Right);
+            Bottom = Math.Min(Bottom, other.Bottom);
+            Top = Math.Max(Top, other.Top);
+        }
+
+        public NLExtents Clone() => (NLExtents)MemberwiseClone();
     }
 }

@@ -26,6 +26,27 @@ namespace Brimeto.Notelib
     {
         public static bool IsZeroDistance(double distance) => Math.Abs(distance) < 1e-6;
 
+        public static bool IsSameDistance(double a, double b) => IsZeroDistance(a - b);
+
+        /// <summary>True for a station difference too small to tell two stations apart (a millimeter).</summary>
+        public static bool IsZeroStationDistance(double distance) => Math.Abs(distance) < 1e-3;
+
+        /// <summary>The y at x on the line through (x1, y1) and (x2, y2).</summary>
+        public static double LinearInterpolate(double x1, double x2, double x, double y1, double y2)
+        {
+            return IsSameDistance(x1, x2) ? y1 : y1 + (x - x1) * (y2 - y1) / (x2 - x1);
+        }
+
+        /// <summary>
+        /// The slope (rise over run) from b to a in a cross-section plane, as seen going away from the
+        /// centre line: on the left side the run is counted leftwards (towards negative offsets).
+        /// </summary>
+        public static double SlopeBetweenXSectionLoc(NLLocation a, NLLocation b, bool leftSide)
+        {
+            double slope = (a.y - b.y) / (a.x - b.x);
+            return leftSide ? -slope : slope;
+        }
+
         /// <summary>True for a number too near zero to divide by (radii, K values).</summary>
         public static bool IsSmallNumber(double value) => Math.Abs(value) < 1e-9;
 
@@ -58,7 +79,22 @@ namespace Brimeto.Notelib
             m_text = text ?? "";
         }
 
+        public static readonly NLSmartString Empty = new NLSmartString("");
+
         public static NLSmartString FromFixedText(string text) => new NLSmartString(text);
+
+        /// <summary>The texts joined; a non-empty format goes before them.</summary>
+        public static NLSmartString FromFixedText(string format, params NLSmartString[] args)
+        {
+            string joined = string.Join(" ", Array.FindAll(Array.ConvertAll(args, a => a?.ToString() ?? ""), t => t.Length > 0));
+            return new NLSmartString(string.IsNullOrEmpty(format) ? joined : format + (joined.Length > 0 ? " " + joined : ""));
+        }
+
+        public static NLSmartString From(int value) => new NLSmartString(value.ToString(System.Globalization.CultureInfo.InvariantCulture));
+
+        public override bool Equals(object obj) => obj is NLSmartString other && other.m_text == m_text;
+
+        public override int GetHashCode() => m_text.GetHashCode();
 
         public override string ToString() => m_text;
     }
@@ -117,6 +153,14 @@ namespace Brimeto.Notelib.Units
         USSurveyFeet = 2,
         UK_International_Feet = Feet,
         US_Survey_Feet = USSurveyFeet,
+    }
+
+    /// <summary>How a station is written: a plain number, or with a plus before the last three (or two) digits.</summary>
+    public enum StationFormats
+    {
+        Decimal,
+        PlusThousand,
+        PlusHundred,
     }
 
     public enum AzimuthFormats

@@ -28,5 +28,16 @@ namespace Brimeto.SCS900.Framework.WorkflowArgs
     public static class MapOptionArgs
     {
         public static readonly WorkflowArg ShowStakeoutPts = new WorkflowArg { BoolValue = true };
+
+        public static readonly WorkflowArg ShowRoadway = new WorkflowArg { BoolValue = true };
+    }
+
+    /// <summary>How stakeout goes along an alignment.</summary>
+    public static class StakeoutSettingArgs
+    {
+        /// <summary>
+        /// Which corner (tangent point) stations stepping stops at: 0 all but PCs, 1 all but PTs, 2 all, 3 none.
+        /// </summary>
+        public static readonly WorkflowArg TangentPointMethod = new WorkflowArg { IntValue = 2 };
     }
 }

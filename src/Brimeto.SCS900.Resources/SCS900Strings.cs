@@ -20,5 +20,15 @@ namespace Brimeto.SCS900.Resources
         public static NLSmartString Lbl_UnknownError => NLSmartString.FromFixedText("Unknown error");
         public static NLSmartString Err_CurveNotValid => NLSmartString.FromFixedText("The curve does not fit");
         public static NLSmartString Err_StationDistanceGreaterThanBegin => NLSmartString.FromFixedText("The station lies inside the previous curve");
+        public static NLSmartString Left => NLSmartString.FromFixedText("Left");
+        public static NLSmartString Right => NLSmartString.FromFixedText("Right");
+        public static NLSmartString Lbl_Cut => NLSmartString.FromFixedText("Cut");
+        public static NLSmartString Lbl_Fill => NLSmartString.FromFixedText("Fill");
+
+        /// <summary>A tie slope of a roadway: "Roadway 1 Left Cut".</summary>
+        public static NLSmartString Lbl_RoadwayTieFormat(NLSmartString roadwayId, NLSmartString text) => NLSmartString.FromFixedText("Roadway", roadwayId, text);
+
+        /// <summary>The tie slopes of a roadway on a side: "Roadway 1 Left ties".</summary>
+        public static NLSmartString Lbl_RoadwayTiesFormat(NLSmartString roadwayId, NLSmartString side) => NLSmartString.FromFixedText("Roadway", roadwayId, side, NLSmartString.FromFixedText("ties"));
     }
 }

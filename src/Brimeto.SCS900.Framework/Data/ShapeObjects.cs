@@ -25,6 +25,11 @@ namespace Brimeto.SCS900.Framework.Data
         bool IsStakeoutPoint();
     }
 
+    public enum SegmentType
+    {
+        LineSegment,
+    }
+
     public interface IGCSegment
     {
         IGCPoint Point1 { get; }
@@ -41,6 +46,17 @@ namespace Brimeto.SCS900.Framework.Data
         IGCPoint GetPoint(int index);
         int SegmentCount { get; }
         IGCSegment GetSegment(int index);
+    }
+
+    public enum PolylineType
+    {
+        OTHER,
+    }
+
+    /// <summary>The kind of file a polyline comes from.</summary>
+    public enum SourceFileType
+    {
+        PROFILE,
     }
 
     /// <summary>The host's layer of shape objects.</summary>
@@ -69,6 +85,11 @@ namespace Brimeto.SCS900.Framework.Data
     public static class PointAttributes
     {
         public static readonly ShapeAttribute Name = new ShapeAttribute("Name");
+        public static readonly ShapeAttribute Description = new ShapeAttribute("Description");
+    }
+
+    public static class PolylineAttributes
+    {
         public static readonly ShapeAttribute Description = new ShapeAttribute("Description");
     }
 

@@ -86,10 +86,10 @@ namespace Brimeto.SCS900.Data.ProData
             return result;
         }
 
-        public bool HasEquations(int road)
+        public bool HasStationSegments(int hal)
         {
             int num = 0;
-            return P3EngVcAPI.TM_GetNumberEquations(road, ref num) == 0 && num > 0;
+            return P3EngVcAPI.TM_GetNumberEquations(hal, ref num) == 0 && num > 0;
         }
 
         public bool HasRoadway(int road)
@@ -213,9 +213,9 @@ namespace Brimeto.SCS900.Data.ProData
                 TryLocateStationPoint(roadIndex, designIndex, sectionIndex, Document.TMUnitsToMeters(endStation), out endLoc, out distance);
             }
             startPoint = new StationPoint(startLoc, Document.TMUnitsToMeters(startStation));
-            currentPoint = new StationPoint(currentLoc, Document.TMUnitsToMeters(currentStation));
-            endPoint = new StationPoint(endLoc, Document.TMUnitsToMeters(endStation));
-            referencePoint = new StationPoint(currentLoc, Document.TMUnitsToMeters(currentStation));
+            currentPoint = new StationPoint(endLoc, Document.TMUnitsToMeters(endStation));
+            endPoint = new StationPoint(startLoc, Document.TMUnitsToMeters(startStation));
+            referencePoint = new StationPoint(endLoc, Document.TMUnitsToMeters(endStation));
             return true;
         }
 

@@ -3,6 +3,7 @@ using ProDataIPC = Brimeto.SCS900.ProData.IPC.Shared;
 using Brimeto.Notelib;
 using Brimeto.SCS900.Data.ProData;
 using Brimeto.SCS900.Framework.Data;
+namespace Brimeto.SCS900.Data.ProData;
 
 internal partial class CrossSectionReader
 {

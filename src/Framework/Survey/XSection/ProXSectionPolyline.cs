@@ -227,7 +227,7 @@ namespace Brimeto.SCS900.Data.ProData
         public ProXSectionPolyline GetGradeOffsetPolyLine(double dOffset, ShapeOffsetType eType, IXSectionPlane xsectionPlane)
         {
             if (eType == ShapeOffsetType.NormalOffset)
-                return OwnerProDocument.RoadStore.mn(dOffset, this, xsectionPlane);
+                return OwnerProDocument.RoadStore.BuildXSectionPolyline(dOffset, this, xsectionPlane);
 
             ProXSectionPolyline gradePolyline = null;
             NLLocation offsetPoint = new NLLocation();

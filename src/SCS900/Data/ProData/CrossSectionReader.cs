@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Brimeto.Notelib;
 using Brimeto.SCS900.Data.ProData;
 using Brimeto.SCS900.Framework.Data;
+namespace Brimeto.SCS900.Data.ProData;
 
 internal partial class CrossSectionReader
 {
@@ -283,7 +284,7 @@ internal partial class CrossSectionReader
                 station = nodeStation;
                 elevation = nodeElevation;
 
-                TryLocateStationPoint(roadIndex, profileAlignment, horzAlignmentPS, Document.TMUnitsToMeters(station), out posDrape, out offset);
+                TryLocateStationPoint(roadIndex, profileIndex, horzAlignmentPS, Document.TMUnitsToMeters(station), out posDrape, out offset);
 
                 NLLocation pos = new NLLocation(posDrape.x, posDrape.y, elevation);
 
@@ -353,7 +354,7 @@ internal partial class CrossSectionReader
                 nextSegmentSlope = (nextSegmentY - pc_y) / (nextSegmentX - pc_x);
             }
 
-            TryLocateStationPoint(roadIndex, profileAlignment, horzAlignmentPS, Document.TMUnitsToMeters(pc_x), out sourcePoint, out sourceOffset);
+            TryLocateStationPoint(roadIndex, profileIndex, horzAlignmentPS, Document.TMUnitsToMeters(pc_x), out sourcePoint, out sourceOffset);
 
             // 3 - SYM_PARABOLA
             if (curveType == 3)

@@ -4,6 +4,7 @@ using Brimeto.Notelib;
 using Brimeto.SCS900.Data.ProData;
 using Brimeto.SCS900.Framework.Data;
 using Brimeto.SCS900.Resources;
+namespace Brimeto.SCS900.Data.ProData;
 
 internal partial class CrossSectionReader
 {

@@ -157,7 +157,7 @@ namespace Brimeto.SCS900.Data.ProData
             this.xSections = null;
             this.ShouldShowRoadXSections = bShouldShowXSections;
 
-            return OwnerProDocument.RoadStore.OpenRoad(this.roadwayPolyline.RoadIndex, out roadInfo);
+            return OwnerProDocument.RoadStore.TryGetRoadInfo(this.roadwayPolyline.RoadIndex, out roadInfo);
         }
         
         /// <summary>
@@ -175,7 +175,7 @@ namespace Brimeto.SCS900.Data.ProData
             this.ShouldShowRoadXSections = false;
 
             ProRoadInfo activeAlignmentInfo = (proActiveAlignment != null) ? proActiveAlignment.roadInfo : null;
-            return OwnerProDocument.RoadStore.OpenRoad(this.roadwayPolyline.RoadIndex, activeAlignmentInfo, out roadInfo);
+            return OwnerProDocument.RoadStore.TryActivateRoad(this.roadwayPolyline.RoadIndex, activeAlignmentInfo, out roadInfo);
         }
 
         /// <summary>
@@ -187,7 +187,7 @@ namespace Brimeto.SCS900.Data.ProData
             if (roadInfo == null)
                 return true;
 
-            OwnerProDocument.RoadStore.CloseRoad(roadInfo);
+            OwnerProDocument.RoadStore.DeactivateRoad(roadInfo);
             this.roadInfo = null;
             this.boundary = null;
             this.stationInterval = InvalidValue;
@@ -215,7 +215,7 @@ namespace Brimeto.SCS900.Data.ProData
             if (ShouldShowRoadXSections == false)
                 return false;
 
-            return OwnerProDocument.RoadStore.CreateXSections(this.roadInfo, eventProcessor, ref this.xSections);
+            return OwnerProDocument.RoadStore.TryGetRoadXSections(this.roadInfo, eventProcessor, ref this.xSections);
         }
 
 		#endregion	Unmanaged Methods
@@ -626,7 +626,7 @@ namespace Brimeto.SCS900.Data.ProData
 
             if (roadInfo.HasXSection == false && dOffset == 0.0)
             {
-                return OwnerProDocument.RoadStore.GetStationLocation(roadInfo.RoadID, roadInfo.Hal, roadInfo.AlignmentPolySeg, dStation, out offsetStationPt, out dXSectionAngle);
+                return OwnerProDocument.RoadStore.TryLocateStationPoint(roadInfo.RoadID, roadInfo.Hal, roadInfo.AlignmentPolySeg, dStation, out offsetStationPt, out dXSectionAngle);
             }
 
             ProXSection xSec;
@@ -672,7 +672,7 @@ namespace Brimeto.SCS900.Data.ProData
             
             NLLocation offsetStationPt;
             double dXSectionAngle;
-            if (OwnerProDocument.RoadStore.GetStationLocation(roadInfo.RoadID, roadInfo.Hal, roadInfo.AlignmentPolySeg, dStation, out offsetStationPt, out dXSectionAngle) == false)
+            if (OwnerProDocument.RoadStore.TryLocateStationPoint(roadInfo.RoadID, roadInfo.Hal, roadInfo.AlignmentPolySeg, dStation, out offsetStationPt, out dXSectionAngle) == false)
                 return false;
             
             stationPt = new StationPoint(offsetStationPt, dStation);
@@ -698,13 +698,13 @@ namespace Brimeto.SCS900.Data.ProData
             {
                 NLLocation offsetStationPt;
                 double dXSectionAngle;
-                if (OwnerProDocument.RoadStore.GetStationLocation(roadInfo.RoadID, roadInfo.Hal, roadInfo.AlignmentPolySeg, dStation, out offsetStationPt, out dXSectionAngle) == false)
+                if (OwnerProDocument.RoadStore.TryLocateStationPoint(roadInfo.RoadID, roadInfo.Hal, roadInfo.AlignmentPolySeg, dStation, out offsetStationPt, out dXSectionAngle) == false)
                     return InvalidValue;
                 
                 stationPt = new StationPoint(offsetStationPt, dStation);
             }
 
-            if (OwnerProDocument.RoadStore.GetGradeXSection(roadInfo, stationPt, out xSec) == false || xSec == null)
+            if (OwnerProDocument.RoadStore.TryLoadXSection(roadInfo, stationPt, out xSec) == false || xSec == null)
                 return InvalidValue;
             
             if (roadSubgrade == 0.0)
@@ -726,7 +726,7 @@ namespace Brimeto.SCS900.Data.ProData
         public IGCXSection GetXSection(StationPoint stationPt)
         {
             ProXSection xSec;
-            if (OwnerProDocument.RoadStore.GetXSection(roadInfo, stationPt, out xSec) == false)
+            if (OwnerProDocument.RoadStore.TryGetXSection(roadInfo, stationPt, out xSec) == false)
                 return null;
 
             return xSec;
@@ -760,7 +760,7 @@ namespace Brimeto.SCS900.Data.ProData
             }
 
             string sTransStation = FormatX.FormatPlainStation(dTransStation, forEdit, (StationFormats)formatUnit).ToString();
-            return NLSmartString.FromFixedText(sTransStation + " " + iSegmentID);
+            return NLSmartString.FromFixedText(sTransStation + ":" + iSegmentID);
         }
 
         public NLSmartString ToCustomString(double dStation, bool forEdit, bool appendUnits, int precision, object formatUnit)
@@ -779,7 +779,7 @@ namespace Brimeto.SCS900.Data.ProData
             }
 
             string sTransStation = FormatX.FormatPlainStation(dTransStation, forEdit, (StationFormats)formatUnit).ToString();
-            return NLSmartString.FromFixedText(sTransStation + " " + iSegmentID);
+            return NLSmartString.FromFixedText(sTransStation + ":" + iSegmentID);
         }
         
         public double FromCustomString(string sFrom, object formatUnit)
@@ -819,12 +819,12 @@ namespace Brimeto.SCS900.Data.ProData
 
         public int GetNumberOfStationEquations()
         {
-            return this.OwnerProDocument.RoadStore.GetNumberOfStationEquations(this.roadInfo);
+            return this.OwnerProDocument.RoadStore.GetEquationCount(this.roadInfo);
         }
         
         public bool GetStationEquation(int ndx, ref double backStation, ref double aheadStation)
         {
-            return this.OwnerProDocument.RoadStore.GetStationEquation(this.roadInfo, ndx, out backStation, out aheadStation);
+            return this.OwnerProDocument.RoadStore.TryGetStationEquation(this.roadInfo, ndx, out backStation, out aheadStation);
         }
 		
         public bool IsXSectionDefined
@@ -843,7 +843,7 @@ namespace Brimeto.SCS900.Data.ProData
                 if (this.roadInfo.HasXSection)
                     return true;
 
-                return this.OwnerProDocument.RoadStore.IsElevationDefined(this.roadInfo.RoadID);
+                return this.OwnerProDocument.RoadStore.HasRoadway(this.roadInfo.RoadID);
             }
         }
 

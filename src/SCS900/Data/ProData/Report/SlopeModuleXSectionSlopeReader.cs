@@ -6,6 +6,7 @@ using Brimeto.SCS900.Data.ProData;
 using Brimeto.SCS900.Data.ProData.TMFormatUnits;
 using Brimeto.SCS900.Framework.Data;
 using Brimeto.SCS900.Resources;
+namespace Brimeto.SCS900.Data.ProData;
 
 /// <summary>
 /// Reads cross-section slopes from template based cross-sections

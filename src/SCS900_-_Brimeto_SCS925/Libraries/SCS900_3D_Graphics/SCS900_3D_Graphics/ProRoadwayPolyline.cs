@@ -141,7 +141,7 @@ namespace Brimeto.SCS900.Data.ProData
             ProDocument document = (ProDocument)OwnerDocument;
             if (document.GetRoadId() == m_nRoadIndex)
             {
-                m_dStationOrigin = document.RoadStore.kr();
+                m_dStationOrigin = document.RoadStore.GetStartStation();
             }
         }
     }

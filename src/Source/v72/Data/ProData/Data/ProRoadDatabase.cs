@@ -8,6 +8,7 @@ using Brimeto.SCS900.Data.ProData;
 
 using Brimeto.SCS900.Data.ProData.P3EngVcAPIContants;
 using Brimeto.SCS900.Data.ProData.TMFormatUnits;
+namespace Brimeto.SCS900.Data.ProData;
 
 internal partial class CrossSectionReader
 {
@@ -146,7 +147,7 @@ internal partial class CrossSectionReader
     /// Loads the cross-section at the station and adds the template slopes when it has none,
     /// falling back to building one.
     /// </summary>
-    public bool TryResolveXSection(ProRoadInfo roadInfo, StationPoint stationPoint, out ProXSection xSection)
+    public bool GetXSectionWithSlopes(ProRoadInfo roadInfo, StationPoint stationPoint, out ProXSection xSection)
     {
         xSection = null;
         if (roadInfo.HasXSection && TryGetSectionAtMeters(roadInfo.Hal, roadInfo.AlignmentPolySeg, stationPoint.Station, roadInfo.HasTemplate, out xSection))
@@ -197,7 +198,7 @@ internal partial class CrossSectionReader
     /// Finds station and offset of a location on the alignment; outside the alignment's
     /// range both are invalid unless the range is ignored.
     /// </summary>
-    public bool TryFindStationFromLocation(ProRoadInfo roadInfo, NLLocation location, out double station, out double offset, bool ignoreRange)
+    public bool GetStationOffset(ProRoadInfo roadInfo, NLLocation location, out double station, out double offset, bool ignoreRange)
     {
         station = -9.99e+27;
         offset = -9.99e+27;

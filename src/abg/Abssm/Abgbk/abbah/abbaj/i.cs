@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Brimeto.Notelib;
 using Brimeto.SCS900.Data.ProData;
 using Brimeto.SCS900.Framework.Data;
+namespace Brimeto.SCS900.Data.ProData;
 
 internal partial class CrossSectionReader
 {
@@ -10,7 +11,7 @@ internal partial class CrossSectionReader
 
     #region Roadway Distance/Elevation/Station Conversion
 
-    public bool TryComputeCoordinate(int nReserved, int nHal, int nPolyseg, double dblDistance, out double dblResult)
+    public bool GetStationAzimuth(int nReserved, int nHal, int nPolyseg, double dblDistance, out double dblResult)
     {
         P3EngVcAPIContants.tmPOINT3D tmPoint = default(P3EngVcAPIContants.tmPOINT3D);
         double dblPointArc = 0, dblPointX = 0, dblPointY = 0;
@@ -46,7 +47,7 @@ internal partial class CrossSectionReader
         return true;
     }
 
-    public bool TryLengthToStation(ProRoadInfo inRoadInfo, double dblDistance, out double dblStation, out int nLine)
+    public bool GetSegmentStation(ProRoadInfo inRoadInfo, double dblDistance, out double dblStation, out int nLine)
     {
         double dblDist, dblTmDx;
 
@@ -64,7 +65,7 @@ internal partial class CrossSectionReader
         return true;
     }
 
-    public bool TryStationToMeters(ProRoadInfo inRoadInfo, double dblStation, int nLine, out double dblDistance)
+    public bool GetStationFromSegment(ProRoadInfo inRoadInfo, double dblStation, int nLine, out double dblDistance)
     {
         double dblTmStation;
         dblDistance = UndefinedValue;

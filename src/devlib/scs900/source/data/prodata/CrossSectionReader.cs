@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Brimeto.Notelib;
 using Brimeto.SCS900.Framework.Data;
 using TMFormatUnits = Brimeto.SCS900.Data.ProData.TMFormatUnits;
+using ProDataIPC = Brimeto.SCS900.ProData.IPC.Shared;
 
 namespace Brimeto.SCS900.Data.ProData
 {
@@ -97,7 +98,7 @@ namespace Brimeto.SCS900.Data.ProData
       double x = 0.0;
       double y = 0.0;
       double e = 0.0;
-      if (P3EngVcAPI.TM_StationToLengthHal(station, segment, hal, ref e) == 0 || P3EngVcAPI.TM_LocateStationOnPolyseg(polyseg, e, ref line, ref pointContext, ref distance, ref x, ref y) == 0)
+      if (P3EngVcAPI.TM_StationToLengthHal(station, segment, hal, ref e) != 0 || P3EngVcAPI.TM_LocateStationOnPolyseg(polyseg, e, ref line, ref pointContext, ref distance, ref x, ref y) != 0)
         return false;
       NLLocation nlLocation1 = new NLLocation(0.0, 0.0);
       NLLocation input = new NLLocation(x, y);
@@ -111,7 +112,7 @@ namespace Brimeto.SCS900.Data.ProData
       output = (ProXSection) null;
       int segmentContext = 0;
       double distance = 0.0;
-      if (P3EngVcAPI.TM_LengthToStationHal(this.Document.MetersToTMUnits(meters), hal, ref distance, ref segmentContext) == 0)
+      if (P3EngVcAPI.TM_LengthToStationHal(this.Document.MetersToTMUnits(meters), hal, ref distance, ref segmentContext) != 0)
         return false;
       return this.TryLoadXSection(hal, polyseg, distance, segmentContext, hasTemplate, false, out output);
     }
@@ -121,7 +122,7 @@ namespace Brimeto.SCS900.Data.ProData
       output = (ProXSection) null;
       int segmentContext = 0;
       double distance = 0.0;
-      if (P3EngVcAPI.TM_LengthToStationHal(this.Document.MetersToTMUnits(meters), hal, ref distance, ref segmentContext) == 0)
+      if (P3EngVcAPI.TM_LengthToStationHal(this.Document.MetersToTMUnits(meters), hal, ref distance, ref segmentContext) != 0)
         return false;
       return this.TryLoadXSection(hal, polyseg, distance, segmentContext, hasTemplate, true, out output);
     }
@@ -152,7 +153,7 @@ namespace Brimeto.SCS900.Data.ProData
       List<ProXSectionPolyline> sectionPolylineList;
       if (lines.Length == 0)
       {
-        sectionPolylineList = (List<ProXSectionPolyline>) null;
+        sectionPolylineList = new List<ProXSectionPolyline>();
       }
       else
       {
