@@ -14,16 +14,19 @@
 //   layer      <name>                         (the layers in index order)
 //   curlayer   <name>
 //   intvar     <name>  <value>
+//   strvar     <name>  <type>  <value>
 //   record     <id>  <kind>  <layer>  <profile 0|1>  <color>  <direction>  <start station>  <angle>  <name>
 //   cp         <x>  <y>  <curve type>  <7 asked parameters>          (a control point of the record above)
 //   node       <x y z>  <segType lr lc r1 r2 cx cy px py>             (a node of the record above)
 //   hal        <index>  <start station>  <record>  <name>
+//   equation   <back station>  <ahead station>  <direction>          (a station equation of the HAL above, in order)
 //   val        <index>  <record>  <flags>  <name>
 //   road       <index>  <hal>  <r2 r3 r4 r5>  <name>  <description>
 //   roadway    <hal>  <val>  <3 ints>  <name>                        (of the road above)
 //   template   <station>  <name>                                     (of the road above)
 //   xsection   <hal>  <road>  <station>  <zone>  <width>  <rod>  <HAL record>
-// Only the records that a HAL or VAL uses are written; record ids and table indexes are kept.
+// Only the records that a HAL or VAL uses are written; record ids and table indexes are kept. Station
+// equations are in TM units; how they split a HAL into zones is told in P3EngVcAPI.Alignments.cs.
 // Cross-section designs, surfaces and template shapes will join the road's lines as the engine learns them.
 using System;
 using System.Collections.Generic;
@@ -103,6 +106,7 @@ namespace Brimeto.SCS900.Data.ProData
             c.Layers = read.Layers;
             c.CurrentLayer = read.CurrentLayer;
             c.IntVars = read.IntVars;
+            c.StringVars = read.StringVars;
             c.Records = read.Records;
             c.NextRecord = read.Records.Count == 0 ? 1 : read.Records.Keys.Max() + 1;
             c.Hals = read.Hals;
@@ -168,6 +172,10 @@ namespace Brimeto.SCS900.Data.ProData
             {
                 Line("intvar", Escape(intVar.Key), intVar.Value);
             }
+            foreach (KeyValuePair<string, KeyValuePair<int, string>> stringVar in c.StringVars)
+            {
+                Line("strvar", Escape(stringVar.Key), stringVar.Value.Key, Escape(stringVar.Value.Value));
+            }
             HashSet<int> used = new HashSet<int>(c.Hals.Where(h => h != null).Select(h => h.Rec).Concat(c.Vals.Where(v => v != null).Select(v => v.Rec)));
             foreach (int id in used.Where(c.Records.ContainsKey).OrderBy(id => id))
             {
@@ -181,6 +189,7 @@ namespace Brimeto.SCS900.Data.ProData
                 if (c.Hals[i] != null)
                 {
                     Line("hal", i, Num(c.Hals[i].StartStation), c.Hals[i].Rec, Escape(c.Hals[i].Name));
+                    c.Hals[i].Equations.ForEach(e => Line("equation", Num(e.Back), Num(e.Ahead), e.Dir));
                 }
             }
             for (int i = 0; i < c.Vals.Count; i++)
@@ -218,6 +227,7 @@ namespace Brimeto.SCS900.Data.ProData
             c.Layers.Clear();
             c.Factors.Clear();
             Record record = null;
+            Hal hal = null;
             Road road = null;
             foreach (string line in text.Split('\n'))
             {
@@ -250,6 +260,9 @@ namespace Brimeto.SCS900.Data.ProData
                     case "intvar":
                         c.IntVars[Unescape(f[1])] = int.Parse(f[2]);
                         break;
+                    case "strvar":
+                        c.StringVars[Unescape(f[1])] = new KeyValuePair<int, string>(int.Parse(f[2]), Unescape(f[3]));
+                        break;
                     case "record":
                         record = new Record
                         {
@@ -273,7 +286,11 @@ namespace Brimeto.SCS900.Data.ProData
                         });
                         break;
                     case "hal":
-                        Put(c.Hals, int.Parse(f[1]), new Hal { StartStation = D(f[2]), Rec = int.Parse(f[3]), Name = Unescape(f[4]) });
+                        hal = new Hal { StartStation = D(f[2]), Rec = int.Parse(f[3]), Name = Unescape(f[4]) };
+                        Put(c.Hals, int.Parse(f[1]), hal);
+                        break;
+                    case "equation":
+                        hal.Equations.Add(new Equation { Back = D(f[1]), Ahead = D(f[2]), Dir = int.Parse(f[3]) });
                         break;
                     case "val":
                         Put(c.Vals, int.Parse(f[1]), new Val { Rec = int.Parse(f[2]), Flags = int.Parse(f[3]), Name = Unescape(f[4]) });

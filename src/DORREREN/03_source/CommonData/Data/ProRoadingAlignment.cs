@@ -453,7 +453,7 @@ namespace Brimeto.SCS900.Data.ProData
                 return currentStation;
 
             double dBackStation = InvalidValue;
-            if (OwnerProDocument.RoadStore.GetStationFromSegment(this.roadInfo, leftStationEq, iSegmentID, out dBackStation) == false)
+            if (OwnerProDocument.RoadStore.GetStationFromSegment(this.roadInfo, leftStationEq, iSegmentID - 1, out dBackStation) == false)
                 return currentStation;
 
             return GetPrevRegularStation(dBackStation - 0.01);

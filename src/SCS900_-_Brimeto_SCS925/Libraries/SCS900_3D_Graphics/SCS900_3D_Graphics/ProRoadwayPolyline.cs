@@ -123,6 +123,7 @@ namespace Brimeto.SCS900.Data.ProData
             {
                 case AlignmentPointType.PC: m_tangentPoints.Add(p, AlignmentPointType.PC); m_tangentPointsFromTemplates.Add(p, AlignmentPointType.PC); break;
                 case AlignmentPointType.PT: m_tangentPoints.Add(p, AlignmentPointType.PT); m_tangentPointsFromTemplates.Add(p, AlignmentPointType.PT); break;
+                case AlignmentPointType.RoadAlignment: m_tangentPoints.Add(p, type); m_tangentPointsFromTemplates.Add(p, type); break;
                 default: return;
             }
             SortTangentPoints();
