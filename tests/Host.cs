@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Text;
 using Brimeto.SCS900.Framework.Application;
+using Brimeto.SCS900.Framework.Data;
 using Brimeto.SCS900.Testing.API;
 using Brimeto.SCS900.UI;
 
@@ -24,5 +25,21 @@ namespace ProData.Tests
         public void RemoveAll() => Items.Clear();
 
         public void AddElement(T element) => Items.Add(element);
+    }
+
+    /// <summary>The host's store of the shape objects a document loads (here: its polylines).</summary>
+    public class ShapeStore : IShapeObjectStore
+    {
+        public List<IGCPolyline> Polylines { get; } = new List<IGCPolyline>();
+
+        public void AddPoint(IGCPoint point)
+        {
+        }
+
+        public void AddStakeoutPoint(IGCPoint point)
+        {
+        }
+
+        public void AddPolyline(IGCPolyline polyline) => Polylines.Add(polyline);
     }
 }
