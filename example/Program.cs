@@ -13,8 +13,9 @@ namespace ProData.Example
                 case "dxf" when args.Length == 2:
                     return DxfHost.Run(args[1]);
                 case "keyin" when args.Length == 2: return KeyInHost.Run(args[1]);
+                case "road" when args.Length == 2: return RoadHost.Run(args[1]);
                 default:
-                    Console.Error.WriteLine("usage: example dxf <file.dxf> | keyin <folder>");
+                    Console.Error.WriteLine("usage: example dxf <file.dxf> | keyin <folder> | road <file.pro>");
                     return 2;
             }
         }
