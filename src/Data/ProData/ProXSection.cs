@@ -66,6 +66,7 @@ internal class SectionCache
 			if (_entries[ii] == null)
 			{
 				_entries[ii] = value;
+				return;
 			}
 		}
 

@@ -156,7 +156,7 @@ namespace Brimeto.SCS900.Data.ProData
             }
             else
             {
-                foreach (IXSectionSlope ownSlope in GetSlopes(segType))
+                foreach (IXSectionSlope ownSlope in base.GetSlopes(segType))
                 {
                     yield return ownSlope;
                 }
@@ -174,7 +174,7 @@ namespace Brimeto.SCS900.Data.ProData
             }
             else
             {
-                foreach (ProXSectionSlope ownSlope in GetProXSectionSlope())
+                foreach (ProXSectionSlope ownSlope in base.GetProXSectionSlope())
                     yield return ownSlope;
             }
             yield break;
