@@ -716,8 +716,7 @@ internal static partial class DxfNativeMethods
             var x = new Ext();
             var f = Get<FileData>(self);
             if (f != null)
-                foreach (var e in f.Ents.Where(e => !bVisibleOnly || e.Layer.Visible))
-                    foreach (var (px, py) in e.Plan().SelectMany(BoxPoints)) x.Add(px, py);
+                foreach (var e in f.Ents.Where(e => !bVisibleOnly || e.Layer.Visible)) AddBox(e, x);
             return H(x);
         }
     }
@@ -802,17 +801,19 @@ internal static partial class DxfNativeMethods
     internal static int sc(IntPtr self) => With<Ent, int>(self, e => (int)e.Kind);
     internal static int sd(IntPtr self) => With<Ent, int>(self, e => e.Color, 7); // not 256: the wrapper would ask a missing layer
     internal static void se(IntPtr self, int color) => Do<Ent>(self, e => e.Color = color);
-    internal static bool rz(IntPtr self, IntPtr transformer, IntPtr dxfTransform) => throw Later("NativeDxfEntity.IsInView");
 
     internal static void sa(IntPtr self, IntPtr layer) => Do<Ent, Layer>(self, layer, (e, l) => e.Layer = e.Doc != null && l.Doc != e.Doc ? e.Doc.LayerFor(l.Name, l) : l);
 
     // GetExtents: widens the extents by the entity's plan box (every transform is the identity).
-    internal static bool ry(IntPtr self, IntPtr extents, IntPtr dxfTransform) => With<Ent, Ext, bool>(self, extents, (e, x) =>
+    internal static bool ry(IntPtr self, IntPtr extents, IntPtr dxfTransform) => With<Ent, Ext, bool>(self, extents, AddBox);
+
+    // Widens x by the entity's plan box; false when the entity has no geometry.
+    static bool AddBox(Ent e, Ext x)
     {
         bool any = false;
         foreach (var (px, py) in e.Plan().SelectMany(BoxPoints)) { x.Add(px, py); any = true; }
         return any;
-    });
+    }
 
     static IntPtr NameOf(IntPtr self) => With<Ent, IntPtr>(self, e => e.Pin(0, e.Name));
 
@@ -988,7 +989,7 @@ internal static partial class DxfNativeMethods
 
     // ================================================================ later issues (declared; their deletes are harmless)
 
-    const string ClosedArea = "NativeClosedAreaDxfReader", Writer = "NativeDxfWriter", WorkWriter = "NativeWorkToDXFWriter", Tr = "NativeTransformer";
+    const string ClosedArea = "NativeClosedAreaDxfReader", Writer = "NativeDxfWriter", WorkWriter = "NativeWorkToDXFWriter";
 
     internal static IntPtr wp(bool bIsXNorthing) => throw Later(ClosedArea);
     internal static IntPtr wq() => throw Later(ClosedArea);
@@ -1013,43 +1014,4 @@ internal static partial class DxfNativeMethods
     internal static bool NativeWorkToDXFWriter_WriteCircleToDxf(IntPtr self, string name, double cx, double cy, double cz, double radius, string layer) => throw Later(WorkWriter);
     internal static bool NativeWorkToDXFWriter_SetLayerColor(IntPtr self, int color, string layer) => throw Later(WorkWriter);
     internal static IntPtr NativeWorkToDXFWriter_AddLayerToDxf(IntPtr self, string layer) => throw Later(WorkWriter);
-
-    internal static IntPtr new_NativeTransformer() => throw Later(Tr);
-    internal static void delete_NativeTransformer(IntPtr self) { }
-    internal static void NativeTransformer_ResetView(IntPtr self, IntPtr rect, double minX, double maxX, double minY, double maxY) => throw Later(Tr);
-    internal static void NativeTransformer_MirrorX(IntPtr self, bool mirror) => throw Later(Tr);
-    internal static void NativeTransformer_MirrorY(IntPtr self, bool mirror) => throw Later(Tr);
-    internal static void NativeTransformer_GetAdjustedDeviceRect(IntPtr self, IntPtr rect) => throw Later(Tr);
-    internal static bool NativeTransformer_IsInView(IntPtr self, IntPtr loc, double cushion) => throw Later(Tr);
-    internal static bool NativeTransformer_IsInView__SWIG_0(IntPtr self, IntPtr extents) => throw Later(Tr);
-    internal static bool NativeTransformer_IsInViewClipRect(IntPtr self, IntPtr loc, double cushion) => throw Later(Tr);
-    internal static bool NativeTransformer_WorldIsInView(IntPtr self, IntPtr loc) => throw Later(Tr);
-    internal static void NativeTransformer_DeviceToView__SWIG_0(IntPtr self, int ix, int iy, out double x, out double y) => throw Later(Tr);
-    internal static void NativeTransformer_DeviceToView__SWIG_1(IntPtr self, IntPtr winPoint, out double x, out double y) => throw Later(Tr);
-    internal static void NativeTransformer_DeviceToView__SWIG_2(IntPtr self, IntPtr loc, out double x, out double y) => throw Later(Tr);
-    internal static void NativeTransformer_ViewToDevice__SWIG_0(IntPtr self, IntPtr loc, out int ix, out int iy) => throw Later(Tr);
-    internal static IntPtr NativeTransformer_ViewToDevice__SWIG_1(IntPtr self, IntPtr loc) => throw Later(Tr);
-    internal static void NativeTransformer_ViewToDevice__SWIG_2(IntPtr self, double x, double y, out int ix, out int iy) => throw Later(Tr);
-    internal static IntPtr NativeTransformer_ViewToDevice__SWIG_3(IntPtr self, double x, double y) => throw Later(Tr);
-    internal static IntPtr NativeTransformer_ViewToDevice__SWIG_4(IntPtr self, IntPtr extents) => throw Later(Tr);
-    internal static int NativeTransformer_ViewToDeviceHeight(IntPtr self, double height) => throw Later(Tr);
-    internal static int NativeTransformer_ViewToDeviceWidth(IntPtr self, double width) => throw Later(Tr);
-    internal static IntPtr NativeTransformer_DeviceToWorld__SWIG_0(IntPtr self, int ix, int iy) => throw Later(Tr);
-    internal static IntPtr NativeTransformer_DeviceToWorld__SWIG_1(IntPtr self, IntPtr winPoint) => throw Later(Tr);
-    internal static IntPtr NativeTransformer_DeviceToWorld__SWIG_2(IntPtr self, IntPtr loc) => throw Later(Tr);
-    internal static void NativeTransformer_WorldToDevice__SWIG_0(IntPtr self, IntPtr loc, out int ix, out int iy) => throw Later(Tr);
-    internal static IntPtr NativeTransformer_WorldToDevice__SWIG_1(IntPtr self, IntPtr loc) => throw Later(Tr);
-    internal static void NativeTransformer_WorldToView(IntPtr self, IntPtr world, IntPtr view) => throw Later(Tr);
-    internal static IntPtr NativeTransformer_ViewToWorld(IntPtr self, double x, double y) => throw Later(Tr);
-    internal static void NativeTransformer_ZoomIn(IntPtr self, IntPtr rect, double scale) => throw Later(Tr);
-    internal static void NativeTransformer_ZoomOut(IntPtr self, IntPtr rect, double scale) => throw Later(Tr);
-    internal static void NativeTransformer_ZoomRect(IntPtr self, IntPtr rect, IntPtr extents) => throw Later(Tr);
-    internal static void NativeTransformer_Pan(IntPtr self, IntPtr rect, double right, double up) => throw Later(Tr);
-    internal static void NativeTransformer_GetViewExtent(IntPtr self, out double minX, out double maxX, out double minY, out double maxY) => throw Later(Tr);
-    internal static void NativeTransformer_GetClipExtent(IntPtr self, out double minX, out double maxX, out double minY, out double maxY) => throw Later(Tr);
-    internal static bool NativeTransformer_WorldToDeviceLineX(IntPtr self, IntPtr loc1, IntPtr loc2, out int x1, out int y1, out int x2, out int y2, bool clip) => throw Later(Tr);
-    internal static bool NativeTransformer_ClipWorldLine(IntPtr self, double x1, double y1, double x2, double y2, out double ox1, out double oy1, out double ox2, out double oy2) => throw Later(Tr);
-    internal static bool NativeTransformer_ClipViewLine(IntPtr self, double x1, double y1, double x2, double y2, out double ox1, out double oy1, out double ox2, out double oy2) => throw Later(Tr);
-    internal static bool NativeTransformer_IsInitialized(IntPtr self) => throw Later(Tr);
-    internal static void NativeTransformer_UnInitialize(IntPtr self) => throw Later(Tr);
 }
