@@ -27,7 +27,8 @@
 //    the first and second ATTRIB values. Tags match without case; tags and values are trimmed. Location: the
 //    insertion point in WCS. StripStakeoutPoints removes and frees these INSERTs: iterators no longer yield them.
 //  - Entity name (GetName, GetDxfArcBlock/GetDxfCircleBlock): the first 1000 string of the entity's XDATA under
-//    application (1001) "SCS900", else "". An ARC or CIRCLE with a non-empty name is "named".
+//    application (1001) "SCS900", else ""; the second 1000 string is kept as its description (written back, not
+//    handed out). An ARC or CIRCLE with a non-empty name is "named".
 //  - Layers: names match without case; colour |62| (default 7), negative 62 = off; frozen = bit 1 of 70. visibleOnly
 //    skips frozen and off layers. Entity layer: 8 (default "0"), created when the table lacks it; colour: 62 (default
 //    256 = BYLAYER; 0 = BYBLOCK kept). An entity made by new_* has a private layer "0" (colour 7) until AddEntity.
@@ -234,7 +235,7 @@ internal static partial class DxfNativeMethods
         internal FileData Doc;
         internal Layer Layer, OwnLayer;
         internal int Color = 256;
-        internal string Name = "";
+        internal string Name = "", Desc = ""; // XDATA "SCS900": the first and second 1000 strings
         internal V N = ZAxis;
         internal override bool Owned => Doc != null;
         internal override void Release() { base.Release(); Free(OwnLayer); }
@@ -375,7 +376,7 @@ internal static partial class DxfNativeMethods
         internal readonly List<Layer> Layers = new List<Layer>();
         internal readonly List<Block> Blocks = new List<Block>();
         internal readonly List<Ent> Ents = new List<Ent>();
-        internal int Unit;
+        internal int Unit, Precision = -1; // Precision: decimals the writer gives reals (-1: as many as round-trip)
 
         internal Layer FindLayer(string name) => Layers.Find(l => string.Equals(l.Name, name?.Trim(), StringComparison.OrdinalIgnoreCase));
 
@@ -480,6 +481,12 @@ internal static partial class DxfNativeMethods
             string text;
             try { text = new UTF8Encoding(false, true).GetString(bytes).TrimStart('\uFEFF'); }
             catch (DecoderFallbackException) { text = Encoding.Latin1.GetString(bytes); }
+            return Pairs(text, out pairs);
+        }
+
+        internal static uint Pairs(string text, out List<(int, string)> pairs)
+        {
+            pairs = new List<(int, string)>();
             var lines = text.Split('\n');
             int n = lines.Length;
             while (n > 0 && lines[n - 1].Trim().Length == 0) n--;
@@ -534,14 +541,15 @@ internal static partial class DxfNativeMethods
             internal V Pt(int code) => new V(Num(code), Num(code + 10), Num(code + 20));
             internal V Extrusion() => new V(Num(210), Num(220), Num(230, 1)).Unit();
 
-            // The first 1000 string under XDATA application XDataApp.
-            internal string XName()
+            // The first and second 1000 strings under XDATA application XDataApp.
+            internal (string, string) XName()
             {
+                var s = new List<string>();
                 for (int i = From; i < To; i++)
                     if (p.g[i].Code == 1001 && p.Val(i).Equals(XDataApp, StringComparison.OrdinalIgnoreCase))
                         for (int k = i + 1; k < To && p.g[k].Code != 1001; k++)
-                            if (p.g[k].Code == 1000) return Unescape(p.g[k].Value);
-                return "";
+                            if (p.g[k].Code == 1000) s.Add(Unescape(p.g[k].Value));
+                return (s.ElementAtOrDefault(0) ?? "", s.ElementAtOrDefault(1) ?? "");
             }
         }
 
@@ -617,7 +625,7 @@ internal static partial class DxfNativeMethods
                     e.Doc = file;
                     e.Layer = file.LayerFor(r.Str(8, "0"));
                     e.Color = r.Int(62, 256);
-                    e.Name = r.XName();
+                    (e.Name, e.Desc) = r.XName();
                     if (rd.XNorthing) e.MirrorXY();
                     into.Add(e);
                 }
@@ -989,29 +997,11 @@ internal static partial class DxfNativeMethods
 
     // ================================================================ later issues (declared; their deletes are harmless)
 
-    const string ClosedArea = "NativeClosedAreaDxfReader", Writer = "NativeDxfWriter", WorkWriter = "NativeWorkToDXFWriter";
+    const string ClosedArea = "NativeClosedAreaDxfReader";
 
     internal static IntPtr wp(bool bIsXNorthing) => throw Later(ClosedArea);
     internal static IntPtr wq() => throw Later(ClosedArea);
     internal static void wr(IntPtr self) { }
     internal static uint ws(IntPtr self, string fileName, IntPtr dxfFile) => throw Later(ClosedArea);
     internal static void wt(IntPtr self) => throw Later(ClosedArea);
-
-    internal static IntPtr xg(IntPtr dxfFile, string fileName, bool bBinary, bool bIsXNorthing) => throw Later(Writer);
-    internal static void xh(IntPtr self) { }
-    internal static int xi(IntPtr self) => throw Later(Writer);
-
-    internal static IntPtr new_NativeWorkToDXFWriter() => throw Later(WorkWriter);
-    internal static void delete_NativeWorkToDXFWriter(IntPtr self) { }
-    internal static bool NativeWorkToDXFWriter_StartConversion(IntPtr self, int dxfUnit, int precision, IntPtr dxfFile) => throw Later(WorkWriter);
-    internal static bool NativeWorkToDXFWriter_WritePointRecordToDxf(IntPtr self, string name, string desc, double x, double y, double z, string layer) => throw Later(WorkWriter);
-    internal static bool NativeWorkToDXFWriter_WritePointBlockToDxf(IntPtr self, string name, string desc, double x, double y, double z, string layer) => throw Later(WorkWriter);
-    internal static bool NativeWorkToDXFWriter_StartWritePolylineRecordToDxf(IntPtr self, string layer) => throw Later(WorkWriter);
-    internal static bool NativeWorkToDXFWriter_WritePolylineVertex(IntPtr self, double x, double y, double z) => throw Later(WorkWriter);
-    internal static bool NativeWorkToDXFWriter_EndWritePolylineRecordToDxf(IntPtr self) => throw Later(WorkWriter);
-    internal static bool NativeWorkToDXFWriter_WriteArcToDxf(IntPtr self, string name, double sx, double sy, double sz, double ex, double ey, double ez,
-        double cx, double cy, double cz, bool bLeft, string layer) => throw Later(WorkWriter);
-    internal static bool NativeWorkToDXFWriter_WriteCircleToDxf(IntPtr self, string name, double cx, double cy, double cz, double radius, string layer) => throw Later(WorkWriter);
-    internal static bool NativeWorkToDXFWriter_SetLayerColor(IntPtr self, int color, string layer) => throw Later(WorkWriter);
-    internal static IntPtr NativeWorkToDXFWriter_AddLayerToDxf(IntPtr self, string layer) => throw Later(WorkWriter);
 }

@@ -15,7 +15,7 @@ namespace ProData.Tests
 {
     public class DxfDocumentTests
     {
-        private class Store : IShapeObjectStore
+        internal class Store : IShapeObjectStore
         {
             public readonly List<IGCPoint> Points = new List<IGCPoint>(), StakeoutPoints = new List<IGCPoint>();
 

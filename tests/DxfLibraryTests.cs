@@ -2,6 +2,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using Brimeto.SCS900.Data.DxfData;
+using Brimeto.SCS900.Framework.Data;
 using SCS900DxfUnmanaged;
 using Xunit;
 
@@ -25,6 +27,104 @@ namespace ProData.Tests
 
         private static NativeWindowRect Rect(int left, int top, int right, int bottom) =>
             new NativeWindowRect { left = left, top = top, right = right, bottom = bottom };
+
+        private static string Temp(string extension = ".dxf") => Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + extension);
+
+        private static List<NativeDxfEntity> All(NativeDxfFile file, bool visibleOnly = false)
+        {
+            NativeDxfObjectIterator iterator = new NativeDxfObjectIterator(file, visibleOnly);
+            List<NativeDxfEntity> all = new List<NativeDxfEntity>();
+            iterator.StartIterate();
+            for (NativeDxfEntity entity = iterator.Iterate(); entity != null; entity = iterator.Iterate())
+            {
+                all.Add(entity);
+            }
+            return all;
+        }
+
+        private static T As<T>(NativeDxfEntity entity) => (T)System.Activator.CreateInstance(typeof(T), NativeDxfEntity.getCPtr(entity), false);
+
+        [Fact]
+        public void WritesDrawingThatReadsBack()
+        {
+            NativeDxfFile file = new NativeDxfFile();
+            NativeWorkToDXFWriter work = new NativeWorkToDXFWriter();
+            Assert.False(work.WritePointRecordToDxf("P0", "", 0, 0, 0, "ROAD"));
+            Assert.True(work.StartConversion(6, 4, file) && work.AddLayerToDxf("ROAD") != null && work.SetLayerColor(3, "ROAD"));
+            Assert.True(work.WritePointRecordToDxf("P9", "Peg", 1, 2, 3, "ROAD") && work.WritePointBlockToDxf("P1", "Manhole", 100.25, 200.5, 10, "ROAD"));
+            Assert.True(work.StartWritePolylineRecordToDxf("EDGE") && work.WritePolylineVertex(0, 0, 1) && work.WritePolylineVertex(10, 0, 2));
+            Assert.True(work.EndWritePolylineRecordToDxf() && !work.EndWritePolylineRecordToDxf());
+            Assert.True(work.WriteArcToDxf("A1", 55, 50, 0, 50, 55, 0, 50, 50, 0, true, "ROAD"));
+            Assert.True(work.WriteArcToDxf("A2", 50, 55, 0, 55, 50, 0, 50, 50, 0, false, "ROAD") && work.WriteCircleToDxf("C1", 70, 20, 0, 3, "ROAD"));
+
+            NativeDxfLayer layer = file.AddLayer("TEXT");
+            layer.SetLayerColor(5);
+            layer.m_bFrozen = true;
+            NativeDxfText text = new NativeDxfText();
+            text.SetInsertionLoc(Loc(5, 6)); text.SetAlignmentLoc(Loc(7, 6)); text.SetText("H\u00f6he"); text.SetLayer(layer); text.SetColor(1);
+            text.SetHeight(2.5); text.SetAngle(30); text.SetXScale(0.8); text.SetObliqueAngle(15);
+            text.SetIsBackward(true); text.SetIsUpsideDown(true); text.SetHorizontalAlignment(2); text.SetVerticalAlignment(1);
+            file.AddEntity(text);
+            file.AddEntity(new NativeDxf3dFace { Corner1 = Loc(0, 0, 1), Corner2 = Loc(10, 0, 2), Corner3 = Loc(0, 10, 3) });
+            NativeDxf3dVertexBuffer buffer = new NativeDxf3dVertexBuffer();
+            buffer.AddVertex(0, 0, 4, 1); buffer.AddVertex(10, 0, 4, 0); buffer.AddVertex(10, 10, 4, 0);
+            NativeDxfPLine closed = new NativeDxfPLine();
+            closed.SetOcsVertices(buffer);
+            closed.SetClosed(true);
+            file.AddEntity(closed);
+            NativeDxfArc arc = new NativeDxfArc();
+            arc.SetOcsCenter(Loc(20, 20, 1)); arc.SetRadius(2); arc.SetStartAngle(180); arc.SetEndAngle(270);
+            file.AddEntity(arc);
+            file.SetDocUnit(6);
+
+            string path = Temp();
+            Assert.Equal(4, new NativeDxfWriter(file, path, true, false).WriteToFile());
+            Assert.Equal(1, new NativeDxfWriter(file, Path.Combine(path, "missing", "a.dxf"), false, false).WriteToFile());
+            Assert.Equal(0, new NativeDxfWriter(file, path, false, false).WriteToFile());
+            NativeDxfFile back = new NativeDxfFile();
+            Assert.Equal(0u, new NativeDxfReader(false).ReadDXF(path, back));
+            List<NativeDxfEntity> all = All(back);
+            Assert.Equal(new[] { 1, 7, 2, 3, 3, 4, 5, 6, 2, 3 }, all.Select(e => e.GetRecType()));
+            Assert.Equal((1.0, 2.0, 3.0), Pos(As<NativeDxfPoint>(all[0]).GetLocation()));
+            StringBuilder name = new StringBuilder(), desc = new StringBuilder();
+            NativeDxfLocation at = new NativeDxfLocation();
+            Assert.True(back.GetDxfPointBlock(all[1], name, desc, at));
+            Assert.Equal(("P1", "Manhole", (100.25, 200.5, 10.0)), (name.ToString(), desc.ToString(), Pos(at)));
+            NativeDxfPLine edge = As<NativeDxfPLine>(all[2]);
+            Assert.Equal((2, false, (10.0, 0.0, 2.0)), (edge.GetVertexCount(), edge.IsClosed(), Pos(edge.GetVertexWcsLoc(1))));
+            foreach (int i in new[] { 3, 4 })
+            {
+                NativeDxfArc a = As<NativeDxfArc>(all[i]);
+                Assert.True(back.GetDxfArcBlock(all[i], name));
+                Assert.Equal(("A" + (i - 2), "A" + (i - 2)), (name.ToString(), a.GetName()));
+                Assert.Equal(((55.0, 50.0, 0.0), (50.0, 55.0, 0.0)), (Pos(a.GetWcsStartLocation()), Pos(a.GetWcsEndLocation())));
+            }
+            Assert.True(back.GetDxfCircleBlock(all[5], name));
+            As<NativeDxfCircle>(all[5]).GetRadius(out double radius);
+            Assert.Equal(("C1", 3.0, 3), (name.ToString(), radius, all[5].GetColorIndex()));
+            NativeDxfText t = As<NativeDxfText>(all[6]);
+            t.GetHeight(out double height); t.GetAngle(out double angle); t.GetXScale(out double xScale); t.GetObliqueAngle(out double oblique);
+            Assert.Equal(("H\u00f6he", 2.5, 30.0, 0.8, 15.0, true, true, 2, 1, 1), (t.GetText(), height, angle, xScale, oblique,
+                t.IsBackward(), t.IsUpsideDown(), t.GetHorizontalAlignment(), t.GetVerticalAlignment(), t.GetColorIndex()));
+            Assert.Equal(((5.0, 6.0, 0.0), (7.0, 6.0, 0.0), "TEXT"), (Pos(t.GetInsertionLoc()), Pos(t.GetAlignmentLoc()), t.GetLayer().LayerName()));
+            Assert.Equal((0.0, 10.0, 3.0), Pos(As<NativeDxf3dFace>(all[7]).Corner3));
+            NativeDxfPLine pline = As<NativeDxfPLine>(all[8]);
+            pline.GetBulge(out double bulge, 0);
+            Assert.Equal((true, 1.0, (10.0, 10.0, 4.0)), (pline.IsClosed(), bulge, Pos(pline.GetVertexWcsLoc(2))));
+            As<NativeDxfArc>(all[9]).GetEndAngle(out double end);
+            Assert.Equal((270.0, (18.0, 20.0, 1.0)), (end, Pos(As<NativeDxfArc>(all[9]).GetWcsStartLocation())));
+            Assert.Equal((3, 5, true), (back.GetLayer("road").GetLayerColor(), back.GetLayer("TEXT").GetLayerColor(), back.GetLayer("TEXT").m_bFrozen));
+
+            Assert.Equal(0, new NativeDxfWriter(file, path + "x", false, true).WriteToFile());
+            NativeDxfFile northing = new NativeDxfFile();
+            new NativeDxfReader(true).ReadDXF(path + "x", northing);
+            Assert.Equal((1.0, 2.0, 3.0), Pos(As<NativeDxfPoint>(All(northing)[0]).GetLocation()));
+            DxfDocumentTests.Store store = new DxfDocumentTests.Store();
+            DxfDocument document = new DxfDocument { ShouldLoadArc = true, ShouldLoadCircle = true };
+            Assert.True(document.OpenDocument(path, true) && document.LoadShapeObjects(store, null));
+            Assert.Equal(("P1", "Manhole"), (store.StakeoutPoints.Single().Name, store.StakeoutPoints[0][PointAttributes.Description]));
+            Assert.Equal(new[] { "A1", "A2", "C1" }, document.GetArcNames().Concat(document.GetCircleNames()));
+        }
 
         [Fact]
         public void TransformerMapsBothWaysZoomsPansAndClips()
@@ -80,10 +180,7 @@ namespace ProData.Tests
             NativeWindowRect box = view.ViewToDevice(new NativeDxfExtents(100, 0, 0, 100));
             Assert.Equal((50, 0, 150, 100), (box.left, box.top, box.right, box.bottom));
             NativeDxfCircle far = new NativeDxfCircle(), near = new NativeDxfCircle();
-            far.SetOcsCenter(Loc(200, 50));
-            far.SetRadius(10);
-            near.SetOcsCenter(Loc(170, 50));
-            near.SetRadius(25);
+            far.SetOcsCenter(Loc(200, 50)); far.SetRadius(10); near.SetOcsCenter(Loc(170, 50)); near.SetRadius(25);
             Assert.Equal((false, true), (far.IsInView(view, new NativeDxfTransform()), near.IsInView(view, null)));
 
             Assert.True(view.ClipViewLine(-100, 50, 300, 50, out double x1, out double y1, out double x2, out double y2));
