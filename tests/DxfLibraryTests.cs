@@ -126,6 +126,55 @@ namespace ProData.Tests
             Assert.Equal(new[] { "A1", "A2", "C1" }, document.GetArcNames().Concat(document.GetCircleNames()));
         }
 
+        private static (double, double, double, double) Box(NativeDxfExtents extents)
+        {
+            extents.GetExtent(out double left, out double top, out double right, out double bottom);
+            return (left, top, right, bottom);
+        }
+
+        [Fact]
+        public void ExtentsOfBoxesEntitiesAndDrawings()
+        {
+            NativeDxfExtents box = new NativeDxfExtents(10, 0, 2, 5);
+            Assert.Equal(((2.0, 10.0, 5.0, 0.0), (2.0, 10.0, 0.0), (5.0, 0.0, 0.0)), (Box(box), Pos(box.GetTopLeft()), Pos(box.GetBottomRight())));
+            box.AddPoint(8, -1, 0);
+            box.AddPoint(Loc(0, 1));
+            box.UnionExtents(new NativeDxfExtents(20, 12, 1, 3));
+            box.UnionExtents(new NativeDxfExtents());
+            NativeDxfExtents copy = new NativeDxfExtents(box);
+            copy.InflateExtents(1, 2);
+            Assert.Equal(((0.0, 20.0, 8.0, -1.0), (-1.0, 22.0, 9.0, -3.0)), (Box(box), Box(copy)));
+            copy.DeflateExtents(1, 2);
+            copy.AdjustBorder(0.5);
+            copy.AdjustMins(20, 4);
+            Assert.Equal((-6.0, 20.5, 14.0, -1.5), Box(copy));
+            Assert.Equal((true, false, true, true), (box.IsPointWithinExtents(8, 20), box.IsPointWithinExtents(Loc(8.5, 0)),
+                box.IsPointWithinExtents(Loc(8.5, 0), 0.5), box.IsPointWithinExtents(Loc(8.5, 21), 0.5, 1)));
+            box.SetExtents(4, 3, 2, 1);
+            Assert.Equal((1.0, 4.0, 2.0, 3.0), Box(box));
+
+            NativeDxfFile file = new NativeDxfFile();
+            Assert.True(file.GetExtents(false).IsEmpty() && new NativeDxfExtents().IsEmpty());
+            NativeDxfCircle circle = new NativeDxfCircle();
+            circle.SetOcsCenter(Loc(10, 10)); circle.SetRadius(2);
+            NativeDxfArc arc = new NativeDxfArc();
+            arc.SetOcsCenter(Loc(0, 0)); arc.SetRadius(5); arc.SetStartAngle(0); arc.SetEndAngle(180);
+            arc.SetLayer(file.AddLayer("OLD"));
+            file.GetLayer("OLD").m_bFrozen = true;
+            NativeDxfTransform identity = new NativeDxfTransform();
+            identity.GetScaleX(out double scale);
+            identity.GetOffsetY(out double offset);
+            Assert.Equal((1.0, 0.0, false, null), (scale, offset, identity.HasParentTransform(), identity.GetParentTransform()));
+            NativeDxfExtents own = new NativeDxfExtents();
+            Assert.True(arc.GetExtents(own, identity));
+            Assert.False(new NativeDxfPLine().GetExtents(own, null));
+            Assert.Equal((-5.0, 5.0, 5.0, 0.0), Box(own));
+            file.AddEntity(circle);
+            file.AddEntity(arc);
+            file.SetEmptyExtents();
+            Assert.Equal(((8.0, 12.0, 12.0, 8.0), (-5.0, 12.0, 12.0, 0.0)), (Box(file.GetExtents(true)), Box(file.GetExtents(false))));
+        }
+
         [Fact]
         public void TransformerMapsBothWaysZoomsPansAndClips()
         {
