@@ -21,8 +21,14 @@
 // drawing mirrored in the plane x = y, as the reader with that flag reads it back (the drawing itself is untouched).
 // Returns 0 ok, 1 the file could not be written, 3 bad handle (writer or drawing gone), 4 binary DXF asked for
 // (refused: not written here).
+// ConvertSurfaceDxfToTTM writes the drawing's 3DFACEs (model space, all layers) in the stand-in's own text form of the
+// maker's surface file: line 1 "TTM 1"; line 2 the vertex and triangle counts; one line "x y z" per vertex (corners
+// equal in x, y and z are one vertex); one line "a b c" per triangle (0-based vertex numbers, counter-clockwise in
+// plan). A face gives triangles 1-2-3 and 1-3-4; those with no plan area (a triangle's repeated fourth corner, a
+// vertical face) are left out. It returns false when no triangle is left or the file cannot be written.
 
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -126,6 +132,32 @@ internal static partial class DxfNativeMethods
         }
         try { File.WriteAllText(path, text, Encoding.ASCII); return WriteOk; } // the file is written outside the lock
         catch (Exception) { return WriteFailed; }
+    }
+
+    // ---- NativeDxfFile.ConvertSurfaceDxfToTTM
+    internal static bool NativeDxfFile_ConvertSurfaceDxfToTTM(IntPtr self, string ttmFileName)
+    {
+        var points = new List<V>();
+        var numbers = new Dictionary<V, int>();
+        var triangles = new List<(int, int, int)>();
+        int Number(V v) { if (!numbers.TryGetValue(v, out int n)) { numbers[v] = n = points.Count; points.Add(v); } return n; }
+        lock (Gate)
+        {
+            foreach (var face in Get<FileData>(self)?.Ents.OfType<Face>() ?? Enumerable.Empty<Face>())
+                foreach (var (i, j, k) in new[] { (0, 1, 2), (0, 2, 3) })
+                {
+                    V a = face.C[i].P, b = face.C[j].P, c = face.C[k].P;
+                    double area = (b.X - a.X) * (c.Y - a.Y) - (b.Y - a.Y) * (c.X - a.X); // twice the plan area, > 0 counter-clockwise
+                    if (area != 0) triangles.Add(area > 0 ? (Number(a), Number(b), Number(c)) : (Number(a), Number(c), Number(b)));
+                }
+        }
+        if (triangles.Count == 0) return false;
+        string R(double d) => d.ToString("R", CultureInfo.InvariantCulture);
+        var text = new StringBuilder($"TTM 1\n{points.Count} {triangles.Count}\n");
+        foreach (var v in points) text.Append($"{R(v.X)} {R(v.Y)} {R(v.Z)}\n");
+        foreach (var (a, b, c) in triangles) text.Append($"{a} {b} {c}\n");
+        try { File.WriteAllText(ttmFileName, text.ToString(), Encoding.ASCII); return true; }
+        catch (Exception) { return false; }
     }
 
     sealed class DxfOut

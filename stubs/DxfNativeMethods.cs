@@ -1,7 +1,8 @@
 // DxfNativeMethods: managed stand-in for the maker's native DXF library (the SCS900DxfUnmanaged native DLL behind the
 // SWIG wrappers in namespace SCS900DxfUnmanaged), which cannot be had. It declares every function the wrappers call,
 // with the call sites' signatures, in the global namespace (NativeTransformer.cs calls global::DxfNativeMethods).
-// The road-template calls (NativeRoadShape_*, zq) are in DxfNativeMethods.RoadShape.cs.
+// The road-template calls (NativeRoadShape_*, zq) are in DxfNativeMethods.RoadShape.cs, the writing side (and the
+// surface export) in DxfNativeMethods.Writer.cs, the view transform in DxfNativeMethods.View.cs.
 //
 // In memory, each behind an IntPtr handle: drawings (NativeDxfFile: layer table, block definitions, model-space
 // entities, unit), layers, entities, locations, extents, transforms, iterators, readers, vertex buffers, window rects.
@@ -39,11 +40,12 @@
 //    BLOCKS (kept), and POINT, LINE, LWPOLYLINE, POLYLINE/VERTEX/SEQEND (meshes and spline frame points skipped),
 //    ARC, CIRCLE, TEXT, 3DFACE, INSERT/ATTRIB/SEQEND; other entities are skipped. UTF-8 (else Latin-1), \U+XXXX
 //    decoded. bIsXNorthing mirrors the drawing in the plane x = y (x, y swapped; arcs and bulges turn the other way).
+//    NativeClosedAreaDxfReader reads the same way but keeps only closed areas: circles and polylines of three or more
+//    vertices that are closed (flag, or the last vertex on the first); no blocks, no layers for the entities dropped.
 //  - Line iterators yield polylines, arcs and circles; the (x, y, r) form those whose plan (WCS x, y) comes within r
 //    of (x, y). Arcs on a tilted plane are followed in one-degree steps.
 //  - Extents are plan boxes, top = max y. File extents are computed on each call, so SetEmptyExtents has nothing to
-//    reset. NativeDxfTransform has no setters: it is the identity.
-// Functions outside the reading side throw NotImplementedException until their later issue; their deletes are harmless.
+//    reset. NativeDxfTransform has no setters and no call hands one out: it is the identity, also for GetExtents.
 
 using System;
 using System.Collections.Generic;
@@ -63,8 +65,6 @@ internal static partial class DxfNativeMethods
     static readonly string[] NameTags = { "NAME", "PT#", "PTNO", "POINT", "PNT" }, DescTags = { "DESC", "DESCRIPTION", "CODE" };
     const double Missing = -9.99e27, D2R = Math.PI / 180;
     static readonly V MissingV = new V(Missing, Missing, Missing), ZAxis = new V(0, 0, 1);
-
-    static Exception Later(string what) => new NotImplementedException(what + ": not in the DXF stand-in yet (later issue)");
 
     // ---------------------------------------------------------------- handle table
 
@@ -455,7 +455,7 @@ internal static partial class DxfNativeMethods
     }
 
     sealed class Xform : Native { } // no setters exist, so every transform is the identity
-    sealed class Reader : Native { internal bool XNorthing, NoAttribs; }
+    sealed class Reader : Native { internal bool XNorthing, NoAttribs, ClosedOnly; }
     sealed class Buf : Native { internal readonly List<Vx> Vx = new List<Vx>(); }
     sealed class WinRect : Native { internal int L, T, R, B; }
     sealed class WinPt : Native { internal int X, Y; }
@@ -511,7 +511,7 @@ internal static partial class DxfNativeMethods
                 {
                     case "HEADER": p.Header(i + 2, end); break;
                     case "TABLES": p.Layers(i + 2, end); break;
-                    case "BLOCKS": p.Blocks(i + 2, end); break;
+                    case "BLOCKS": if (!reader.ClosedOnly) p.Blocks(i + 2, end); break;
                     case "ENTITIES": p.Entities(i + 2, end, f.Ents); break;
                 }
                 i = end;
@@ -620,7 +620,7 @@ internal static partial class DxfNativeMethods
                         break;
                     case "INSERT": e = InsertWithAttribs(r, ref j, end); break;
                 }
-                if (e != null)
+                if (e != null && (!rd.ClosedOnly || IsArea(e)))
                 {
                     e.Doc = file;
                     e.Layer = file.LayerFor(r.Str(8, "0"));
@@ -691,6 +691,15 @@ internal static partial class DxfNativeMethods
     internal static void wm(IntPtr self) => Delete<Reader>(self);
     internal static void wo(IntPtr self) => Do<Reader>(self, r => r.NoAttribs = true);
 
+    // ---- NativeClosedAreaDxfReader: the same reader keeping only closed areas
+    internal static IntPtr wp(bool bIsXNorthing) => New(new Reader { XNorthing = bIsXNorthing, ClosedOnly = true });
+    internal static IntPtr wq() => wp(false);
+    internal static void wr(IntPtr self) => Delete<Reader>(self);
+    internal static uint ws(IntPtr self, string fileName, IntPtr dxfFile) => wn(self, fileName, dxfFile);
+    internal static void wt(IntPtr self) => wo(self);
+
+    static bool IsArea(Ent e) => e.Kind == RecType.Circle || e is PLine p && p.Vx.Count > 2 && (p.Closed || p.Vx[0].P == p.Vx[^1].P);
+
     internal static uint wn(IntPtr self, string fileName, IntPtr dxfFile)
     {
         uint code = Parser.Load(fileName, out var pairs); // the file is read outside the lock
@@ -715,7 +724,6 @@ internal static partial class DxfNativeMethods
     internal static IntPtr NativeDxfFile_GetLayer__SWIG_0(IntPtr self, int iIndex) =>
         With<FileData, IntPtr>(self, f => iIndex >= 0 && iIndex < f.Layers.Count ? H(f.Layers[iIndex]) : IntPtr.Zero);
     internal static void NativeDxfFile_SetEmptyExtents(IntPtr self) { } // extents are computed on each GetExtents: nothing cached
-    internal static bool NativeDxfFile_ConvertSurfaceDxfToTTM(IntPtr self, string ttmFileName) => throw Later("NativeDxfFile.ConvertSurfaceDxfToTTM");
 
     internal static IntPtr NativeDxfFile_GetExtents(IntPtr self, bool bVisibleOnly)
     {
@@ -994,14 +1002,4 @@ internal static partial class DxfNativeMethods
     // ---- SCS900DxfUnmanagedLib heaps: managed memory needs no native heap
     internal static void zo() { }
     internal static void zp() { }
-
-    // ================================================================ later issues (declared; their deletes are harmless)
-
-    const string ClosedArea = "NativeClosedAreaDxfReader";
-
-    internal static IntPtr wp(bool bIsXNorthing) => throw Later(ClosedArea);
-    internal static IntPtr wq() => throw Later(ClosedArea);
-    internal static void wr(IntPtr self) { }
-    internal static uint ws(IntPtr self, string fileName, IntPtr dxfFile) => throw Later(ClosedArea);
-    internal static void wt(IntPtr self) => throw Later(ClosedArea);
 }
