@@ -5,7 +5,8 @@
 //    NativeDxfExtents given to the transformer (IsInView, ViewToDevice, ZoomRect) are view boxes; ResetView's limits
 //    and the entity boxes of IsInView are world.
 //  - device: pixels of a NativeWindowRect (left, top, right, bottom), y down. The view centre sits at the centre of
-//    the device rect; S device pixels per drawing unit, the same in x and y. Ints are rounded to the nearest pixel.
+//    the device rect; S device pixels per drawing unit, the same in x and y. Ints are rounded to the nearest pixel;
+//    a NativeDxfLocation given as a device point (DeviceToView, DeviceToWorld) holds pixels in x and y.
 // ResetView fits the world box into the device rect (keeping its aspect) and marks the transformer initialised; an
 // uninitialised one maps with S = 1 about the origin. The view centre is kept in world coordinates, so a mirror flag
 // flips the same area in place. ZoomIn / ZoomOut multiply / divide S by the factor about the view centre; ZoomRect fits

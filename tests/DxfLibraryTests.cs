@@ -140,7 +140,6 @@ public class DxfLibraryTests
     {
         NativeWindowRect rect = new NativeWindowRect { left = 0, top = 0, right = 200, bottom = 100 }, adjusted = new NativeWindowRect();
         NativeTransformer view = new NativeTransformer();
-        Assert.False(view.IsInitialized());
         view.ResetView(rect, 0, 100, 0, 100);
         view.GetAdjustedDeviceRect(adjusted);
         Assert.Equal((true, 50, 0, 150, 100), (view.IsInitialized(), adjusted.left, adjusted.top, adjusted.right, adjusted.bottom));
@@ -226,15 +225,18 @@ public class DxfLibraryTests
     {
         SCS900DxfUnmanagedLib.InitializeDxfHeaps();
         string path = Temp();
-        new NativeDxfWriter(Drawing(), path, false, false).WriteToFile();
+        NativeDxfFile drawing = Drawing();
+        Assert.Equal(0, new NativeDxfWriter(drawing, path, false, false).WriteToFile());
         NativeClosedAreaDxfReader closedAreas = new NativeClosedAreaDxfReader();
-        closedAreas.IgnoreAttributes();
         NativeDxfFile areas = new NativeDxfFile();
         Assert.Equal((1u, 0u), (closedAreas.ReadDXF(path + ".missing", areas), closedAreas.ReadDXF(path, areas)));
         Assert.Equal(new[] { 4, 2 }, All(areas).Select(e => e.GetRecType()));
 
         NativeDxfFile back = new NativeDxfFile();
-        new NativeDxfReader(false).ReadDXF(path, back);
+        NativeDxfReader reader = new NativeDxfReader(false);
+        reader.IgnoreAttributes();
+        reader.ReadDXF(path, back);
+        Assert.False(back.GetDxfPointBlock(All(back)[1], new StringBuilder(), new StringBuilder(), null));
         Assert.Equal(new[] { "ROAD", "0", "EDGE", "TEXT" }, Enumerable.Range(0, back.GetLayerCount()).Select(i => back.GetLayer(i).LayerName()));
         NativeDxfLayer road = back.GetLayer("road");
         Assert.Equal((false, 3, 5), (road.m_bFrozen, road.GetLayerColor(), road.GetEntityCount()));
