@@ -1,7 +1,8 @@
 // Stand-in for the maker's native road engine (P3EngVcAPI): the HAL, VAL and road tables. A HAL is a
 // named plan record with its start station and its station equations; a VAL a named profile record; a
-// road a named HAL with a description and its roadways (HAL and VAL, -1 = none), its finished-grade
-// templates and, scoped to the HAL and road that are open, its cross-sections. Names are unique within a
+// road a named HAL with a description and its roadways (HAL and VAL, -1 = none) and its finished-grade
+// templates. Cross-section lines belong to a HAL (the one whose record they are made on); the calls that
+// look them up see those of the HAL that is open with a road (TM_OpenXsections). Names are unique within a
 // table and looked up by their bytes up to the NUL.
 //
 // Stations and lengths: a length is the running distance along the HAL's polyseg (its first node has the
@@ -58,18 +59,19 @@ namespace Brimeto.SCS900.Data.ProData
             public int[] Ints = new int[3];
         }
 
-        /// <summary>A finished-grade template of a road at a station (TM units).</summary>
+        /// <summary>A finished-grade template of a road at a station (TM units): its nodes and shapes left and right (P3EngVcAPI.Templates.cs).</summary>
         internal class Template
         {
             public double Station;
             public string Name = "";
+            public List<TemplateNode>[] Nodes = { new List<TemplateNode>(), new List<TemplateNode>() };
+            public List<Shape>[] Shapes = { new List<Shape>(), new List<Shape>() };
         }
 
-        /// <summary>A cross-section line at a station of the HAL and road that were open when it was made.</summary>
+        /// <summary>A cross-section line at a station of a HAL.</summary>
         internal class Xsection
         {
             public int Hal;
-            public int Road;
             public double Station;
             public int Zone;
             public double Width;
@@ -435,7 +437,7 @@ namespace Brimeto.SCS900.Data.ProData
 
         private static List<Xsection> OpenXsections()
         {
-            return Ctx.XsectionsOpen ? Ctx.Xsections.FindAll(x => x.Hal == Ctx.XsectionHal && x.Road == Ctx.XsectionRoad) : new List<Xsection>();
+            return Ctx.XsectionsOpen ? Ctx.Xsections.FindAll(x => x.Hal == Ctx.XsectionHal) : new List<Xsection>();
         }
 
         public static void TM_NumberXsections(ref int n)
@@ -465,14 +467,14 @@ namespace Brimeto.SCS900.Data.ProData
             return 0;
         }
 
+        /// <summary>A cross-section line at the station of the HAL whose record is halRec, unless it has one there.</summary>
         public static void TM_CreateXlineAtStation(double station, double width, double rod, int unused, int halRec, int unused2, ref int created)
         {
-            double found = 0.0, d = 0.0;
-            int zone = 0, i2 = 0, i3 = 0;
+            int hal = Ctx.Hals.FindIndex(h => h != null && h.Rec == halRec);
             created = 0;
-            if (Ctx.XsectionsOpen && Ctx.Xsections.Count < Ctx.MaxXsections && TM_FindXsection(station, 0, 2, ref found, ref d, ref zone, ref i2, ref i3) != 0)
+            if (hal >= 0 && Ctx.Xsections.Count < Ctx.MaxXsections && !Ctx.Xsections.Exists(x => x.Hal == hal && Math.Abs(x.Station - station) < 1e-6))
             {
-                Ctx.Xsections.Add(new Xsection { Hal = Ctx.XsectionHal, Road = Ctx.XsectionRoad, Station = station, Zone = 1, Width = width, Rod = rod, HalRec = halRec });
+                Ctx.Xsections.Add(new Xsection { Hal = hal, Station = station, Zone = 1, Width = width, Rod = rod, HalRec = halRec });
                 created = 1;
             }
         }

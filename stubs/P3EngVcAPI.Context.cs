@@ -3,8 +3,9 @@
 // TM_ContextDestroy works on it. A context holds the project's settings (units, conversion factors,
 // cogo and x-line settings, layers, project variables), the record table of polylines
 // (P3EngVcAPI.Records.cs), the transient polysegs (P3EngVcAPI.Polyseg.cs), the HAL, VAL and road tables
-// with their roadways, templates and cross-sections (P3EngVcAPI.Alignments.cs); the project file
-// (P3EngVcAPI.ProjectFile.cs) holds all of it but the polysegs. Handles and record ids are ints > 0;
+// with their roadways, templates and cross-sections (P3EngVcAPI.Alignments.cs, P3EngVcAPI.Templates.cs)
+// and the template editor's session (P3EngVcAPI.TemplateEditor.cs); the project file
+// (P3EngVcAPI.ProjectFile.cs) holds all of it but the polysegs and the session. Handles and record ids are ints > 0;
 // HAL, VAL and road indexes start at 0. Lengths are in the project's unit (TM units), azimuths in
 // degrees clockwise from north, names are byte strings up to their NUL.
 using System;
@@ -69,6 +70,9 @@ namespace Brimeto.SCS900.Data.ProData
             public bool XsectionsOpen;
             public int XsectionHal = -1;
             public int XsectionRoad = -1;
+
+            // the template editor's session (P3EngVcAPI.TemplateEditor.cs)
+            public TemplateSession Editor;
         }
 
         private static readonly Dictionary<int, Context> s_contexts = new Dictionary<int, Context>();

@@ -24,10 +24,14 @@
 //   road       <index>  <hal>  <r2 r3 r4 r5>  <name>  <description>
 //   roadway    <hal>  <val>  <3 ints>  <name>                        (of the road above)
 //   template   <station>  <name>                                     (of the road above)
-//   xsection   <hal>  <road>  <station>  <zone>  <width>  <rod>  <HAL record>
+//   tnode      <side>  <offset>  <elevation>  <name>                 (a node of the template above, side 0 left, 1 right)
+//   shape      <side>  <use>  <slope>  <name>                        (a shape of the template above)
+//   spoint     <x>  <y>  <name>                                      (a point of the shape above)
+//   xsection   <hal>  <station>  <zone>  <width>  <rod>  <HAL record>
 // Only the records that a HAL or VAL uses are written; record ids and table indexes are kept. Station
 // equations are in TM units; how they split a HAL into zones is told in P3EngVcAPI.Alignments.cs.
-// Cross-section designs, surfaces and template shapes will join the road's lines as the engine learns them.
+// Templates are told in P3EngVcAPI.Templates.cs; a shape gets a new id when read. Cross-section designs and
+// surfaces will join the road's lines as the engine learns them.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -204,9 +208,21 @@ namespace Brimeto.SCS900.Data.ProData
                 Road road = c.Roads[i];
                 Line("road", i, road.Hal, Ints(road.R), Escape(road.Name), Escape(road.Description));
                 road.Roadways.ForEach(w => Line("roadway", w.Hal, w.Val, Ints(w.Ints), Escape(w.Name)));
-                road.Templates.ForEach(t => Line("template", Num(t.Station), Escape(t.Name)));
+                foreach (Template t in road.Templates)
+                {
+                    Line("template", Num(t.Station), Escape(t.Name));
+                    for (int side = 0; side < 2; side++)
+                    {
+                        t.Nodes[side].ForEach(n => Line("tnode", side, Num(n.Offset), Num(n.Elevation), Escape(n.Name)));
+                        foreach (Shape shape in t.Shapes[side])
+                        {
+                            Line("shape", side, shape.Use, Num(shape.Slope), Escape(shape.Name));
+                            shape.Points.ForEach(p => Line("spoint", Num(p.Offset), Num(p.Elevation), Escape(p.Name)));
+                        }
+                    }
+                }
             }
-            c.Xsections.ForEach(x => Line("xsection", x.Hal, x.Road, Num(x.Station), x.Zone, Num(x.Width), Num(x.Rod), x.HalRec));
+            c.Xsections.ForEach(x => Line("xsection", x.Hal, Num(x.Station), x.Zone, Num(x.Width), Num(x.Rod), x.HalRec));
             return sb.ToString();
         }
 
@@ -229,6 +245,8 @@ namespace Brimeto.SCS900.Data.ProData
             Record record = null;
             Hal hal = null;
             Road road = null;
+            Template template = null;
+            Shape shape = null;
             foreach (string line in text.Split('\n'))
             {
                 string[] f = line.Split('\t');
@@ -303,13 +321,23 @@ namespace Brimeto.SCS900.Data.ProData
                         road.Roadways.Add(new Roadway { Hal = int.Parse(f[1]), Val = int.Parse(f[2]), Ints = Is(f[3]), Name = Unescape(f[4]) });
                         break;
                     case "template":
-                        road.Templates.Add(new Template { Station = D(f[1]), Name = Unescape(f[2]) });
+                        template = new Template { Station = D(f[1]), Name = Unescape(f[2]) };
+                        road.Templates.Add(template);
+                        break;
+                    case "tnode":
+                        template.Nodes[int.Parse(f[1])].Add(new TemplateNode { Offset = D(f[2]), Elevation = D(f[3]), Name = Unescape(f[4]) });
+                        break;
+                    case "shape":
+                        shape = new Shape { Use = int.Parse(f[2]), Slope = D(f[3]), Name = Unescape(f[4]) };
+                        template.Shapes[int.Parse(f[1])].Add(shape);
+                        break;
+                    case "spoint":
+                        shape.Points.Add(new TemplateNode { Offset = D(f[1]), Elevation = D(f[2]), Name = Unescape(f[3]) });
                         break;
                     case "xsection":
                         c.Xsections.Add(new Xsection
                         {
-                            Hal = int.Parse(f[1]), Road = int.Parse(f[2]), Station = D(f[3]), Zone = int.Parse(f[4]), Width = D(f[5]), Rod = D(f[6]),
-                            HalRec = int.Parse(f[7]),
+                            Hal = int.Parse(f[1]), Station = D(f[2]), Zone = int.Parse(f[3]), Width = D(f[4]), Rod = D(f[5]), HalRec = int.Parse(f[6]),
                         });
                         break;
                 }
