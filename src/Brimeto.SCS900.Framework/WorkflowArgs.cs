@@ -8,6 +8,13 @@ namespace Brimeto.SCS900.Framework.WorkflowArgs
         public string StringValue { get; set; } = "";
     }
 
+    /// <summary>The grid coordinate systems of OpenWOWorkflowArgs.GridCoord that matter here: the reversed ones.</summary>
+    public enum gridCoordinate
+    {
+        ReverseAutomatic = 3,
+        ReverseRight = 4,
+    }
+
     /// <summary>The arguments of the open work order.</summary>
     public static class OpenWOWorkflowArgs
     {
