@@ -1,0 +1,171 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Brimeto.SCS900.Data.ProData;
+using Brimeto.SCS900.Framework.Data;
+using Brimeto.SCS900.Framework.Settings;
+using Brimeto.SCS900.Framework.WorkflowArgs;
+using SCS900DxfUnmanaged;
+using Xunit;
+using Side = SCS900DxfUnmanaged.NativeRoadShape.eSideOfTemplate;
+
+namespace ProData.Tests
+{
+    public class TemplateEditorTests
+    {
+        private static readonly Application App = new Application();
+
+        // a template file as a host would write it: two nodes left, one right, cut and fill slopes
+        private const string Crown = "P3ENG-STANDIN-ROD 1\nname\tCrown\nstation\t0\nleft\t3.5\t-0.07\tEP\nleft\t4.5\t-0.12\tSH\n"
+            + "right\t3.5\t-0.07\tEP\ncut\t0.5\t0.5\nfill\t-0.25\t-0.25\n";
+
+        /// <summary>Keys in and saves Road1 (HAL from station 100: 100 m east, 100 m north-east; VAL) in a new project folder, or over itself.</summary>
+        private static void SaveRoad(bool overwrite = false)
+        {
+            KeyInProRoadBuilder road = new KeyInProRoadBuilder();
+            if (overwrite)
+            {
+                Assert.True(road.LoadRoad("Road1", true, new ElementTable<IHalElement>(), new ElementTable<IHalElement>(), new ElementTable<IValElement>(), new ElementTable<IValElement>()));
+            }
+            else
+            {
+                AllSiteSettings.ProjectPath = Path.Combine(Path.GetTempPath(), "ProDataTests", Guid.NewGuid().ToString("N"));
+                Directory.CreateDirectory(AllSiteSettings.ProjectPath);
+                OpenWOWorkflowArgs.SelectedSite.StringValue = "Site";
+                OpenWOWorkflowArgs.SelectedDesign.StringValue = "Design";
+                GlobalData.RoadContext = new TpContext(1000, App);
+            }
+            RoadErrorInfo<HalElementData> halError = null;
+            RoadErrorInfo<ValElementData> valError = null;
+            Assert.True(road.SetHal(new IHalElement[]
+            {
+                new HalPOBElement(100.0, 5000.0, 1000.0),
+                new HalSegmentLine(road.GetDirectionFromNorthAzimuth(90.0), 100.0),
+                new HalSegmentLine(road.GetDirectionFromNorthAzimuth(45.0), 100.0),
+            }, ref halError));
+            Assert.True(road.SetVal(new IValElement[] { new ValPOBElement(100.0, 100.0), new ValPIGradeBreak(300.0, 102.0) }, ref valError));
+            Assert.True(road.SaveRoad("HAL", "VAL", "Road1", overwrite));
+        }
+
+        /// <summary>Saves the project file, opens it and makes Road1 the active alignment.</summary>
+        private static IGCAlignment Open(out ProDocument document, out ProRoadwayPolyline roadway, bool showXSections = false)
+        {
+            string file = Path.Combine(AllSiteSettings.ProjectPath, "Site", "Design", "road.pro");
+            Assert.True(ProDocument.SaveRoadFile(file));
+            document = new ProDocument(App);
+            Assert.True(document.OpenDocument(file, true));
+            ShapeStore store = new ShapeStore();
+            Assert.True(document.LoadShapeObjects(store, null));
+            roadway = (ProRoadwayPolyline)store.Polylines[0];
+            return document.SetActiveRoadAlignment(roadway, showXSections);
+        }
+
+        private static KeyInProTemplateEditor Template(double station, string name)
+        {
+            KeyInProTemplateEditor editor = new KeyInProTemplateEditor();
+            Assert.True(editor.Activate(0, 0, station));
+            if (name != null)
+            {
+                editor.UpdateTemplateName(name);
+            }
+            return editor;
+        }
+
+        [Fact]
+        public void ActivateOpensOrStartsTheTemplateAtAStation()
+        {
+            SaveRoad();
+            Template(250.0, "T250").Deactivate();
+            KeyInProTemplateEditor editor = Template(150.0, "T150");
+            editor.Deactivate();
+            Assert.Equal("", TE(editor, 200.0));
+            Assert.Equal("T250", TE(editor, 250.0));
+            editor.UpdateTemplateName("Wide");
+            Template(280.0, "T280").DeleteTemplate();
+            Assert.Equal("", TE(editor, 280.0));
+            editor.Deactivate();
+            Assert.Equal("", editor.GetTemplateName());
+
+            IGCAlignment alignment = Open(out ProDocument document, out ProRoadwayPolyline roadway);
+            Assert.Equal(new[] { 150.0, 250.0 }, roadway.GetTangentStations().Where(p => p.Value == AlignmentPointType.RoadAlignment).Select(p => p.Key.Station));
+            StationPoint template = null;
+            string name = null;
+            Assert.True(alignment.GetFirstTemplateStation(ref template, ref name));
+            Assert.Equal((150.0, "T150", 1050.0), (template.Station, name, template.Point.x));
+            Assert.True(alignment.GetNextTemplateStation(template, ref template, ref name));
+            Assert.Equal((250.0, "Wide"), (template.Station, name));
+            Assert.False(alignment.GetNextTemplateStation(template, ref template, ref name));
+            Assert.True(alignment.GetPrevTemplateStation(new StationPoint(null, 249.0), ref template, ref name));
+            Assert.Equal((150.0, "T150"), (template.Station, name));
+            Assert.False(alignment.GetPrevTemplateStation(new StationPoint(null, 150.0), ref template, ref name));
+            document.CloseDocument();
+        }
+
+        [Fact]
+        public void TemplateFilesAreExportedListedAndImported()
+        {
+            SaveRoad();
+            string folder = AllSiteSettings.ProjectPath;
+            File.WriteAllText(Path.Combine(folder, "Crown.rod"), Crown);
+            File.WriteAllText(Path.Combine(folder, "Bad.rod"), Crown.Replace("left\t4.5", "left\t3.0"));
+            KeyInProTemplateEditor editor = Template(150.0, null);
+            Assert.True(editor.ImportTemplate("Crown"));
+            Assert.Equal("Crown", editor.GetTemplateName());
+            Assert.True(editor.ExportTemplate("Copy", 150.0));
+            Assert.Equal(Crown.Replace("Crown", "Copy").Replace("station\t0", "station\t150"), File.ReadAllText(Path.Combine(folder, "Copy.rod")));
+            List<string> list = new List<string> { "old" };
+            editor.GetTemplateList(list);
+            Assert.Equal(new[] { "Bad", "Copy", "Crown" }, list.OrderBy(n => n));
+
+            Assert.Equal("Copy", TE(editor, 150.0));
+            Assert.False(editor.ImportTemplate("Missing"));
+            Assert.False(editor.ImportTemplate("Bad"));
+            File.WriteAllText(Path.Combine(folder, "Bad.rod"), Crown.Replace("0.5\t0.5", "0.5\tsteep"));
+            Assert.False(editor.ImportTemplate("Bad"));
+            Assert.True(editor.ExportTemplate("Again", 150.0));
+            Assert.Equal(File.ReadAllText(Path.Combine(folder, "Copy.rod")).Replace("Copy", "Again"), File.ReadAllText(Path.Combine(folder, "Again.rod")));
+            Assert.Equal("", TE(editor, 300.0));
+            Assert.False(editor.ImportTemplate("Bad"));
+            editor.Deactivate();
+            Assert.False(editor.ExportTemplate("None", 0.0));
+
+            IGCAlignment alignment = Open(out ProDocument document, out _);
+            StationPoint template = null;
+            string name = null;
+            Assert.True(alignment.GetFirstTemplateStation(ref template, ref name));
+            Assert.Equal((150.0, "Again"), (template.Station, name));
+            Assert.False(alignment.GetNextTemplateStation(template, ref template, ref name));
+            document.CloseDocument();
+        }
+
+        [Fact]
+        public void CrossSectionLinesAtTheHalPointsAndTemplateStations()
+        {
+            SaveRoad();
+            Template(150.0, "T150").Deactivate();
+            SaveRoad(true);
+            Assert.Equal(4L, Lines(Open(out ProDocument document, out ProRoadwayPolyline roadway, true)));
+
+            KeyInProTemplateEditor editor = Template(250.0, "T250");
+            editor.UpdateXLinesAtStation();
+            editor.UpdateXLinesAtStation();
+            document.CloseActiveRoadAlignment();
+            Assert.Equal(5L, Lines(document.SetActiveRoadAlignment(roadway, true)));
+            Assert.Equal("T150", TE(editor, 150.0));
+            editor.DeleteXLinesAtStation();
+            editor.Deactivate();
+            document.CloseActiveRoadAlignment();
+            Assert.Equal(4L, Lines(document.SetActiveRoadAlignment(roadway, true)));
+            document.CloseDocument();
+        }
+
+        private static long Lines(IGCAlignment alignment) => ((ProRoadingAlignment)alignment).XSectionLinesNum;
+
+        private static string TE(KeyInProTemplateEditor editor, double station)
+        {
+            Assert.True(editor.Activate(0, 0, station));
+            return editor.GetTemplateName();
+        }
+    }
+}
