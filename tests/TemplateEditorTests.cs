@@ -160,6 +160,52 @@ namespace ProData.Tests
             document.CloseDocument();
         }
 
+        [Fact]
+        public void ShapesGoIntoTheRoadsTemplatesAndComeBack()
+        {
+            SaveRoad();
+            Template(250.0, "T250").Deactivate();
+            Template(150.0, "T150").Deactivate();
+            NativeRoadShape ditch = new NativeRoadShape(0, Side.right_side_of_template, 2);
+            Assert.Equal(-1, ditch.CreateNewSCS900Shape(2));
+            Assert.False(ditch.InsertIntoTemplate(0, 2, 1, -1));
+            Assert.Equal(0, ditch.CreateNewSCS900Shape(1));
+            Assert.True(ditch.InsertNodeIntoShape(-1, 1.0, -0.5, "Ditch") && ditch.InsertNodeIntoShape(1, 2.0, -0.5, "Toe") && ditch.InsertNodeIntoShape(1, 1.5, -0.6, "Low"));
+            Assert.False(ditch.InsertNodeIntoShape(4, 0.0, 0.0, ""));
+            Assert.Equal((3, 1, -1), (ditch.GetNodeCount(), ditch.GetNodeIndex(1.5, -0.6), ditch.GetNodeIndex(1.5, 0.6)));
+            Assert.True(ditch.DeleteSegment(1));
+            Assert.False(ditch.DeleteSegment(2));
+            ditch.EditSlope(-0.5);
+            Assert.Equal(-1, ditch.GetShapeIndexFromTemplate());
+            Assert.True(ditch.InsertIntoTemplate(0, 1, 1, -1));
+            Assert.Equal(0, ditch.GetShapeIndexFromTemplate());
+            ditch.EditSlope(-0.25);
+            ditch.RollBack();
+            Assert.Equal((2, -0.5), (ditch.GetNodeCount(), ditch.GetSlope()));
+
+            // a copy put into the first template and taken out again; a copy of its nodes on the left there
+            NativeRoadShape copy = new NativeRoadShape(0, Side.right_side_of_template, 2);
+            Assert.False(copy.GetShapeFromTemplate(0));
+            copy.CopyForExport(ditch, 0);
+            Assert.True(copy.InsertIntoTemplate(0, 0, 1, 0));
+            copy.DeleteMe();
+            Assert.Equal(-1, copy.GetShapeIndexFromTemplate());
+            NativeRoadShape left = new NativeRoadShape(0, Side.left_side_of_template, 2);
+            left.CreateNewSCS900Shape(0);
+            left.CopyPolySeg(ditch);
+            Assert.True(left.InsertIntoTemplate(0, 0, 0, -1));
+
+            Open(out ProDocument document, out _);
+            NativeRoadShape read = new NativeRoadShape(0, Side.right_side_of_template, 2);
+            Assert.False(read.GetShapeFromTemplate(0));
+            Assert.True(read.GetShapeFromTemplate(1));
+            Assert.Equal((2, 0, -0.5, 1), (read.GetNodeCount(), read.GetNodeIndex(1.0, -0.5), read.GetSlope(), read.GetNodeIndex(2.0, -0.5)));
+            read.TemplateIndex(0);
+            Assert.Equal(-1, read.GetShapeIndexFromTemplate());
+            Assert.True(new NativeRoadShape(0, Side.left_side_of_template, 2).GetShapeFromTemplate(0));
+            document.CloseDocument();
+        }
+
         private static long Lines(IGCAlignment alignment) => ((ProRoadingAlignment)alignment).XSectionLinesNum;
 
         private static string TE(KeyInProTemplateEditor editor, double station)
