@@ -54,6 +54,22 @@ namespace ProData.Example
                 return 1;
             }
 
+            // the host's saved template (a template file in the project folder) becomes the road's template at station 50
+            File.WriteAllText(Path.Combine(AllSiteSettings.ProjectPath, "Crown" + P3EngVcAPI.TE_m_templateFileExt()),
+                "P3ENG-STANDIN-ROD 1\nname\tCrown\nleft\t3.5\t-0.07\tEP\nleft\t4.5\t-0.12\tSH\nright\t3.5\t-0.07\tEP\n"
+                + "right\t4.5\t-0.12\tSH\ncut\t0.5\t0.5\nfill\t-0.333\t-0.333\n");
+            KeyInProTemplateEditor editor = new KeyInProTemplateEditor();
+            List<string> templates = new List<string>();
+            editor.GetTemplateList(templates);
+            editor.Activate(0, 0, 50.0);
+            if (!editor.ImportTemplate("Crown"))
+            {
+                Console.Error.WriteLine("the template was not imported");
+                return 1;
+            }
+            Console.WriteLine($"template files: {string.Join(", ", templates)}; imported {editor.GetTemplateName()} as Road1's template at station 50");
+            editor.Deactivate();
+
             // what ProDocument.SaveRoadFile does
             string site = Path.Combine(AllSiteSettings.ProjectPath, OpenWOWorkflowArgs.SelectedSite.StringValue);
             string file = Path.Combine(site, OpenWOWorkflowArgs.SelectedDesign.StringValue, "keyin.pro");

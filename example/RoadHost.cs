@@ -39,6 +39,12 @@ namespace ProData.Example
                     return 1;
                 }
                 Console.WriteLine($"  alignment {alignment.FullName}: stations {alignment.StartStationPoint.Station:F3} to {alignment.EndStationPoint.Station:F3}, {alignment.GetNumberOfStationEquations()} station equation(s)");
+                StationPoint template = null;
+                string name = null;
+                for (bool found = alignment.GetFirstTemplateStation(ref template, ref name); found; found = alignment.GetNextTemplateStation(template, ref template, ref name))
+                {
+                    Console.WriteLine($"  template {name} at station {template.Station:F3}  E {template.Point.x:F3}  N {template.Point.y:F3}");
+                }
                 alignment.StationInterval = 20.0;
                 StationPoint station = alignment.StartStationPoint;
                 while (true)

@@ -2,8 +2,9 @@
 // polyseg from first to last node), the plan alignment as chords, the station and offset of a point, the
 // design elevation of its VAL, its surfaces and its cross-sections, all computed from the HAL, VAL and
 // road tables (P3EngVcAPI.Alignments.cs). Lengths, stations and coordinates are in TM units except where a
-// TMO_ call takes a LinearType: those hand over meters. A road's surfaces and its templates' shapes are
-// not in the stand-in's tables yet: a road has no surfaces, and its cross-sections have no lines.
+// TMO_ call takes a LinearType: those hand over meters. A road's surfaces are not in the stand-in's tables
+// yet, and its cross-sections are not computed from its templates yet: a road has no surfaces, and its
+// cross-sections have no lines.
 using System;
 using System.Collections.Generic;
 using Brimeto.Notelib;
@@ -221,8 +222,8 @@ namespace Brimeto.SCS900.Data.ProData
         /// <summary>
         /// The cross-section at a station and zone of the HAL: its length (meters), centre point (meters;
         /// the elevation from the VAL of the open road's first roadway) and plan direction (radians
-        /// counter-clockwise from east, to the right of the alignment), and its lines (none: the stand-in's
-        /// templates have no shapes). Returns 1 when it gives a section, 0 when not (as its caller reads it).
+        /// counter-clockwise from east, to the right of the alignment), and its lines (none: they are not computed
+        /// from the templates yet). Returns 1 when it gives a section, 0 when not (as its caller reads it).
         /// </summary>
         public static int TMO_GetXSection(TMFormatUnits.LinearType u, int hal, int polyseg, double station, int zone, bool hasTemplate, bool skipCache,
             out double sectionStation, out NLLocation center, out double direction, out PRO_XSECTION_POLYLINE[] lines, out List<PRO_XSECTION_SEGMENT[]> segs)
