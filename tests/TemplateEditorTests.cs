@@ -79,11 +79,11 @@ namespace ProData.Tests
             Template(250.0, "T250").Deactivate();
             KeyInProTemplateEditor editor = Template(150.0, "T150");
             editor.Deactivate();
-            Assert.Equal("", TE(editor, 200.0));
-            Assert.Equal("T250", TE(editor, 250.0));
+            Assert.Equal("", NameAt(editor, 200.0));
+            Assert.Equal("T250", NameAt(editor, 250.0));
             editor.UpdateTemplateName("Wide");
             Template(280.0, "T280").DeleteTemplate();
-            Assert.Equal("", TE(editor, 280.0));
+            Assert.Equal("", NameAt(editor, 280.0));
             editor.Deactivate();
             Assert.Equal("", editor.GetTemplateName());
 
@@ -118,14 +118,14 @@ namespace ProData.Tests
             editor.GetTemplateList(list);
             Assert.Equal(new[] { "Bad", "Copy", "Crown" }, list.OrderBy(n => n));
 
-            Assert.Equal("Copy", TE(editor, 150.0));
+            Assert.Equal("Copy", NameAt(editor, 150.0));
             Assert.False(editor.ImportTemplate("Missing"));
             Assert.False(editor.ImportTemplate("Bad"));
             File.WriteAllText(Path.Combine(folder, "Bad.rod"), Crown.Replace("0.5\t0.5", "0.5\tsteep"));
             Assert.False(editor.ImportTemplate("Bad"));
             Assert.True(editor.ExportTemplate("Again", 150.0));
             Assert.Equal(File.ReadAllText(Path.Combine(folder, "Copy.rod")).Replace("Copy", "Again"), File.ReadAllText(Path.Combine(folder, "Again.rod")));
-            Assert.Equal("", TE(editor, 300.0));
+            Assert.Equal("", NameAt(editor, 300.0));
             Assert.False(editor.ImportTemplate("Bad"));
             editor.Deactivate();
             Assert.False(editor.ExportTemplate("None", 0.0));
@@ -152,7 +152,7 @@ namespace ProData.Tests
             editor.UpdateXLinesAtStation();
             document.CloseActiveRoadAlignment();
             Assert.Equal(5L, Lines(document.SetActiveRoadAlignment(roadway, true)));
-            Assert.Equal("T150", TE(editor, 150.0));
+            Assert.Equal("T150", NameAt(editor, 150.0));
             editor.DeleteXLinesAtStation();
             editor.Deactivate();
             document.CloseActiveRoadAlignment();
@@ -208,7 +208,7 @@ namespace ProData.Tests
 
         private static long Lines(IGCAlignment alignment) => ((ProRoadingAlignment)alignment).XSectionLinesNum;
 
-        private static string TE(KeyInProTemplateEditor editor, double station)
+        private static string NameAt(KeyInProTemplateEditor editor, double station)
         {
             Assert.True(editor.Activate(0, 0, station));
             return editor.GetTemplateName();
