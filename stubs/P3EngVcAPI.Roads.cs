@@ -3,8 +3,8 @@
 // design elevation of its VAL, its surfaces and its cross-sections, all computed from the HAL, VAL and
 // road tables (P3EngVcAPI.Alignments.cs). Lengths, stations and coordinates are in TM units except where a
 // TMO_ call takes a LinearType: those hand over meters. A road's surfaces are not in the stand-in's tables
-// yet, and its cross-sections are not computed from its templates yet: a road has no surfaces, and its
-// cross-sections have no lines.
+// yet: a road has no surfaces. A cross-section's lines are the design surface of the road's template in effect
+// at its station (TMO_GetXSection); the template's slopes are read from the template (P3EngVcAPI.Templates.cs).
 using System;
 using System.Collections.Generic;
 using Brimeto.Notelib;
@@ -222,8 +222,12 @@ namespace Brimeto.SCS900.Data.ProData
         /// <summary>
         /// The cross-section at a station and zone of the HAL: its length (meters), centre point (meters;
         /// the elevation from the VAL of the open road's first roadway) and plan direction (radians
-        /// counter-clockwise from east, to the right of the alignment), and its lines (none: they are not computed
-        /// from the templates yet). Returns 1 when it gives a section, 0 when not (as its caller reads it).
+        /// counter-clockwise from east, to the right of the alignment), and its lines: per roadway of the open
+        /// road, the design surface of the template in effect (the last one at or before the station) from its
+        /// left edge through the centre line ("CL") to its right edge, its elevations the roadway's VAL elevation
+        /// plus the template's (usage 0, side 0, SIT index -1, named as the template). A node where the point
+        /// before it lies adds no point; there are no lines before the first template or for a template with no
+        /// nodes. Returns 1 when it gives a section, 0 when not (as its caller reads it).
         /// </summary>
         public static int TMO_GetXSection(TMFormatUnits.LinearType u, int hal, int polyseg, double station, int zone, bool hasTemplate, bool skipCache,
             out double sectionStation, out NLLocation center, out double direction, out PRO_XSECTION_POLYLINE[] lines, out List<PRO_XSECTION_SEGMENT[]> segs)
@@ -239,17 +243,63 @@ namespace Brimeto.SCS900.Data.ProData
             {
                 return 0;
             }
-            double elevation = NLConstants.MissingValue, grade = 0.0;
-            int valHal = 0, val = -1, i1 = 0, i2 = 0, i3 = 0, rec = 0, flags = 0;
-            if (Ctx.XsectionsOpen && TM_GetRoadway(Ctx.XsectionRoad, 0, ref valHal, ref val, ref i1, ref i2, ref i3, null) == 0 && TM_GetVal(val, ref rec, ref flags, null) == 0
-                && TM_ComputeGradeVal(rec, length, ref flags, ref elevation, ref grade) == 0)
+            Road road = Ctx.XsectionsOpen ? RoadOf(Ctx.XsectionRoad) : null;
+            double Elevation(int roadway)
             {
-                elevation = TpUnitsApi.TpUnitsToMeters(elevation, u);
+                double elevation = NLConstants.MissingValue, grade = 0.0;
+                int valHal = 0, val = -1, i1 = 0, i2 = 0, i3 = 0, rec = 0, flags = 0;
+                return road != null && TM_GetRoadway(Ctx.XsectionRoad, roadway, ref valHal, ref val, ref i1, ref i2, ref i3, null) == 0
+                    && TM_GetVal(val, ref rec, ref flags, null) == 0 && TM_ComputeGradeVal(rec, length, ref flags, ref elevation, ref grade) == 0
+                    ? elevation : NLConstants.MissingValue;
             }
+            double centerElevation = Elevation(0);
             sectionStation = TpUnitsApi.TpUnitsToMeters(length, u);
-            center = new NLLocation(TpUnitsApi.TpUnitsToMeters(pt.x, u), TpUnitsApi.TpUnitsToMeters(pt.y, u), elevation);
+            center = new NLLocation(TpUnitsApi.TpUnitsToMeters(pt.x, u), TpUnitsApi.TpUnitsToMeters(pt.y, u),
+                NLConstants.IsMissingValue(centerElevation) ? centerElevation : TpUnitsApi.TpUnitsToMeters(centerElevation, u));
             direction = Math.Atan2(ny, nx);
+
+            List<Template> templates = road == null ? new List<Template>() : TemplatesOf(Ctx.XsectionRoad);
+            int index = templates.FindLastIndex(t => t.Station <= length + 1e-6);
+            List<TemplateNode> nodes = new List<TemplateNode>();
+            if (index >= 0)
+            {
+                List<TemplateNode> surface = templates[index].Nodes[0].ConvertAll(n => new TemplateNode { Offset = -n.Offset, Elevation = n.Elevation, Name = n.Name });
+                surface.Reverse();
+                surface.Add(new TemplateNode { Name = "CL" });
+                surface.AddRange(templates[index].Nodes[1]);
+                foreach (TemplateNode n in surface)
+                {
+                    TemplateNode last = nodes.Count == 0 ? null : nodes[nodes.Count - 1];
+                    if (last == null || n.Offset != last.Offset || n.Elevation != last.Elevation)
+                    {
+                        nodes.Add(n);
+                    }
+                }
+            }
+            double meters = sectionStation;
+            List<PRO_XSECTION_POLYLINE> found = new List<PRO_XSECTION_POLYLINE>();
+            for (int roadway = 0; nodes.Count >= 2 && roadway < road.Roadways.Count; roadway++)
+            {
+                double elevation = Elevation(roadway);
+                List<PRO_POINT> points = nodes.ConvertAll(n => new PRO_POINT
+                {
+                    X = TpUnitsApi.TpUnitsToMeters(pt.x + n.Offset * nx, u), Y = TpUnitsApi.TpUnitsToMeters(pt.y + n.Offset * ny, u),
+                    Z = NLConstants.IsMissingValue(elevation) ? elevation : TpUnitsApi.TpUnitsToMeters(elevation + n.Elevation, u),
+                    Station = meters, Name = NameBytes(n.Name),
+                });
+                found.Add(new PRO_XSECTION_POLYLINE { FirstPoint = points[0], RoadwayID = roadway, TemplateIndex = index, SITIndex = -1, Name = NameBytes(templates[index].Name) });
+                segs.Add(points.GetRange(1, points.Count - 1).ConvertAll(p => new PRO_XSECTION_SEGMENT { Point2 = p }).ToArray());
+            }
+            lines = found.ToArray();
             return 1;
+        }
+
+        /// <summary>A name as NUL-ended bytes.</summary>
+        private static byte[] NameBytes(string name)
+        {
+            byte[] bytes = new byte[System.Text.Encoding.Latin1.GetByteCount(name) + 1];
+            PutName(name, bytes);
+            return bytes;
         }
 
         /// <summary>A new cross-section buffer for x-designs.</summary>
