@@ -199,7 +199,7 @@ namespace Brimeto.SCS900.Data.ProData
             if (vCenter != null && rowCenterLineIndex < vCenter.PointCount)
             {
                 bool bReverse = false;
-                for (int i = rowCenterLineIndex; i < vCenter.PointCount; i++)
+                for (int i = 0; i < vCenter.PointCount; i++)
                 {
                     //map the points onto the XSection Plane
                     NLLocation dMappedPoint;

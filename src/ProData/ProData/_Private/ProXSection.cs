@@ -215,8 +215,8 @@ namespace Brimeto.SCS900.Data.ProData
                 NLLocation maxLoc = new NLLocation(extents.Right, extents.Top);
                 NLLocation minLoc = new NLLocation(extents.Left, extents.Bottom);
 
-                XSectionPlane.MapPointOntoXSection(maxLoc, out maxLoc);
-                XSectionPlane.MapPointOntoXSection(minLoc, out minLoc);
+                XSectionPlane.MapXSectionPtOntoMap(maxLoc, out maxLoc);
+                XSectionPlane.MapXSectionPtOntoMap(minLoc, out minLoc);
 
                 return new NLBoundary(maxLoc, minLoc);
             }
