@@ -21,7 +21,7 @@ namespace ProData.Tests
             + "right\t3.5\t-0.07\tEP\ncut\t0.5\t0.5\nfill\t-0.25\t-0.25\n";
 
         /// <summary>Keys in and saves Road1 (HAL from station 100: 100 m east, 100 m north-east; VAL) in a new project folder, or over itself.</summary>
-        private static void SaveRoad(bool overwrite = false)
+        internal static void SaveRoad(bool overwrite = false)
         {
             KeyInProRoadBuilder road = new KeyInProRoadBuilder();
             if (overwrite)
@@ -49,7 +49,7 @@ namespace ProData.Tests
         }
 
         /// <summary>Saves the project file, opens it and makes Road1 the active alignment.</summary>
-        private static IGCAlignment Open(out ProDocument document, out ProRoadwayPolyline roadway, bool showXSections = false)
+        internal static IGCAlignment Open(out ProDocument document, out ProRoadwayPolyline roadway, bool showXSections = false)
         {
             string file = Path.Combine(AllSiteSettings.ProjectPath, "Site", "Design", "road.pro");
             Assert.True(ProDocument.SaveRoadFile(file));
