@@ -68,6 +68,7 @@ namespace ProData.Example
                 return 1;
             }
             Console.WriteLine($"template files: {string.Join(", ", templates)}; imported {editor.GetTemplateName()} as Road1's template at station 50");
+            editor.UpdateXLinesAtStation();
             editor.Deactivate();
 
             // what ProDocument.SaveRoadFile does

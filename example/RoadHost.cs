@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Brimeto.Notelib;
 using Brimeto.Notelib.Units;
 using Brimeto.SCS900.Data.ProData;
@@ -9,8 +10,8 @@ namespace ProData.Example
 {
     /// <summary>
     /// Opens a road design as the host does, prints its roadways, makes each the active alignment and
-    /// prints its stations every 20 m: the point there, the station and offset found back from that
-    /// point, and the design grade.
+    /// prints its template stations with the cross-section there (its points and slopes) and its stations
+    /// every 20 m: the point there, the station and offset found back from that point, and the design grade.
     /// </summary>
     public static class RoadHost
     {
@@ -44,6 +45,7 @@ namespace ProData.Example
                 for (bool found = alignment.GetFirstTemplateStation(ref template, ref name); found; found = alignment.GetNextTemplateStation(template, ref template, ref name))
                 {
                     Console.WriteLine($"  template {name} at station {template.Station:F3}  E {template.Point.x:F3}  N {template.Point.y:F3}");
+                    PrintSection(alignment.GetXSection(template, true));
                 }
                 alignment.StationInterval = 20.0;
                 StationPoint station = alignment.StartStationPoint;
@@ -76,5 +78,29 @@ namespace ProData.Example
             string text = alignment.ToCustomString(station.Station, false, false, StationFormats.PlusThousand).ToString();
             Console.WriteLine($"    {text,10}  E {point.x,12:F3}  N {point.y,12:F3}  back: {back}  grade {grade}");
         }
+
+        /// <summary>The section's points (name, offset, elevation) and its slopes (name, kind, grade, hinge).</summary>
+        private static void PrintSection(IGCXSection section)
+        {
+            foreach (IGCPolyline line in section?.GetPolylines() ?? Enumerable.Empty<IGCPolyline>())
+            {
+                Console.WriteLine("    section:" + string.Concat(Enumerable.Range(0, line.PointCount).Select(i =>
+                    section.XSectionPlane.MapPointOntoXSection(line.GetPoint(i).Location, out NLLocation at) ? $"  {((ProPoint)line.GetPoint(i)).Name} ({at.x:F3}, {at.y:F3})" : "")));
+            }
+            foreach (ProXSectionSlope slope in (section as ProXSection)?.GetProXSectionSlope() ?? Enumerable.Empty<ProXSectionSlope>())
+            {
+                NLLocation hinge = slope.XSectionSlope.HingePoint.Location;
+                Console.WriteLine($"    slope {Describe(slope.XSectionSlope)} from ({hinge.x:F3}, {hinge.y:F3})");
+            }
+        }
+
+        private static string Describe(IXSectionSlope slope) => slope switch
+        {
+            CutFillXSectionSlope cutFill => $"{cutFill.Name}: fill {Describe(cutFill.FillSlope)}, cut {Describe(cutFill.CutSlope)}",
+            ConditionalXSectionSlope conditional => $"{conditional.Name}: conditional of {string.Join(", ", conditional.Slopes.Select(Describe))}",
+            MultiNodeXSectionSlope multi => $"{multi.Slope:F3} after {multi.Locations.Count - 1} segment(s)",
+            SingleNodeXSectionSlope single => $"{single.Slope:F3}",
+            _ => slope.Name.ToString(),
+        };
     }
 }
