@@ -178,7 +178,7 @@ namespace Brimeto.SCS900.Data.ProData
             return 0;
         }
 
-        /// <summary>The template key of a cross-section line's SIT index: the stand-in's cross-sections have no lines.</summary>
+        /// <summary>The template key of a cross-section line's SIT index: the stand-in's lines are design surfaces, of no shape (SIT index -1).</summary>
         public static int TM_GetSitIndexXdesign(int sitDesign, int sitIndex, int sitSide, ref int design, ref int roadway, ref int portion, ref int template,
             ref int side, ref int shapeIdx)
         {
