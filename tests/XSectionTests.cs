@@ -183,14 +183,12 @@ namespace ProData.Tests
         {
             IGCAlignment alignment = Road(out ProDocument document, out ProRoadwayPolyline roadway);
             IGCXSection crown = alignment.GetXSection(new StationPoint(null, 180.0), true), before = alignment.GetXSection(new StationPoint(null, 120.0), true);
-            OpenWOWorkflowArgs.GridCoord.IntValue = (int)gridCoordinate.ReverseAutomatic;
             foreach ((double station, IGCXSection xs) in new[] { (280.0, crown), (290.0, before) })
             {
                 KeyInProTemplateEditor editor = new KeyInProTemplateEditor();
                 Assert.True(editor.Activate(0, 0, station) && editor.AddXSection(xs));
                 editor.Deactivate();
             }
-            OpenWOWorkflowArgs.GridCoord.IntValue = 0;
             document.CloseActiveRoadAlignment();
             alignment = document.SetActiveRoadAlignment(roadway, true);
 
