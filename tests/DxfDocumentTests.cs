@@ -6,6 +6,7 @@ using Brimeto.Notelib.Units;
 using Brimeto.SCS900.Data.DxfData;
 using Brimeto.SCS900.Framework.Data;
 using Brimeto.SCS900.Framework.WorkflowArgs;
+using ProData.Example;
 using SCS900DxfUnmanaged;
 using Xunit;
 
@@ -15,19 +16,6 @@ namespace ProData.Tests
 {
     public class DxfDocumentTests
     {
-        internal class Store : IShapeObjectStore
-        {
-            public readonly List<IGCPoint> Points = new List<IGCPoint>(), StakeoutPoints = new List<IGCPoint>();
-
-            public void AddPoint(IGCPoint point) => Points.Add(point);
-
-            public void AddStakeoutPoint(IGCPoint point) => StakeoutPoints.Add(point);
-
-            public void AddPolyline(IGCPolyline polyline)
-            {
-            }
-        }
-
         private static string Group(params object[] codesAndValues)
         {
             StringBuilder text = new StringBuilder();
@@ -77,7 +65,7 @@ namespace ProData.Tests
             OpenWOWorkflowArgs.SurveyUnit.IntValue = (int)SurveyUnits.Feet;
             DxfDocument document = new DxfDocument { ShouldLoadArc = true, ShouldLoadCircle = true };
             Assert.True(document.OpenDocument(WriteDrawing(), true));
-            Store store = new Store();
+            ShapeStore store = new ShapeStore();
             Assert.True(document.LoadShapeObjects(store, null));
             OpenWOWorkflowArgs.SurveyUnit.IntValue = (int)SurveyUnits.Meters;
 
@@ -119,7 +107,7 @@ namespace ProData.Tests
         {
             DxfDocument document = new DxfDocument { ShouldLoadStakeoutPoints = false };
             document.OpenDocument(WriteDrawing(), true);
-            Store store = new Store();
+            ShapeStore store = new ShapeStore();
             document.LoadShapeObjects(store, null);
             Assert.Empty(store.StakeoutPoints);
             Assert.All(store.Points, p => Assert.IsType<DxfPoint>(p));

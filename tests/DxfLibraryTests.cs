@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text;
 using Brimeto.SCS900.Data.DxfData;
 using Brimeto.SCS900.Framework.Data;
+using ProData.Example;
 using SCS900DxfUnmanaged;
 using Xunit;
 
@@ -128,7 +129,7 @@ public class DxfLibraryTests
             "5 TEXT 5 H\u00f6he 5,6,0 7,6,0 2.5 30 0.8 15 True True 2 1", "6 0 1 0,0,1 0,10,2 10,0,3",
             "2 0 7 True 0,0,4 1 10,0,4 0 10,10,4 0" }, All(back).Select(e => Describe(back, e)));
 
-        DxfDocumentTests.Store store = new DxfDocumentTests.Store();
+        ShapeStore store = new ShapeStore();
         DxfDocument document = new DxfDocument { ShouldLoadArc = true, ShouldLoadCircle = true };
         Assert.True(document.OpenDocument(path, true) && document.LoadShapeObjects(store, null));
         Assert.Equal(("P1", "Manhole"), (store.StakeoutPoints.Single().Name, store.StakeoutPoints[0][PointAttributes.Description]));

@@ -9,6 +9,7 @@ using Brimeto.SCS900.Framework.Data;
 using Brimeto.SCS900.Framework.Settings;
 using Brimeto.SCS900.Framework.WorkflowArgs;
 using Brimeto.SCS900.Resources;
+using ProData.Example;
 using Xunit;
 
 namespace ProData.Tests
@@ -16,7 +17,7 @@ namespace ProData.Tests
     public class KeyInRoadTests
     {
         private const double Missing = NLConstants.MissingValue;
-        private static readonly Application App = new Application();
+        private static readonly HostApplication App = new HostApplication();
 
         private static KeyInProRoadBuilder NewRoadBuilder(TpContext context = null)
         {

@@ -9,6 +9,7 @@ using Brimeto.SCS900.Framework.Data;
 using Brimeto.SCS900.Framework.Settings;
 using Brimeto.SCS900.Framework.WorkflowArgs;
 using System.Text.RegularExpressions;
+using ProData.Example;
 using Xunit;
 using LinearType = Brimeto.SCS900.Data.ProData.TMFormatUnits.LinearType;
 
@@ -17,7 +18,7 @@ namespace ProData.Tests
     public class ProDocumentTests
     {
         private const double Missing = NLConstants.MissingValue;
-        private static readonly Application App = new Application();
+        private static readonly HostApplication App = new HostApplication();
         private static readonly double ArcEnd = Math.Round(200.0 + 50.0 * Math.PI, 6);
 
         // the low point of the VAL's parabola (from 210 to 290, grades -0.02 and 1/170)

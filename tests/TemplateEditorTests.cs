@@ -6,6 +6,7 @@ using Brimeto.SCS900.Data.ProData;
 using Brimeto.SCS900.Framework.Data;
 using Brimeto.SCS900.Framework.Settings;
 using Brimeto.SCS900.Framework.WorkflowArgs;
+using ProData.Example;
 using SCS900DxfUnmanaged;
 using Xunit;
 using Side = SCS900DxfUnmanaged.NativeRoadShape.eSideOfTemplate;
@@ -14,7 +15,7 @@ namespace ProData.Tests
 {
     public class TemplateEditorTests
     {
-        private static readonly Application App = new Application();
+        private static readonly HostApplication App = new HostApplication();
 
         // a template file as a host would write it: two nodes left, one right, cut and fill slopes
         private const string Crown = "P3ENG-STANDIN-ROD 1\nname\tCrown\nstation\t0\nleft\t3.5\t-0.07\tEP\nleft\t4.5\t-0.12\tSH\n"

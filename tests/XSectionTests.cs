@@ -5,7 +5,6 @@ using Brimeto.Notelib;
 using Brimeto.SCS900.Data.ProData;
 using Brimeto.SCS900.Framework.Data;
 using Brimeto.SCS900.Framework.Settings;
-using Brimeto.SCS900.Framework.WorkflowArgs;
 using SCS900DxfUnmanaged;
 using Xunit;
 using Side = SCS900DxfUnmanaged.NativeRoadShape.eSideOfTemplate;
