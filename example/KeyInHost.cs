@@ -55,6 +55,7 @@ namespace ProData.Example
             }
 
             // the host's saved template (a template file in the project folder) becomes the road's template at station 50
+            Directory.CreateDirectory(AllSiteSettings.ProjectPath);
             File.WriteAllText(Path.Combine(AllSiteSettings.ProjectPath, "Crown" + P3EngVcAPI.TE_m_templateFileExt()),
                 "P3ENG-STANDIN-ROD 1\nname\tCrown\nleft\t3.5\t-0.07\tEP\nleft\t4.5\t-0.12\tSH\nright\t3.5\t-0.07\tEP\n"
                 + "right\t4.5\t-0.12\tSH\ncut\t0.5\t0.5\nfill\t-0.333\t-0.333\n");
@@ -71,10 +72,8 @@ namespace ProData.Example
             editor.UpdateXLinesAtStation();
             editor.Deactivate();
 
-            // what ProDocument.SaveRoadFile does
-            string site = Path.Combine(AllSiteSettings.ProjectPath, OpenWOWorkflowArgs.SelectedSite.StringValue);
-            string file = Path.Combine(site, OpenWOWorkflowArgs.SelectedDesign.StringValue, "keyin.pro");
-            if (!SCS900DxfUnmanaged.SCS900DxfUnmanagedLib.SaveProToFile(site, OpenWOWorkflowArgs.SelectedDesign.StringValue, Path.GetFileName(file), ""))
+            string file = Path.Combine(AllSiteSettings.ProjectPath, OpenWOWorkflowArgs.SelectedSite.StringValue, OpenWOWorkflowArgs.SelectedDesign.StringValue, "keyin.pro");
+            if (!ProDocument.SaveRoadFile(file))
             {
                 Console.Error.WriteLine($"cannot write {file}");
                 return 1;
