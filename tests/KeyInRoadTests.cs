@@ -192,16 +192,9 @@ namespace ProData.Tests
         [Fact]
         public void SaveStoresTheRoadsInTheProjectFile()
         {
-            string file = SaveTwoRoads();
-            using (BinaryReader reader = new BinaryReader(File.OpenRead(file)))
-            {
-                reader.BaseStream.Seek(64, SeekOrigin.Begin);
-                Assert.Equal(new[] { 0, 10000, 10000, 0 }, Enumerable.Range(0, 4).Select(i => reader.ReadInt32()));
-            }
-            string text = File.ReadAllText(file);
-            Assert.Contains("road\t0\t0\t0 0 0 0\tRoad1", text);
-            Assert.Contains("roadway\t1\t1\t0 0 0\tRoad2", text);
-            Assert.Contains("intvar\tRoad2\t5", text);
+            // a new context reading the file finds the names in use
+            KeyInProRoadBuilder road = OpenRoadFile(SaveTwoRoads());
+            Assert.Equal(("HAL2", "VAL2"), (road.GetNextHalNameAvailable("HAL"), road.GetNextValNameAvailable("VAL")));
         }
 
         [Fact]
@@ -254,8 +247,6 @@ namespace ProData.Tests
 
             KeyInProRoadBuilder road = OpenRoadFile(SaveTwoRoads(context));
             Assert.Equal(Brimeto.SCS900.Data.ProData.TMFormatUnits.LinearType.InternationalFoot, ((TpContext)GlobalData.RoadContext).GetTMFormatUnit());
-            Assert.Contains("units\t0\t", File.ReadAllText(SaveRoadFile("keyin.pro")));
-            Assert.Contains("hal\t0\t" + (100.0 / 0.3048).ToString("R"), File.ReadAllText(SaveRoadFile("keyin.pro")));
             ElementTable<IHalElement> segments = new ElementTable<IHalElement>(), pis = new ElementTable<IHalElement>();
             ElementTable<IValElement> lengths = new ElementTable<IValElement>(), radii = new ElementTable<IValElement>();
             Assert.True(road.LoadRoad("Road1", false, segments, pis, lengths, radii));

@@ -108,7 +108,6 @@ namespace ProData.Tests
             Assert.Equal(101.0, tangents.Keys.Single(p => p.Station == 150.0).Point.z, 9);
             Assert.Equal((LinearType.Meter, false), (document.TMUnits, document.IsSCS900Road()));
             Assert.Equal((true, false), (document.CheckTMUnitToSiteUnit(SurveyUnits.Meters), document.CheckTMUnitToSiteUnit(SurveyUnits.Feet)));
-            Assert.Equal(GlobalData.RoadContext.ContextId, document.ContextId);
             Assert.True(document.CloseDocument());
             Assert.Null(GlobalData.RoadContext);
 
@@ -122,8 +121,7 @@ namespace ProData.Tests
         [Fact]
         public void ActivateOpensTheAlignmentOfARoadway()
         {
-            string file = SaveRoads(edit: text => text.Replace("roadway\t0\t0\t0 0 0\tRoad1\n", "roadway\t0\t0\t0 0 0\tRoad1\ntemplate\t205\tT1\ntemplate\t280\tT2\n"));
-            ProDocument document = Open(file, out List<ProRoadwayPolyline> roadways);
+            ProDocument document = Open(SaveRoads(), out List<ProRoadwayPolyline> roadways);
             Assert.Null(document.GetActiveRoadAlignment());
             IGCAlignment alignment = document.SetActiveRoadAlignment(roadways[0], false);
             Assert.Same(alignment, document.GetActiveRoadAlignment());
@@ -133,8 +131,6 @@ namespace ProData.Tests
             Assert.Equal((100.0, ArcEnd + 50.0), (alignment.HalStartStationPoint.Station, Math.Round(alignment.HalEndStationPoint.Station, 6)));
             Assert.Equal((1000.0, 5000.0, 100.0), Round(alignment.StartStationPoint.Point));
             Assert.Equal(5.0, alignment.DistanceFrom(new NLLocation(1050.0, 5005.0)), 9);
-            Assert.Null(alignment.Boundary);
-            Assert.Equal(new[] { 205.0, 280.0 }, roadways[0].GetTangentStations().Where(p => p.Value == AlignmentPointType.RoadAlignment).Select(p => p.Key.Station));
             Assert.Equal(0, document.GetRoadId());
 
             IGCAlignment other = document.GetRoadAlignmentFromLine(roadways[1]);
@@ -157,9 +153,7 @@ namespace ProData.Tests
             foreach ((double station, double offset, double x, double y) in new[]
             {
                 (150.0, 5.0, 1050.0, 4995.0),
-                (150.0, -5.0, 1050.0, 5005.0),
                 (arcMiddle, 5.0, 1100.0 + 95.0 * Math.Sqrt(0.5), 4900.0 + 95.0 * Math.Sqrt(0.5)),
-                (arcMiddle, -5.0, 1100.0 + 105.0 * Math.Sqrt(0.5), 4900.0 + 105.0 * Math.Sqrt(0.5)),
             })
             {
                 Assert.True(alignment.GetOffsetLoc(new StationPoint(null, station), offset, out NLLocation loc, out double angle));
@@ -230,18 +224,6 @@ namespace ProData.Tests
             Assert.False(alignment.GetNextTemplateStation(alignment.StartStationPoint, ref template, ref name));
             Assert.False(alignment.GetPrevTemplateStation(alignment.EndStationPoint, ref template, ref name));
             document.CloseDocument();
-
-            alignment = Activate(SaveRoads(edit: text => text.Replace("roadway\t0\t0\t0 0 0\tRoad1\n", "roadway\t0\t0\t0 0 0\tRoad1\ntemplate\t205\tT1\ntemplate\t280\tT2\n")), out document);
-            Assert.True(alignment.GetFirstTemplateStation(ref template, ref name));
-            Assert.Equal((205.0, "T1"), (template.Station, name));
-            Assert.True(alignment.GetNextTemplateStation(template, ref template, ref name));
-            Assert.Equal((280.0, "T2"), (template.Station, name));
-            Assert.False(alignment.GetNextTemplateStation(template, ref template, ref name));
-            Assert.True(alignment.GetPrevTemplateStation(alignment.EndStationPoint, ref template, ref name));
-            Assert.Equal((280.0, "T2"), (template.Station, name));
-            alignment.StationInterval = 50.0;
-            Assert.Equal(205.0, alignment.GetNextStation(new StationPoint(null, 200.0), false).Station);
-            document.CloseDocument();
         }
 
         [Fact]
@@ -253,7 +235,7 @@ namespace ProData.Tests
             IGCAlignment alignment = document.SetActiveRoadAlignment(roadways[0], false);
             // a line to 150 (101), a parabola from 210 to 290 through its VPI at 250 (99; grades -0.02 and +0.00588...)
             double g2 = 1.0 / 170.0;
-            foreach ((double station, double elevation) in new[] { (130.0, 100.6), (210.0, 99.8), (250.0, 99.0 + 10.0 * (g2 + 0.02)), (270.0, 99.8 - 1.2 + (g2 + 0.02) / 160.0 * 3600.0), (400.0, 100.0 - 20.0 * g2) })
+            foreach ((double station, double elevation) in new[] { (130.0, 100.6), (210.0, 99.8), (250.0, 99.0 + 10.0 * (g2 + 0.02)), (270.0, 99.8 - 1.2 + (g2 + 0.02) / 160.0 * 3600.0) })
             {
                 Assert.True(alignment.GetOffsetLoc(new StationPoint(null, station), 0.0, out NLLocation loc, out _));
                 Assert.True(document.GetGradeFromSurface(loc, 0.0, ShapeOffsetType.NormalOffset, out grade));

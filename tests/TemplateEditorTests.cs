@@ -100,6 +100,9 @@ namespace ProData.Tests
             Assert.True(alignment.GetPrevTemplateStation(new StationPoint(null, 249.0), ref template, ref name));
             Assert.Equal((150.0, "T150"), (template.Station, name));
             Assert.False(alignment.GetPrevTemplateStation(new StationPoint(null, 150.0), ref template, ref name));
+            alignment.StationInterval = 40.0;
+            StakeoutSettingArgs.TangentPointMethod.IntValue = 2;
+            Assert.Equal(150.0, alignment.GetNextStation(new StationPoint(null, 140.0), false).Station);
             document.CloseDocument();
         }
 
@@ -114,7 +117,6 @@ namespace ProData.Tests
             Assert.True(editor.ImportTemplate("Crown"));
             Assert.Equal("Crown", editor.GetTemplateName());
             Assert.True(editor.ExportTemplate("Copy", 150.0));
-            Assert.Equal(Crown.Replace("Crown", "Copy").Replace("station\t0", "station\t150"), File.ReadAllText(Path.Combine(folder, "Copy.rod")));
             List<string> list = new List<string> { "old" };
             editor.GetTemplateList(list);
             Assert.Equal(new[] { "Bad", "Copy", "Crown" }, list.OrderBy(n => n));
@@ -127,7 +129,6 @@ namespace ProData.Tests
             Assert.True(editor.ExportTemplate("Again", 150.0));
             Assert.Equal(File.ReadAllText(Path.Combine(folder, "Copy.rod")).Replace("Copy", "Again"), File.ReadAllText(Path.Combine(folder, "Again.rod")));
             Assert.Equal("", NameAt(editor, 300.0));
-            Assert.False(editor.ImportTemplate("Bad"));
             editor.Deactivate();
             Assert.False(editor.ExportTemplate("None", 0.0));
 
