@@ -23,9 +23,6 @@ namespace Brimeto.SCS900.Data.ProData
             public int MaxObjects = 10000;
             public int MaxPolysegs = 10000;
             public int MaxXsections = 10000;
-            public bool ProjectLoaded;
-            public int CurrentPoly;
-            public int CurrentXsection;
 
             // units: the project's unit code (0 feet, 1 meters, other), its two unknown triples, the
             // conversion factors per code (meters per unit, lateral, vertical) and the TM_GetUnits value
@@ -65,7 +62,6 @@ namespace Brimeto.SCS900.Data.ProData
             public List<Road> Roads = new List<Road>();
 
             public List<Xsection> Xsections = new List<Xsection>();
-            public HashSet<int> XsectionBuffers = new HashSet<int>();
             public int NextXsectionBuffer = 1;
             public bool XsectionsOpen;
             public int XsectionHal = -1;
@@ -158,19 +154,18 @@ namespace Brimeto.SCS900.Data.ProData
             return 0;
         }
 
+        // Closing the project and the current polyseg and cross-section: the stand-in keeps no such state
+        // (nothing reads it back); TpContext.Dispose calls them before it destroys the context.
         public static void TM_CloseProject()
         {
-            Ctx.ProjectLoaded = false;
         }
 
         public static void TM_SetCurrPoly(int poly, int unused)
         {
-            Ctx.CurrentPoly = poly;
         }
 
         public static void TM_SetCurrXsection(int xsection, int unused1, int unused2)
         {
-            Ctx.CurrentXsection = xsection;
         }
 
         public static void TM_GetProjectUnits(ref int units, int[] g, int[] t)

@@ -118,7 +118,6 @@ namespace Brimeto.SCS900.Data.ProData
             c.Roads = read.Roads;
             c.Xsections = read.Xsections;
             c.XsectionsOpen = false;
-            c.ProjectLoaded = true;
             project = c.Id;
             return 0;
         }

@@ -302,11 +302,10 @@ namespace Brimeto.SCS900.Data.ProData
             return bytes;
         }
 
-        /// <summary>A new cross-section buffer for x-designs.</summary>
+        /// <summary>A new cross-section buffer for x-designs (only a reader that nothing calls asks for one).</summary>
         public static int TM_InitXsection(ref int xs)
         {
             xs = Ctx.NextXsectionBuffer++;
-            Ctx.XsectionBuffers.Add(xs);
             return 0;
         }
 
@@ -320,7 +319,6 @@ namespace Brimeto.SCS900.Data.ProData
 
         public static void TM_FreeXsection(int xs)
         {
-            Ctx.XsectionBuffers.Remove(xs);
         }
     }
 }

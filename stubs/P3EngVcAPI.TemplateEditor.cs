@@ -33,11 +33,10 @@ namespace Brimeto.SCS900.Data.ProData
     {
         private const string RodMagic = "P3ENG-STANDIN-ROD 1";
 
-        /// <summary>The template editor's session: the road and HAL, the template and the file's unit.</summary>
+        /// <summary>The template editor's session: the road, the template and the file's unit.</summary>
         internal class TemplateSession
         {
             public int Road;
-            public int Hal;
             public Template Template;
             public TMFormatUnits.LinearType Unit;
         }
@@ -58,7 +57,7 @@ namespace Brimeto.SCS900.Data.ProData
         public static void TE_TemplateEditor2(int road, int hal, int templateId, int fileUnit, int userUnit)
         {
             Template t = TemplateOf(road, templateId);
-            Ctx.Editor = t == null ? null : new TemplateSession { Road = road, Hal = hal, Template = t, Unit = (TMFormatUnits.LinearType)fileUnit };
+            Ctx.Editor = t == null ? null : new TemplateSession { Road = road, Template = t, Unit = (TMFormatUnits.LinearType)fileUnit };
         }
 
         /// <summary>Starts a new template of the road at the station (meters); no session when there is no road.</summary>
@@ -67,7 +66,7 @@ namespace Brimeto.SCS900.Data.ProData
             TMFormatUnits.LinearType unit = (TMFormatUnits.LinearType)fileUnit;
             Ctx.Editor = RoadOf(road) == null ? null : new TemplateSession
             {
-                Road = road, Hal = hal, Unit = unit, Template = new Template { Station = TpUnitsApi.MetersToTpUnits(station, unit), Name = name ?? "" },
+                Road = road, Unit = unit, Template = new Template { Station = TpUnitsApi.MetersToTpUnits(station, unit), Name = name ?? "" },
             };
         }
 

@@ -11,7 +11,6 @@ namespace Brimeto.Notelib
 
     public interface INLFormattableSmartString
     {
-        NLSmartString ToSmartString();
     }
 
     public static class NLConstants

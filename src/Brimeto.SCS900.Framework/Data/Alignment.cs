@@ -1,4 +1,3 @@
-using System;
 using Brimeto.Notelib;
 using Brimeto.SCS900.Framework.Converter.Formatters;
 
@@ -34,10 +33,6 @@ namespace Brimeto.SCS900.Framework.Data
 
         NLLocation ConvertPlanCoordsToXS(double dStation, NLLocation mapLoc);
         NLLocation ConvertXSCoordsToPlan(double dStation, NLLocation xLoc);
-        bool IsTangentPointStation(StationPoint stationPt);
-        bool IsCorner(StationPoint stationPt, out CornerType eCornerType);
-        bool IsCorner(double dStation, out double dAzimuth1, out double dAzimuth2, out CornerType eCornerType);
-        bool IsSlopeCorner(StationPoint stationPt, SlopeDirectionType slopeDirection, out SlopeCorner slopeCorner);
 
         /// <summary>The plan direction of the cross-section at the station (radians counter-clockwise from east).</summary>
         bool GetStationAzimuth(double dStation, out double dXSectionAngle);
@@ -51,10 +46,5 @@ namespace Brimeto.SCS900.Framework.Data
     /// <summary>A document of road designs, one of whose alignments is active.</summary>
     public interface IGCShapeRoadDocument : IGCShapeObjectDocument
     {
-        IGCAlignment GetActiveRoadAlignment();
-        IGCAlignment GetRoadAlignmentFromLine(IGCPolyline line);
-        IGCAlignment SetActiveRoadAlignment(IGCPolyline line, bool bShouldShowXSections);
-        IGCAlignment SetActiveRoadAlignment(IGCPolyline line, bool bShouldShowXSections, Action eventProcessor);
-        void CloseActiveRoadAlignment();
     }
 }

@@ -1,7 +1,5 @@
 using System;
-using System.Drawing;
 using Brimeto.Notelib;
-using Brimeto.SCS900.UI;
 
 namespace Brimeto.SCS900.Framework.Data
 {
@@ -9,11 +7,7 @@ namespace Brimeto.SCS900.Framework.Data
     {
         NLBoundary Boundary { get; }
         object this[ShapeAttribute attribute] { get; }
-        IShapeAttributeMap this[params ShapeAttribute[] attributes] { get; }
         bool IsVisible();
-        IGCShapeObjectDocument OwnerDocument { get; }
-        IGCShapeLayer GetLayer();
-        Color GetColor();
         double DistanceFrom(NLLocation loc);
     }
 
@@ -21,8 +15,6 @@ namespace Brimeto.SCS900.Framework.Data
     {
         string Name { get; set; }
         new NLLocation Location { get; set; }
-        bool IsControlPoint();
-        bool IsStakeoutPoint();
     }
 
     public enum SegmentType
@@ -101,28 +93,10 @@ namespace Brimeto.SCS900.Framework.Data
 
     public interface IGCDocument
     {
-        bool OpenDocument(string fileName, bool readOnly);
-        bool CloseDocument();
-        bool IsReadOnly();
-        GCDocumentType DocumentType { get; }
-        object GetInternalObject();
-        bool LoadShapeObjects(IShapeObjectStore store, IGCUIFactory uiFactory);
-        IGCPoint CreatePoint(NLLocation location);
-        bool DeletePoint(IGCPoint point);
-        bool SavePoint(IGCPoint point);
-        IGCPolyline CreatePolyline();
-        bool SavePolyline(IGCPolyline polyline, bool bSaveHeaderOnly);
-        bool AddPolyline(IGCPolyline polyline);
-        bool DeletePolyline(IGCPolyline polyline);
-        IGCLineSegment CreateLineSegment(IGCPolyline polyline, IGCPoint pt1, IGCPoint pt2, bool bSaveToFile);
     }
 
     public interface IGCShapeObjectDocument : IGCDocument
     {
-        bool SetAttributeValue(IGCShapeObject shapeObj, ShapeAttribute attribute, object attrObj);
-        IShapeAttributeMap CreateAttributeMap(IGCShapeObject shapeObj);
-        bool SetAttributeValues(IGCShapeObject shapeObj, IShapeAttributeMap attrMap);
-        bool RemoveAttribute(IGCShapeObject shapeObj, ShapeAttribute attribute);
     }
 
     public interface IGCDxfDocument : IGCShapeObjectDocument

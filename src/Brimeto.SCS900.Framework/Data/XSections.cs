@@ -258,6 +258,5 @@ namespace Brimeto.SCS900.Framework.Data
         /// <summary>The point of the section at the offset (positive right), with its design elevation.</summary>
         NLLocation GetOffsetLoc(double offset);
 
-        IGCXSection CreateGradeOffsetXSection(double gradeOffset, ShapeOffsetType offsetType);
     }
 }
