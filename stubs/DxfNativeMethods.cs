@@ -18,7 +18,9 @@
 //    -9.99e27, never 0; Invalidate (ow) sets x, y, z to it. A default location is 0,0,0.
 //  - Drawing units throughout. Polylines, arcs, circles, text and inserts keep OCS data and their extrusion
 //    (210/220/230); Wcs getters apply the DXF arbitrary-axis algorithm. POINT, LINE, 3DFACE and 3D polylines are WCS.
-//    Angles are degrees as DXF stores them; arcs run counter-clockwise about the extrusion from start to end.
+//    Angles are degrees as DXF stores them; arcs run counter-clockwise about the extrusion from start to end. An arc's
+//    WCS start and end locations are its ends in plan order: where its extrusion points down (clockwise in plan),
+//    the end angle's point is handed over as the start and the start angle's as the end.
 //
 // Conventions (the writer side must round-trip them):
 //  - GetRecType: enum RecType below. 1 POINT, 2 polyline (LINE, LWPOLYLINE, POLYLINE; a LINE is a 2-vertex open
@@ -872,8 +874,8 @@ internal static partial class DxfNativeMethods
     internal static IntPtr new_NativeDxfArc() => NewFree(new Arc());
     internal static void delete_NativeDxfArc(IntPtr self) => Delete<Arc>(self);
     internal static IntPtr NativeDxfArc_GetWcsCenter(IntPtr self) => LocOf<Arc>(self, a => Wcs(a.N, a.C));
-    internal static IntPtr NativeDxfArc_GetWcsStartLocation(IntPtr self) => LocOf<Arc>(self, a => a.At(a.A0));
-    internal static IntPtr NativeDxfArc_GetWcsEndLocation(IntPtr self) => LocOf<Arc>(self, a => a.At(a.A1));
+    internal static IntPtr NativeDxfArc_GetWcsStartLocation(IntPtr self) => LocOf<Arc>(self, a => a.At(a.N.Z < 0 ? a.A1 : a.A0));
+    internal static IntPtr NativeDxfArc_GetWcsEndLocation(IntPtr self) => LocOf<Arc>(self, a => a.At(a.N.Z < 0 ? a.A0 : a.A1));
     internal static void NativeDxfArc_SetOcsCenter(IntPtr self, IntPtr center) => Do<Arc, Loc>(self, center, (a, l) => a.C = l.P);
     internal static void NativeDxfArc_SetRadius(IntPtr self, double dRadius) => Do<Arc>(self, a => a.R = dRadius);
     internal static void NativeDxfArc_SetStartAngle(IntPtr self, double dAngle) => Do<Arc>(self, a => a.A0 = dAngle);

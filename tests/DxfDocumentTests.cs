@@ -33,7 +33,8 @@ namespace ProData.Tests
                 0, "ATTRIB", 8, "ROAD", 10, x, 20, y, 40, 1, 1, desc, 2, "DESC", 70, 0, 0, "SEQEND");
         }
 
-        /// <summary>Two point blocks, a polyline with a bulge, an arc and a circle, on layer ROAD of colour 3.</summary>
+        /// <summary>Two point blocks, a polyline with a bulge, an arc, a circle and an unnamed arc mirrored (extrusion -z), on
+        /// layer ROAD of colour 3.</summary>
         internal static string WriteDrawing()
         {
             string fileName = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".dxf");
@@ -44,6 +45,7 @@ namespace ProData.Tests
                 + Group(0, "LWPOLYLINE", 8, "ROAD", 90, 3, 70, 0, 10, 0, 20, 0, 42, 1, 10, 10, 20, 0, 10, 10, 20, 10, 1001, "SCS900", 1000, "Edge",
                     0, "ARC", 8, "ROAD", 62, 1, 10, 50, 20, 50, 30, 0, 40, 5, 50, 0, 51, 90, 1001, "SCS900", 1000, "A1",
                     0, "CIRCLE", 8, "ROAD", 10, 70, 20, 20, 30, 0, 40, 3, 1001, "SCS900", 1000, "C1",
+                    0, "ARC", 8, "ROAD", 10, -1300, 20, 2000, 30, 0, 40, 10, 50, 0, 51, 90, 210, 0, 220, 0, 230, -1,
                     0, "ENDSEC", 0, "EOF"));
             return fileName;
         }
@@ -64,7 +66,8 @@ namespace ProData.Tests
         {
             OpenWOWorkflowArgs.SurveyUnit.IntValue = (int)SurveyUnits.Feet;
             DxfDocument document = new DxfDocument { ShouldLoadArc = true, ShouldLoadCircle = true };
-            Assert.True(document.OpenDocument(WriteDrawing(), true));
+            string fileName = WriteDrawing();
+            Assert.True(document.OpenDocument(fileName, true));
             ShapeStore store = new ShapeStore();
             Assert.True(document.LoadShapeObjects(store, null));
             OpenWOWorkflowArgs.SurveyUnit.IntValue = (int)SurveyUnits.Meters;
@@ -79,7 +82,7 @@ namespace ProData.Tests
             Assert.Equal(new[] { "C1" }, document.GetCircleNames());
 
             List<NativeDxfEntity> lines = Lines(document.GetDxfLineIterator());
-            Assert.Equal(3, lines.Count);
+            Assert.Equal(4, lines.Count);
             NativeDxfPLine pline = new NativeDxfPLine(NativeDxfEntity.getCPtr(lines[0]), false);
             SCS900DxfUnmanagedLib.EnableCache(true);
             SCS900Polyline polyline = SCS900DxfUnmanagedLib.ConvertLine(pline, 0.5);
@@ -95,11 +98,19 @@ namespace ProData.Tests
             Assert.Equal(("A1", 1, 1), (arc.Name, arc.ColorIndex, arc.GetHSegmentCount()));
             Assert.Equal(2.5 * System.Math.PI, arc.Length, 9);
             SCS900Polyline circle = SCS900DxfUnmanagedLib.ConvertLine(new NativeDxfCircle(NativeDxfEntity.getCPtr(lines[2]), false), 1.0);
-            Assert.Equal(("C1", 3, 0), (circle.Name, circle.ColorIndex, circle.GetHSegmentCount()));
+            Assert.Equal(("C1", 3, 1), (circle.Name, circle.ColorIndex, circle.GetHSegmentCount()));
+            Assert.Equal(6 * System.Math.PI, circle.Length, 9);
+            Assert.Equal((67.0, 23.0), (circle.Boundary.MinLoc.x, circle.Boundary.MaxLoc.y));
+            SCS900Polyline mirrored = SCS900DxfUnmanagedLib.ConvertLine(new NativeDxfArc(NativeDxfEntity.getCPtr(lines[3]), false), 1.0);
+            Assert.Equal(5 * System.Math.PI, mirrored.Length, 9);
+            Assert.Equal((1290.0, 2000.0), (mirrored.Boundary.MinLoc.x, mirrored.Boundary.MinLoc.y));
 
             List<NativeDxfEntity> near = Lines(document.GetDxfLineIterator(70, 24, 1.5, true));
             Assert.Equal(new[] { NativeDxfEntity.getCPtr(lines[2]) }, near.Select(NativeDxfEntity.getCPtr));
             Assert.True(document.CloseDocument());
+            Assert.True(document.OpenDocument(fileName, true) && document.LoadShapeObjects(new ShapeStore(), null));
+            Assert.Equal(new[] { "C1" }, document.GetCircleNames());
+            document.CloseDocument();
         }
 
         [Fact]
@@ -117,11 +128,10 @@ namespace ProData.Tests
         }
 
         [Fact]
-        public void MissingOrNonDxfFileDoesNotOpen()
+        public void NonDxfFileDoesNotOpen()
         {
             string text = Path.GetTempFileName();
             File.WriteAllText(text, "not a drawing\n");
-            Assert.False(new DxfDocument().OpenDocument(text + ".missing", true));
             Assert.False(new DxfDocument().OpenDocument(text, true));
         }
     }

@@ -169,6 +169,12 @@ internal class CircleShape : DxfGeometryBase
 	public CircleShape(NativeDxfCircle dxfCircle, double dFactor) : base (dFactor)
 	{
 		NLLocation locCenter	= DxfGeometryBase.ToNlLocation(dxfCircle.GetWcsCenter()) * Scale;
+		double dRadius;
+		dxfCircle.GetRadius(out dRadius);
+		NLLocation locStart		= locCenter.Traverse2D(0, dRadius * Scale);
+		SetPOB(locStart);
 		SetName(dxfCircle.GetName());
+		AddSegment(new NLArcSegment(locStart, locCenter, locStart, true, false, 0, 0));
+		ReStation();
 	}
 }

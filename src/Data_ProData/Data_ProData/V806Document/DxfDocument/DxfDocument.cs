@@ -63,6 +63,7 @@ namespace Brimeto.SCS900.Data.DxfData
 				}
 				m_Filename = fileName;
 				m_ArcNames.Clear();
+				m_CircleNames.Clear();
 			}
 			finally
 			{
@@ -84,6 +85,7 @@ namespace Brimeto.SCS900.Data.DxfData
 			}
 			m_Filename = "";
 			m_ArcNames.Clear();
+			m_CircleNames.Clear();
 			return true;
 		}
 
