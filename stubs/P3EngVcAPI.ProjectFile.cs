@@ -30,8 +30,8 @@
 //   xsection   <hal>  <station>  <zone>  <width>  <rod>  <HAL record>
 // Only the records that a HAL or VAL uses are written; record ids and table indexes are kept. Station
 // equations are in TM units; how they split a HAL into zones is told in P3EngVcAPI.Alignments.cs.
-// Templates are told in P3EngVcAPI.Templates.cs; a shape gets a new id when read. Cross-section designs and
-// surfaces will join the road's lines as the engine learns them.
+// Templates are told in P3EngVcAPI.Templates.cs; a shape gets a new id when read. The stand-in keeps no
+// cross-section designs and no surfaces, so the file holds none.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

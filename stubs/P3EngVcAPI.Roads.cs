@@ -2,8 +2,8 @@
 // polyseg from first to last node), the plan alignment as chords, the station and offset of a point, the
 // design elevation of its VAL, its surfaces and its cross-sections, all computed from the HAL, VAL and
 // road tables (P3EngVcAPI.Alignments.cs). Lengths, stations and coordinates are in TM units except where a
-// TMO_ call takes a LinearType: those hand over meters. A road's surfaces are not in the stand-in's tables
-// yet: a road has no surfaces. A cross-section's lines are the design surface of the road's template in effect
+// TMO_ call takes a LinearType: those hand over meters. The stand-in keeps no surfaces: a road has none.
+// A cross-section's lines are the design surface of the road's template in effect
 // at its station (TMO_GetXSection); the template's slopes are read from the template (P3EngVcAPI.Templates.cs).
 using System;
 using System.Collections.Generic;

@@ -22,11 +22,9 @@ namespace Brimeto.SCS900.Data.ProData
             switch (unit)
             {
                 case LinearType.InternationalFoot:
-                case LinearType.Feet:
                 case LinearType.FeetAndInches:
                     return 0.3048;
                 case LinearType.USSurveyFoot:
-                case LinearType.US_Survey_Feet:
                 case LinearType.USSurveyFeetAndInches:
                     return 1200.0 / 3937.0;
                 case LinearType.Inch:

@@ -25,6 +25,26 @@ namespace ProData.Tests
             return new KeyInProRoadBuilder();
         }
 
+        /// <summary>Starts a project in a new folder (site Site, design Design) with the given road context, or a new one in meters.</summary>
+        internal static KeyInProRoadBuilder NewProject(TpContext context = null)
+        {
+            AllSiteSettings.ProjectPath = Path.Combine(Path.GetTempPath(), "ProDataTests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(AllSiteSettings.ProjectPath);
+            OpenWOWorkflowArgs.SelectedSite.StringValue = "Site";
+            OpenWOWorkflowArgs.SelectedDesign.StringValue = "Design";
+            return NewRoadBuilder(context);
+        }
+
+        /// <summary>Keys in a HAL and a VAL and saves them as a road.</summary>
+        internal static void SaveRoad(KeyInProRoadBuilder road, IEnumerable<IHalElement> hal, IEnumerable<IValElement> val, string halName, string valName, string roadName, bool overwrite = false)
+        {
+            RoadErrorInfo<HalElementData> halError = null;
+            RoadErrorInfo<ValElementData> valError = null;
+            Assert.True(road.SetHal(hal, ref halError));
+            Assert.True(road.SetVal(val, ref valError));
+            Assert.True(road.SaveRoad(halName, valName, roadName, overwrite));
+        }
+
         // 100 m east from E1000 N5000, a quarter circle right (R 100), a combining spiral into R 50, an arc,
         // a spiral out, a line and a spiral in to the left; every element after the first line continues.
         private static List<IHalElement> Segments(KeyInProRoadBuilder road) => new List<IHalElement>
@@ -167,24 +187,17 @@ namespace ProData.Tests
         /// <summary>Keys in and saves two roads, the second keyed in by PIs with VAL parabolas by radius; gives the file.</summary>
         private static string SaveTwoRoads(TpContext context = null)
         {
-            AllSiteSettings.ProjectPath = Path.Combine(Path.GetTempPath(), "ProDataTests", Guid.NewGuid().ToString("N"));
-            OpenWOWorkflowArgs.SelectedSite.StringValue = "Site";
-            OpenWOWorkflowArgs.SelectedDesign.StringValue = "Design";
-            KeyInProRoadBuilder road = NewRoadBuilder(context);
-            RoadErrorInfo<HalElementData> halError = null;
-            RoadErrorInfo<ValElementData> valError = null;
-            Assert.True(road.SetHal(Segments(road), ref halError));
-            Assert.True(road.SetVal(Profile(), ref valError));
+            KeyInProRoadBuilder road = NewProject(context);
             Assert.Equal("HAL", road.GetNextHalNameAvailable("HAL"));
-            Assert.True(road.SaveRoad("HAL", "VAL", "Road1", false));
+            SaveRoad(road, Segments(road), Profile(), "HAL", "VAL", "Road1");
 
             road = new KeyInProRoadBuilder();
             road.SetHalSegmentEntryMethod(HalSegmentEntryMethods.HAL_SEGMENT_ENTRY_METHOD_PI);
             road.SetValSymParabolaMethod(ValSymParabolaMethods.VAL_SYM_PARA_METHOD_RADIUS);
-            Assert.True(road.SetHal(new IHalElement[] { new HalPOBElement(10.0, 0.0, 0.0), new HalPIArc(200.0, 0.0, 50.0), new HalPILine(200.0, 200.0) }, ref halError));
-            Assert.True(road.SetVal(new IValElement[] { new ValPOBElement(10.0, 100.0), new ValPISymParabolaWithRadius(100.0, 98.0, 2000.0), new ValPIGradeBreak(200.0, 100.0) }, ref valError));
             Assert.Equal("HAL1", road.GetNextHalNameAvailable("HAL"));
-            Assert.True(road.SaveRoad("HAL1", road.GetNextValNameAvailable("VAL"), "Road2", false));
+            SaveRoad(road, new IHalElement[] { new HalPOBElement(10.0, 0.0, 0.0), new HalPIArc(200.0, 0.0, 50.0), new HalPILine(200.0, 200.0) },
+                new IValElement[] { new ValPOBElement(10.0, 100.0), new ValPISymParabolaWithRadius(100.0, 98.0, 2000.0), new ValPIGradeBreak(200.0, 100.0) },
+                "HAL1", road.GetNextValNameAvailable("VAL"), "Road2");
             Assert.Equal("HAL2", road.GetNextHalNameAvailable("HAL"));
             return SaveRoadFile("keyin.pro");
         }
@@ -223,11 +236,8 @@ namespace ProData.Tests
             Assert.Equal(2000.0, ((ValPISymParabolaWithRadius)radii.Items[1]).Radius, 6);
 
             // keyed in again and saved over: the file then holds the new alignments
-            RoadErrorInfo<HalElementData> halError = null;
-            RoadErrorInfo<ValElementData> valError = null;
-            Assert.True(road.SetHal(new IHalElement[] { new HalPOBElement(10.0, 0.0, 0.0), new HalPIArc(300.0, 0.0, 80.0), new HalPILine(300.0, 300.0) }, ref halError));
-            Assert.True(road.SetVal(new IValElement[] { new ValPOBElement(10.0, 90.0), new ValPIGradeBreak(300.0, 95.0) }, ref valError));
-            Assert.True(road.SaveRoad("HAL1", "VAL1", "Road2", true));
+            SaveRoad(road, new IHalElement[] { new HalPOBElement(10.0, 0.0, 0.0), new HalPIArc(300.0, 0.0, 80.0), new HalPILine(300.0, 300.0) },
+                new IValElement[] { new ValPOBElement(10.0, 90.0), new ValPIGradeBreak(300.0, 95.0) }, "HAL1", "VAL1", "Road2", true);
             road = OpenRoadFile(SaveRoadFile("keyin.pro"));
             Assert.True(road.LoadRoad("Road2", false, segments, pis, lengths, radii));
             Assert.Equal((300.0, 80.0), (((HalPIArc)pis.Items[1]).Northing, ((HalPIArc)pis.Items[1]).Radius));

@@ -31,35 +31,25 @@ namespace ProData.Tests
         /// </summary>
         private static string SaveRoads(TpContext context = null, Func<string, string> edit = null)
         {
-            AllSiteSettings.ProjectPath = Path.Combine(Path.GetTempPath(), "ProDataTests", Guid.NewGuid().ToString("N"));
-            OpenWOWorkflowArgs.SelectedSite.StringValue = "Site";
-            OpenWOWorkflowArgs.SelectedDesign.StringValue = "Design";
-            GlobalData.RoadContext = context ?? new TpContext(1000, App);
-            KeyInProRoadBuilder road = new KeyInProRoadBuilder();
-            RoadErrorInfo<HalElementData> halError = null;
-            RoadErrorInfo<ValElementData> valError = null;
-            Assert.True(road.SetHal(new IHalElement[]
+            KeyInProRoadBuilder road = KeyInRoadTests.NewProject(context);
+            KeyInRoadTests.SaveRoad(road, new IHalElement[]
             {
                 new HalPOBElement(100.0, 5000.0, 1000.0),
                 new HalSegmentLine(road.GetDirectionFromNorthAzimuth(90.0), 100.0),
                 new HalSegmentArc(Missing, 50.0 * Math.PI, 100.0, CurveDirection.Right),
                 new HalSegmentLine(Missing, 50.0),
-            }, ref halError));
-            Assert.True(road.SetVal(new IValElement[]
+            }, new IValElement[]
             {
                 new ValPOBElement(100.0, 100.0),
                 new ValPIGradeBreak(150.0, 101.0),
                 new ValPISymParabolaWithLength(250.0, 99.0, 80.0),
                 new ValPIGradeBreak(420.0, 100.0),
-            }, ref valError));
-            Assert.True(road.SaveRoad("HAL", "VAL", "Road1", false));
+            }, "HAL", "VAL", "Road1");
             road = new KeyInProRoadBuilder();
             road.SetHalSegmentEntryMethod(HalSegmentEntryMethods.HAL_SEGMENT_ENTRY_METHOD_PI);
-            Assert.True(road.SetHal(new IHalElement[] { new HalPOBElement(10.0, 0.0, 0.0), new HalPIArc(200.0, 0.0, 50.0), new HalPILine(200.0, 200.0) }, ref halError));
-            Assert.True(road.SetVal(new IValElement[] { new ValPOBElement(10.0, 50.0), new ValPIGradeBreak(400.0, 60.0) }, ref valError));
-            Assert.True(road.SaveRoad("HAL1", "VAL1", "Road2", false));
-            string file = Path.Combine(AllSiteSettings.ProjectPath, "Site", "Design", "road.pro");
-            Assert.True(ProDocument.SaveRoadFile(file));
+            KeyInRoadTests.SaveRoad(road, new IHalElement[] { new HalPOBElement(10.0, 0.0, 0.0), new HalPIArc(200.0, 0.0, 50.0), new HalPILine(200.0, 200.0) },
+                new IValElement[] { new ValPOBElement(10.0, 50.0), new ValPIGradeBreak(400.0, 60.0) }, "HAL1", "VAL1", "Road2");
+            string file = SaveRoadFile();
             if (edit != null)
             {
                 byte[] bytes = File.ReadAllBytes(file);
@@ -68,7 +58,15 @@ namespace ProData.Tests
             return file;
         }
 
-        private static ProDocument Open(string file, out List<ProRoadwayPolyline> roadways)
+        /// <summary>Saves the project's roads as its file road.pro through the document; gives the file.</summary>
+        internal static string SaveRoadFile()
+        {
+            string file = Path.Combine(AllSiteSettings.ProjectPath, "Site", "Design", "road.pro");
+            Assert.True(ProDocument.SaveRoadFile(file));
+            return file;
+        }
+
+        internal static ProDocument Open(string file, out List<ProRoadwayPolyline> roadways)
         {
             ProDocument document = new ProDocument(App);
             Assert.True(document.OpenDocument(file, true));
@@ -111,7 +109,9 @@ namespace ProData.Tests
             Assert.True(document.CloseDocument());
             Assert.Null(GlobalData.RoadContext);
 
-            Assert.False(new ProDocument(App).OpenDocument(file + ".missing", true));
+            File.WriteAllText(file, new string('x', 100));
+            Assert.False(new ProDocument(App).OpenDocument(file, true));
+            Assert.Null(GlobalData.RoadContext);
             GlobalData.RoadContext = new TpContext(1000, App);
             Assert.True(ProDocument.SaveRoadFile("empty.pro"));
             Assert.False(new ProDocument(App).OpenDocument(Path.Combine(AllSiteSettings.ProjectPath, "Site", "Design", "empty.pro"), true));
@@ -132,6 +132,9 @@ namespace ProData.Tests
             Assert.Equal((1000.0, 5000.0, 100.0), Round(alignment.StartStationPoint.Point));
             Assert.Equal(5.0, alignment.DistanceFrom(new NLLocation(1050.0, 5005.0)), 9);
             Assert.Equal(0, document.GetRoadId());
+            StationPoint low = roadways[0].GetTangentStations().Keys.Single(p => Math.Round(p.Station, 6) == LowPoint);
+            Assert.True(alignment.GetOffsetLoc(low, 0.0, out NLLocation lowLoc, out _));
+            Assert.Equal((Math.Round(lowLoc.x, 6), Math.Round(lowLoc.y, 6)), (Math.Round(low.Point.x, 6), Math.Round(low.Point.y, 6)));
 
             IGCAlignment other = document.GetRoadAlignmentFromLine(roadways[1]);
             Assert.Equal(("Road2", 1, 1, 10.0), (other.Name, other.RoadID, other.HalID, other.StartStationPoint.Station));
@@ -229,16 +232,13 @@ namespace ProData.Tests
         [Fact]
         public void DesignGradeComesFromTheVal()
         {
-            string file = SaveRoads();
-            ProDocument document = Open(file, out List<ProRoadwayPolyline> roadways);
-            Assert.False(document.GetGradeFromSurface(new NLLocation(1050.0, 5000.0), 0.0, ShapeOffsetType.NormalOffset, out double grade));
-            IGCAlignment alignment = document.SetActiveRoadAlignment(roadways[0], false);
+            IGCAlignment alignment = Activate(SaveRoads(), out ProDocument document);
             // a line to 150 (101), a parabola from 210 to 290 through its VPI at 250 (99; grades -0.02 and +0.00588...)
             double g2 = 1.0 / 170.0;
             foreach ((double station, double elevation) in new[] { (130.0, 100.6), (210.0, 99.8), (250.0, 99.0 + 10.0 * (g2 + 0.02)), (270.0, 99.8 - 1.2 + (g2 + 0.02) / 160.0 * 3600.0) })
             {
                 Assert.True(alignment.GetOffsetLoc(new StationPoint(null, station), 0.0, out NLLocation loc, out _));
-                Assert.True(document.GetGradeFromSurface(loc, 0.0, ShapeOffsetType.NormalOffset, out grade));
+                Assert.True(document.GetGradeFromSurface(loc, 0.0, ShapeOffsetType.NormalOffset, out double grade));
                 Assert.Equal(elevation, grade, 9);
                 Assert.Equal(elevation, alignment.GetSurfaceGradeFromXSection(loc, 0.0, ShapeOffsetType.NormalOffset), 9);
             }
@@ -280,14 +280,23 @@ namespace ProData.Tests
         {
             TpContext context = new TpContext(1000, App);
             context.UseUserUnit(SurveyUnits.Feet);
-            IGCAlignment alignment = Activate(SaveRoads(context), out ProDocument document);
+            ProDocument document = Open(SaveRoads(context), out List<ProRoadwayPolyline> roadways);
+            IGCAlignment alignment = document.SetActiveRoadAlignment(roadways[0], false);
             Assert.Equal(LinearType.InternationalFoot, document.TMUnits);
+            Assert.True(document.CheckTMUnitToSiteUnit(SurveyUnits.Meters));
+            Assert.Equal(101.0, roadways[0].GetTangentStations().Keys.Single(p => Math.Round(p.Station, 6) == 150.0).Point.z, 9);
             Assert.Equal((1.0, 0.3048), (Math.Round(document.MetersToTMUnits(0.3048), 12), document.TMUnitsToMeters(1.0)));
             Assert.Equal((100.0, ArcEnd + 50.0), (Math.Round(alignment.StartStationPoint.Station, 9), Math.Round(alignment.EndStationPoint.Station, 6)));
             Assert.True(alignment.GetOffsetLoc(new StationPoint(null, 150.0), 5.0, out NLLocation loc, out _));
             Assert.Equal((1050.0, 4995.0), (Math.Round(loc.x, 6), Math.Round(loc.y, 6)));
             Assert.True(document.GetGradeFromSurface(new NLLocation(1030.0, 5000.0), 0.0, ShapeOffsetType.NormalOffset, out double grade));
             Assert.Equal(100.6, grade, 9);
+            document.CloseDocument();
+
+            context = new TpContext(1000, App);
+            context.UseUserUnit(SurveyUnits.USSurveyFeet);
+            document = Open(SaveRoads(context), out _);
+            Assert.Equal((true, false), (document.CheckTMUnitToSiteUnit(SurveyUnits.UK_International_Feet), document.CheckTMUnitToSiteUnit(SurveyUnits.US_Survey_Feet)));
             document.CloseDocument();
         }
     }

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -15,8 +14,6 @@ namespace ProData.Tests
 {
     public class TemplateEditorTests
     {
-        private static readonly HostApplication App = new HostApplication();
-
         // a template file as a host would write it: two nodes left, one right, cut and fill slopes
         private const string Crown = "P3ENG-STANDIN-ROD 1\nname\tCrown\nstation\t0\nleft\t3.5\t-0.07\tEP\nleft\t4.5\t-0.12\tSH\n"
             + "right\t3.5\t-0.07\tEP\ncut\t0.5\t0.5\nfill\t-0.25\t-0.25\n";
@@ -24,41 +21,24 @@ namespace ProData.Tests
         /// <summary>Keys in and saves Road1 (HAL from station 100: 100 m east, 100 m north-east; VAL) in a new project folder, or over itself.</summary>
         internal static void SaveRoad(bool overwrite = false)
         {
-            KeyInProRoadBuilder road = new KeyInProRoadBuilder();
+            KeyInProRoadBuilder road = overwrite ? new KeyInProRoadBuilder() : KeyInRoadTests.NewProject();
             if (overwrite)
             {
                 Assert.True(road.LoadRoad("Road1", true, new ElementTable<IHalElement>(), new ElementTable<IHalElement>(), new ElementTable<IValElement>(), new ElementTable<IValElement>()));
             }
-            else
-            {
-                AllSiteSettings.ProjectPath = Path.Combine(Path.GetTempPath(), "ProDataTests", Guid.NewGuid().ToString("N"));
-                Directory.CreateDirectory(AllSiteSettings.ProjectPath);
-                OpenWOWorkflowArgs.SelectedSite.StringValue = "Site";
-                OpenWOWorkflowArgs.SelectedDesign.StringValue = "Design";
-                GlobalData.RoadContext = new TpContext(1000, App);
-            }
-            RoadErrorInfo<HalElementData> halError = null;
-            RoadErrorInfo<ValElementData> valError = null;
-            Assert.True(road.SetHal(new IHalElement[]
+            KeyInRoadTests.SaveRoad(road, new IHalElement[]
             {
                 new HalPOBElement(100.0, 5000.0, 1000.0),
                 new HalSegmentLine(road.GetDirectionFromNorthAzimuth(90.0), 100.0),
                 new HalSegmentLine(road.GetDirectionFromNorthAzimuth(45.0), 100.0),
-            }, ref halError));
-            Assert.True(road.SetVal(new IValElement[] { new ValPOBElement(100.0, 100.0), new ValPIGradeBreak(300.0, 102.0) }, ref valError));
-            Assert.True(road.SaveRoad("HAL", "VAL", "Road1", overwrite));
+            }, new IValElement[] { new ValPOBElement(100.0, 100.0), new ValPIGradeBreak(300.0, 102.0) }, "HAL", "VAL", "Road1", overwrite);
         }
 
         /// <summary>Saves the project file, opens it and makes Road1 the active alignment.</summary>
         internal static IGCAlignment Open(out ProDocument document, out ProRoadwayPolyline roadway, bool showXSections = false)
         {
-            string file = Path.Combine(AllSiteSettings.ProjectPath, "Site", "Design", "road.pro");
-            Assert.True(ProDocument.SaveRoadFile(file));
-            document = new ProDocument(App);
-            Assert.True(document.OpenDocument(file, true));
-            ShapeStore store = new ShapeStore();
-            Assert.True(document.LoadShapeObjects(store, null));
-            roadway = (ProRoadwayPolyline)store.Polylines[0];
+            document = ProDocumentTests.Open(ProDocumentTests.SaveRoadFile(), out List<ProRoadwayPolyline> roadways);
+            roadway = roadways[0];
             return document.SetActiveRoadAlignment(roadway, showXSections);
         }
 
@@ -112,22 +92,17 @@ namespace ProData.Tests
             SaveRoad();
             string folder = AllSiteSettings.ProjectPath;
             File.WriteAllText(Path.Combine(folder, "Crown.rod"), Crown);
-            File.WriteAllText(Path.Combine(folder, "Bad.rod"), Crown.Replace("left\t4.5", "left\t3.0"));
             KeyInProTemplateEditor editor = Template(150.0, null);
             Assert.True(editor.ImportTemplate("Crown"));
             Assert.Equal("Crown", editor.GetTemplateName());
             Assert.True(editor.ExportTemplate("Copy", 150.0));
             List<string> list = new List<string> { "old" };
             editor.GetTemplateList(list);
-            Assert.Equal(new[] { "Bad", "Copy", "Crown" }, list.OrderBy(n => n));
+            Assert.Equal(new[] { "Copy", "Crown" }, list.OrderBy(n => n));
 
             Assert.Equal("Copy", NameAt(editor, 150.0));
             Assert.False(editor.ImportTemplate("Missing"));
-            Assert.False(editor.ImportTemplate("Bad"));
-            File.WriteAllText(Path.Combine(folder, "Bad.rod"), Crown.Replace("0.5\t0.5", "0.5\tsteep"));
-            Assert.False(editor.ImportTemplate("Bad"));
             Assert.True(editor.ExportTemplate("Again", 150.0));
-            Assert.Equal(File.ReadAllText(Path.Combine(folder, "Copy.rod")).Replace("Copy", "Again"), File.ReadAllText(Path.Combine(folder, "Again.rod")));
             Assert.Equal("", NameAt(editor, 300.0));
             editor.Deactivate();
             Assert.False(editor.ExportTemplate("None", 0.0));

@@ -45,7 +45,7 @@ internal partial class CrossSectionReader
 		{
 			x = currentPoint.Point.x;
 			y = currentPoint.Point.y;
-			z = currentPoint.Point.z;
+			z = Document.TMUnitsToMeters(currentPoint.Point.z);
 			polyline.AddTangentPt(new NLLocation(x, y, z),
 				Document.TMUnitsToMeters(currentPoint.Station),
 				AlignmentPointType.ALIGNMENT_POINT_TYPE_SECANT);

@@ -124,7 +124,6 @@ namespace Brimeto.SCS900.Data.ProData
             int numberPolysegs = 0;
             int numberXsections = 0;
 
-            if (!File.Exists(fileName)) return;
             using (FileStream fs = File.Open(fileName, FileMode.Open))
             {
                 using (BinaryReader br = new BinaryReader(fs))

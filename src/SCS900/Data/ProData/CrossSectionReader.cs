@@ -390,6 +390,7 @@ internal partial class CrossSectionReader
                     && (((highLowElevation > locationPC.z) && (highLowElevation > locationExit.z))
                     || ((highLowElevation < locationPC.z) && (highLowElevation < locationExit.z))))
                 {
+                    TryLocateStationPoint(roadIndex, profileIndex, horzAlignmentPS, Document.TMUnitsToMeters(highLowStation), out sourcePoint, out sourceOffset);
                     NLLocation loc = new NLLocation(sourcePoint.x, sourcePoint.y, highLowElevation);
 
                     if (loc != null && loc.Is3d())
