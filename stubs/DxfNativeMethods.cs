@@ -21,6 +21,7 @@
 //    Angles are degrees as DXF stores them; arcs run counter-clockwise about the extrusion from start to end. An arc's
 //    WCS start and end locations are its ends in plan order: where its extrusion points down (clockwise in plan),
 //    the end angle's point is handed over as the start and the start angle's as the end.
+//    Likewise a polyline's bulge (GetBulge) is handed over as it turns in plan: negated where its extrusion points down.
 //
 // Conventions (the writer side must round-trip them):
 //  - GetRecType: enum RecType below. 1 POINT, 2 polyline (LINE, LWPOLYLINE, POLYLINE; a LINE is a 2-vertex open
@@ -845,7 +846,7 @@ internal static partial class DxfNativeMethods
     internal static IntPtr sk() => NewFree(new PLine());
     internal static void sl(IntPtr self) => Delete<PLine>(self);
     internal static IntPtr sm(IntPtr self, int i) => LocOf<PLine>(self, p => i >= 0 && i < p.Vx.Count ? Wcs(p.N, p.Vx[i].P) : MissingV);
-    internal static void sn(IntPtr self, out double dBulge, int i) => dBulge = With<PLine, double>(self, p => i >= 0 && i < p.Vx.Count ? p.Vx[i].B : 0);
+    internal static void sn(IntPtr self, out double dBulge, int i) => dBulge = With<PLine, double>(self, p => i >= 0 && i < p.Vx.Count ? (p.N.Z < 0 ? -p.Vx[i].B : p.Vx[i].B) : 0);
     internal static IntPtr so(IntPtr self) => NameOf(self);
     internal static bool sp(IntPtr self, int i) => With<PLine, bool>(self, p => i >= 0 && i < p.Vx.Count && p.Vx[i].B != 0);
     internal static int sr(IntPtr self) => With<PLine, int>(self, p => p.Vx.Count);

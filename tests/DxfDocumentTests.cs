@@ -33,8 +33,8 @@ namespace ProData.Tests
                 0, "ATTRIB", 8, "ROAD", 10, x, 20, y, 40, 1, 1, desc, 2, "DESC", 70, 0, 0, "SEQEND");
         }
 
-        /// <summary>Two point blocks, a polyline with a bulge, an arc, a circle and an unnamed arc mirrored (extrusion -z), on
-        /// layer ROAD of colour 3.</summary>
+        /// <summary>Two point blocks, a polyline with a bulge, an arc, a circle, and an unnamed arc and polyline mirrored
+        /// (extrusion -z), on layer ROAD of colour 3.</summary>
         internal static string WriteDrawing()
         {
             string fileName = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".dxf");
@@ -46,6 +46,7 @@ namespace ProData.Tests
                     0, "ARC", 8, "ROAD", 62, 1, 10, 50, 20, 50, 30, 0, 40, 5, 50, 0, 51, 90, 1001, "SCS900", 1000, "A1",
                     0, "CIRCLE", 8, "ROAD", 10, 70, 20, 20, 30, 0, 40, 3, 1001, "SCS900", 1000, "C1",
                     0, "ARC", 8, "ROAD", 10, -1300, 20, 2000, 30, 0, 40, 10, 50, 0, 51, 90, 210, 0, 220, 0, 230, -1,
+                    0, "LWPOLYLINE", 8, "ROAD", 90, 2, 70, 0, 10, 0, 20, 0, 42, 1, 10, -10, 20, 0, 210, 0, 220, 0, 230, -1,
                     0, "ENDSEC", 0, "EOF"));
             return fileName;
         }
@@ -82,7 +83,7 @@ namespace ProData.Tests
             Assert.Equal(new[] { "C1" }, document.GetCircleNames());
 
             List<NativeDxfEntity> lines = Lines(document.GetDxfLineIterator());
-            Assert.Equal(4, lines.Count);
+            Assert.Equal(5, lines.Count);
             NativeDxfPLine pline = new NativeDxfPLine(NativeDxfEntity.getCPtr(lines[0]), false);
             SCS900DxfUnmanagedLib.EnableCache(true);
             SCS900Polyline polyline = SCS900DxfUnmanagedLib.ConvertLine(pline, 0.5);
@@ -104,6 +105,9 @@ namespace ProData.Tests
             SCS900Polyline mirrored = SCS900DxfUnmanagedLib.ConvertLine(new NativeDxfArc(NativeDxfEntity.getCPtr(lines[3]), false), 1.0);
             Assert.Equal(5 * System.Math.PI, mirrored.Length, 9);
             Assert.Equal((1290.0, 2000.0), (mirrored.Boundary.MinLoc.x, mirrored.Boundary.MinLoc.y));
+            SCS900Polyline mirroredPline =
+                SCS900DxfUnmanagedLib.ConvertLine(new NativeDxfPLine(NativeDxfEntity.getCPtr(lines[4]), false), 1.0);
+            Assert.Equal((0.0, 5.0), (mirroredPline.Boundary.MinLoc.y, mirroredPline.Boundary.MaxLoc.y));
 
             List<NativeDxfEntity> near = Lines(document.GetDxfLineIterator(70, 24, 1.5, true));
             Assert.Equal(new[] { NativeDxfEntity.getCPtr(lines[2]) }, near.Select(NativeDxfEntity.getCPtr));
