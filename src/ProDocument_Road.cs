@@ -217,10 +217,10 @@ namespace Brimeto.SCS900.Data.ProData
             switch (lenUnits)
             {
                 case LinearType.Feet:
-                    return true;
+                    return siteUnit == SurveyUnits.UK_International_Feet;
 
                 case LinearType.US_Survey_Feet:
-                    if (siteUnit == SurveyUnits.UK_International_Feet)
+                    if (siteUnit == SurveyUnits.US_Survey_Feet)
                     {
                         return true;
                     }

@@ -267,6 +267,7 @@ namespace ProData.Tests
             Assert.Equal(300.0, alignment.FromCustomString("1+050.000:2", StationFormats.PlusThousand));
             Assert.Equal(240.0, alignment.FromCustomString("240.000:1", StationFormats.Decimal));
             Assert.Equal(-9.99e27, alignment.FromCustomString("240.000:2", StationFormats.Decimal));
+            Assert.Equal(-9.99e27, alignment.FromCustomString("240.000:x", StationFormats.Decimal));
             alignment.StationInterval = 20.0;
             StakeoutSettingArgs.TangentPointMethod.IntValue = 3;
             Assert.Equal(270.0, alignment.GetNextStation(new StationPoint(null, 240.0), false).Station, 9);
@@ -283,7 +284,8 @@ namespace ProData.Tests
             ProDocument document = Open(SaveRoads(context), out List<ProRoadwayPolyline> roadways);
             IGCAlignment alignment = document.SetActiveRoadAlignment(roadways[0], false);
             Assert.Equal(LinearType.InternationalFoot, document.TMUnits);
-            Assert.True(document.CheckTMUnitToSiteUnit(SurveyUnits.Meters));
+            Assert.Equal((false, true, false), (document.CheckTMUnitToSiteUnit(SurveyUnits.Meters),
+                document.CheckTMUnitToSiteUnit(SurveyUnits.UK_International_Feet), document.CheckTMUnitToSiteUnit(SurveyUnits.US_Survey_Feet)));
             Assert.Equal(101.0, roadways[0].GetTangentStations().Keys.Single(p => Math.Round(p.Station, 6) == 150.0).Point.z, 9);
             Assert.Equal((1.0, 0.3048), (Math.Round(document.MetersToTMUnits(0.3048), 12), document.TMUnitsToMeters(1.0)));
             Assert.Equal((100.0, ArcEnd + 50.0), (Math.Round(alignment.StartStationPoint.Station, 9), Math.Round(alignment.EndStationPoint.Station, 6)));
@@ -295,8 +297,9 @@ namespace ProData.Tests
 
             context = new TpContext(1000, App);
             context.UseUserUnit(SurveyUnits.USSurveyFeet);
+            Assert.Equal(0, context.GetTMUnit());
             document = Open(SaveRoads(context), out _);
-            Assert.Equal((true, false), (document.CheckTMUnitToSiteUnit(SurveyUnits.UK_International_Feet), document.CheckTMUnitToSiteUnit(SurveyUnits.US_Survey_Feet)));
+            Assert.Equal((false, true), (document.CheckTMUnitToSiteUnit(SurveyUnits.UK_International_Feet), document.CheckTMUnitToSiteUnit(SurveyUnits.US_Survey_Feet)));
             document.CloseDocument();
         }
     }

@@ -120,6 +120,7 @@ namespace ProData.Tests
             Assert.Equal(-0.02, xs.GetSegmentSlope(lane, 0.0, out double split), 9);
             Assert.Equal(-0.00625, xs.GetSegmentSlope(line.GetPoint(0).Location, line.GetPoint(3).Location, 0.0, out split), 9);
             Assert.Equal(0.00625, split, 9);
+            Assert.Equal(-0.05, xs.GetSegmentSlope(new NLLocation(1080.0, 4998.0, -1.0), new NLLocation(1080.0, 4996.0, -1.1), 0.0, out _), 9);
             Assert.Equal(-9.99e27, xs.GetSegmentSlope(line.GetPoint(0).Location, new NLLocation(1080.0, 5004.5, 99.0), 0.0, out _));
 
             // a segment offset up and square to itself

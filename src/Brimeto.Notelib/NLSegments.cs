@@ -94,7 +94,10 @@ namespace Brimeto.Notelib
             if (OnArc(loc))
             {
                 NLLocation onArc = m_center.Traverse2D(Angle(loc), Radius);
-                return Distance3D(new NLLocation(onArc.x, onArc.y, Point1.z), loc);
+                double from = m_ccw ? Angle(loc) - Angle(Point1) : Angle(Point1) - Angle(loc);
+                double t = (from % (2 * Math.PI) + 2 * Math.PI) % (2 * Math.PI) / Sweep;
+                double z = Point1.IsVerticalValid() && Point2.IsVerticalValid() ? Point1.z + t * (Point2.z - Point1.z) : NLConstants.MissingValue;
+                return Distance3D(new NLLocation(onArc.x, onArc.y, z), loc);
             }
             return Math.Min(Distance3D(Point1, loc), Distance3D(Point2, loc));
         }

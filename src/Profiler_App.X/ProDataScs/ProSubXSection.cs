@@ -245,8 +245,8 @@ namespace Brimeto.SCS900.Data.ProData
 
                 if (ptQuery.IsVisible() && pl.GetVisiblePointCount()==p1.GetVisiblePointCount())
                 {
-                    if(((ProXSectionPoint)p1.GetPoint(idx)).IsNameEqual(pl.GetPoint(idx) as ProXSectionPoint))
-                        return p1.GetPoint(idx);
+                    if(((ProXSectionPoint)p1.GetPoint(p1.GetVisiblePointIndex(pl, idx))).IsNameEqual(pl.GetPoint(idx) as ProXSectionPoint))
+                        return p1.GetPoint(p1.GetVisiblePointIndex(pl, idx));
                 }
 
                 double fD = 0;

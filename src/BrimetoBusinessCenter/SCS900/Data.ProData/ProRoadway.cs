@@ -192,7 +192,7 @@ internal partial class CrossSectionReader
 		double elevation = 0;    // Not used
 		int alignmentId = 0;     // Not used
 		int nHorIndex = 0, nVerIndex = 0;
-		if (0 != P3EngVcAPI.TM_GetHeaderTemplate(designIndex, nPage, 0, nStation,
+		if (0 != P3EngVcAPI.TM_GetHeaderTemplate(designIndex, nPage, designStation, nStation,
 			ref elevation, ref alignmentId, ref nHorIndex, ref nVerIndex, pName))
 		{
 			// We were not able to get this one

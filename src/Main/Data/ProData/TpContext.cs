@@ -251,6 +251,7 @@ namespace Brimeto.SCS900.Data.ProData
                 case TMFormatUnits.LinearType.Meter:
                     return 1;
                 case TMFormatUnits.LinearType.InternationalFoot:
+                case TMFormatUnits.LinearType.USSurveyFoot:
                 case TMFormatUnits.LinearType.FeetAndInches:
                 case TMFormatUnits.LinearType.Inch:
                 case TMFormatUnits.LinearType.USSurveyFeetAndInches:

@@ -523,9 +523,9 @@ namespace Brimeto.SCS900.Data.ProData
 
                 if (((IGCShapeObject)ptQuery).IsVisible() &&
                     queryPolyline.GetVisiblePointCount() == target.GetVisiblePointCount() &&
-                    ((ProXSectionPoint)target.GetPoint(i)).IsNameEqual((ProXSectionPoint)queryPolyline.GetPoint(i)))
+                    ((ProXSectionPoint)target.GetPoint(target.GetVisiblePointIndex(queryPolyline, i))).IsNameEqual((ProXSectionPoint)queryPolyline.GetPoint(i)))
                 {
-                    similarPoint = target.GetPoint(i);
+                    similarPoint = target.GetPoint(target.GetVisiblePointIndex(queryPolyline, i));
                     break;
                 }
 
@@ -618,7 +618,7 @@ namespace Brimeto.SCS900.Data.ProData
                     ((IGCShapeObject)segQuery.Point2).IsVisible() &&
                     polyLine.GetVisiblePointCount() == poly.GetVisiblePointCount())
                 {
-                    IGCSegment seg1 = poly.GetSegment(nPointIndex);
+                    IGCSegment seg1 = poly.GetSegment(poly.GetVisiblePointIndex(polyLine, nPointIndex));
 
                     if (((ProXSectionPoint)seg1.Point1).IsNameEqual((ProXSectionPoint)segQuery.Point1) &&
                         ((ProXSectionPoint)seg1.Point2).IsNameEqual((ProXSectionPoint)segQuery.Point2))
@@ -781,7 +781,7 @@ namespace Brimeto.SCS900.Data.ProData
 
                 if (leftPoint.x < 0 && rightPoint.x <= 0)
                     dSlope = -dSlope;
-                else if (leftPoint.y < 0 && rightPoint.y <= 0)
+                else if (leftPoint.x < dXOrign && rightPoint.x <= dXOrign)
                     dSlope = -dSlope;
             }
 

@@ -55,8 +55,8 @@ internal partial class CrossSectionReader
             }
         }
 
-        bool lastRightSlopeApplied = (tblData.GetSlopes(1).Count() == 0);
-        bool lastLeftSlopeApplied = (tblData.GetSlopes(1).Count() == 0);
+        bool lastRightSlopeApplied = (tblData.GetSlopes(1).Count(s => (int)s.SlopeDirection == 0) == 0);
+        bool lastLeftSlopeApplied = (tblData.GetSlopes(1).Count(s => (int)s.SlopeDirection == 1) == 0);
 
         if (roadSlopes.Count == 0) {
             return true;

@@ -634,9 +634,10 @@ namespace Brimeto.SCS900.Data.ProData
             {
                 offsetStationPt = xSec.GetOffsetLoc(dOffset);
                 dXSectionAngle = xSec.PlanAzimuth;
+                return true;
             }
 
-            return true;
+            return false;
         }
         
         public bool GetStationOffsetOfPoint(NLLocation loc, out StationPoint stationPt, out double dOffset, bool bAllowPastLineEnds)
@@ -793,7 +794,8 @@ namespace Brimeto.SCS900.Data.ProData
             if (indexOfColon >= 0)
             {
                 string s = sFrom.Substring(indexOfColon + 1);
-                iSegmentID = Convert.ToInt32(s);
+                if (int.TryParse(s, out iSegmentID) == false)
+                    return InvalidValue;
                 sFrom = sFrom.Substring(0, sFrom.Length - (s.Length + 1));
             }
 

@@ -258,6 +258,30 @@ namespace Brimeto.SCS900.Data.ProData
         }
 
         /// <summary>
+        /// The index of the visible point that stands among this polyline's visible points where the point
+        /// at the index of the other polyline stands among its own, or -1.
+        /// </summary>
+        public int GetVisiblePointIndex(ProPolyline other, int index)
+        {
+            int visibleBefore = 0;
+            for (int i = 0; i < index; i++)
+            {
+                if (((IGCShapeObject)other.GetPoint(i)).IsVisible())
+                {
+                    visibleBefore++;
+                }
+            }
+            for (int i = 0; i < PointCount; i++)
+            {
+                if (((IGCShapeObject)GetPoint(i)).IsVisible() && visibleBefore-- == 0)
+                {
+                    return i;
+                }
+            }
+            return -1;
+        }
+
+        /// <summary>
         /// The first station of the polyline.  All other stations are offsets from this one.
         /// </summary>
         public double StationOrigin

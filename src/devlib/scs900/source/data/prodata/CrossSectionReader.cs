@@ -172,7 +172,7 @@ namespace Brimeto.SCS900.Data.ProData
             ProDataIPC.PRO_XSECTION_SEGMENT prQuotXsectionSegment = prQuotXsectionSegmentArray[index2];
             NLLocation output1 = new NLLocation(prQuotXsectionSegment.Point2.X, prQuotXsectionSegment.Point2.Y, prQuotXsectionSegment.Point2.Z);
             ProXSectionPoint proXsectionPoint = new ProXSectionPoint(this.Document, output1, prQuotXsectionSegment.Point2.Name, prQuotXsectionSegment.Point2.Station, prQuotXsectionSegment.Point2.Usage);
-            proXsectionPoint.IsHidden = prQuotXsectionPolyline.FirstPoint.TieToGround;
+            proXsectionPoint.IsHidden = prQuotXsectionSegment.Point2.TieToGround;
             output2.AddPoint(proXsectionPoint);
           }
           sectionPolylineList.Add(output2);
