@@ -37,6 +37,7 @@ namespace ProData.Example
                 if (alignment == null)
                 {
                     Console.Error.WriteLine($"cannot activate {roadway}");
+                    document.CloseDocument();
                     return 1;
                 }
                 Console.WriteLine($"  alignment {alignment.FullName}: stations {alignment.StartStationPoint.Station:F3} to {alignment.EndStationPoint.Station:F3}, {alignment.GetNumberOfStationEquations()} station equation(s)");

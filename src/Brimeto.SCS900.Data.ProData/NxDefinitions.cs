@@ -11,7 +11,7 @@ internal sealed class FlagAttribute : Attribute
     public FlagAttribute(bool initialValue)
     {
         this._initialValue = initialValue;
-        this._currentValue = true;
+        this._currentValue = initialValue;
     }
 
     public bool InitialValue { get { return this._initialValue; } }

@@ -363,7 +363,7 @@ public TpPolyseg Append(TpPoint point)
 	  int nRecord=pLine.GetRecord();
 	  
 	  // Check polyline record
-	  if (nRecord <= 0 && P3EngVcAPI.TM_ValidRec(nRecord, 0) != 0)
+	  if (nRecord <= 0 || P3EngVcAPI.TM_ValidRec(nRecord, 0) != 0)
 	  {
 		  m_nError = 4;
 		  return false;
@@ -381,6 +381,7 @@ public TpPolyseg Append(TpPoint point)
 	  }
 	  
 	  // Copy polyseg
+	  Reset();
 	  m_PolysegHeader = new TpPolysegHeader((IntPtr)pHeader);
 	  
 	  return true;

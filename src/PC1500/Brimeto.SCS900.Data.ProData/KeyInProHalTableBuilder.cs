@@ -206,7 +206,7 @@ namespace Brimeto.SCS900.Data.ProData
                     else if (element is HalSegmentCombiningSpiral)
                     {
                         HalSegmentCombiningSpiral halSegmentCombiningSpiral = (HalSegmentCombiningSpiral)element;
-                        HalSegmentArc arc1 = m_elements[i - 1] as HalSegmentArc;
+                        HalSegmentArc arc1 = i > 0 ? m_elements[i - 1] as HalSegmentArc : null;
                         if (arc1 == null)
                         {
                             return false;

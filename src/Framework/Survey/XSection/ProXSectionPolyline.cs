@@ -28,7 +28,7 @@ namespace Brimeto.SCS900.Data.ProData
                 return;
 
             int length = P3EngVcAPI.IndexOfBytes(textBytes, (byte)0) + 1;
-            if (length > 0 && length < textBytes.Length)
+            if (length > 0 && length <= textBytes.Length)
             {
                 m_text = new byte[length];
                 Buffer.BlockCopy(textBytes, 0, m_text, 0, length);

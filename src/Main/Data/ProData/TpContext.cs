@@ -124,7 +124,7 @@ namespace Brimeto.SCS900.Data.ProData
             int numberPolysegs = 0;
             int numberXsections = 0;
 
-            using (FileStream fs = File.Open(fileName, FileMode.Open))
+            using (FileStream fs = File.OpenRead(fileName))
             {
                 using (BinaryReader br = new BinaryReader(fs))
                 {

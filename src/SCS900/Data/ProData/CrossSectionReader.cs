@@ -39,6 +39,12 @@ internal partial class CrossSectionReader
         // open the road project
         if (!((TpContext)GlobalData.RoadContext).OpenXsections(profileIndex, roadIndex))
         {
+            if (horzAlignmentPS != 0)
+                P3EngVcAPI.TM_DeletePolyseg(horzAlignmentPS);
+
+            if (vertAlignmentPS != 0)
+                P3EngVcAPI.TM_DeletePolyseg(vertAlignmentPS);
+
             if (isCurrentRoad)
                 ((TpContext)GlobalData.RoadContext).OpenXsections(currentRoad.Hal, currentRoad.RoadID);
 
@@ -59,6 +65,9 @@ internal partial class CrossSectionReader
         {
             if (horzAlignmentPS != 0)
                 P3EngVcAPI.TM_DeletePolyseg(horzAlignmentPS);
+
+            if (vertAlignmentPS != 0)
+                P3EngVcAPI.TM_DeletePolyseg(vertAlignmentPS);
 
             ((TpContext)GlobalData.RoadContext).CloseXsections();
 
@@ -223,7 +232,10 @@ internal partial class CrossSectionReader
         int verflag = 0;
 
         if (P3EngVcAPI.TM_GetVal(profileAlignment, ref vsphpt, ref verflag, primaryBuffer) != 0)
+        {
+            P3EngVcAPI.TM_DeletePolyseg(horzAlignmentPS);
             return false;
+        }
 
         filename = ((TpContext)GlobalData.RoadContext).TpTextToString(primaryBuffer);
 
@@ -293,6 +305,8 @@ internal partial class CrossSectionReader
 
                 prevNode = node;
             }
+
+            P3EngVcAPI.TM_DeletePolyseg(allocPsTemp);
         }
 
         double pc_x = -9.99E+27;
@@ -402,7 +416,6 @@ internal partial class CrossSectionReader
             nextY = pc_y;
         }
 
-        P3EngVcAPI.TM_DeletePolyseg(allocPsTemp);
         return true;
     }
 

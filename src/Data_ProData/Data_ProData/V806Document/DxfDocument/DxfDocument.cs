@@ -94,14 +94,14 @@ namespace Brimeto.SCS900.Data.DxfData
 			SurveyUnits surveyUnits = (SurveyUnits)Framework.WorkflowArgs.OpenWOWorkflowArgs.SurveyUnit.IntValue;
 			StringBuilder stringBuilder = new StringBuilder(1024);
 			StringBuilder stringBuilder2 = new StringBuilder(1024);
-			SCS900DxfUnmanaged.NativeDxfObjectIterator nativeDxfObjectIterator = new SCS900DxfUnmanaged.NativeDxfObjectIterator(m_DxfDoc, false);
+			using SCS900DxfUnmanaged.NativeDxfObjectIterator nativeDxfObjectIterator = new SCS900DxfUnmanaged.NativeDxfObjectIterator(m_DxfDoc, false);
 			nativeDxfObjectIterator.StartIterate();
 			SCS900DxfUnmanaged.NativeDxfEntity nativeDxfEntity = nativeDxfObjectIterator.Iterate();
 			while (nativeDxfEntity != null)
 			{
 				stringBuilder.Length = 0;
 				stringBuilder2.Length = 0;
-				SCS900DxfUnmanaged.NativeDxfLocation nativeDxfLocation = new SCS900DxfUnmanaged.NativeDxfLocation();
+				using SCS900DxfUnmanaged.NativeDxfLocation nativeDxfLocation = new SCS900DxfUnmanaged.NativeDxfLocation();
 				if (m_DxfDoc.GetDxfPointBlock(nativeDxfEntity, stringBuilder, stringBuilder2, nativeDxfLocation))
 				{
 					nativeDxfLocation.GetPosition(out var x, out var y, out var z);

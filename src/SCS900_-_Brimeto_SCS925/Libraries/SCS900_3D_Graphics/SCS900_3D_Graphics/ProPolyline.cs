@@ -157,7 +157,7 @@ namespace Brimeto.SCS900.Data.ProData
         {
             get
             {
-                return m_segments.Count + 1;
+                return m_segments.Count == 0 ? 0 : m_segments.Count + 1;
             }
         }
 
@@ -218,6 +218,11 @@ namespace Brimeto.SCS900.Data.ProData
         public void RemoveSegmentAt(int at)
         {
             m_segments.RemoveAt(at);
+            m_boundary = null;
+            foreach (ProSegment segment in m_segments)
+            {
+                m_boundary = m_boundary == null ? new NLBoundary(segment.Point1.Location, segment.Point2.Location) : new NLBoundary(m_boundary, segment.Point2.Location);
+            }
         }
 
         internal ProPoint GetProPoint(int i)

@@ -379,6 +379,7 @@ namespace Brimeto.SCS900.Data.ProData
                     switch (segment.segType)
                     {
                         case 1:
+                            P3EngVcAPI.TM_DeletePolyseg(piPolyseg);
                             return false;
 
                         case 2:
@@ -748,6 +749,9 @@ namespace Brimeto.SCS900.Data.ProData
             }
 
             {
+                valLengthTable.RemoveAll();
+                valRadiusTable.RemoveAll();
+
                 Brimeto.SCS900.UI.IElementTable<IValElement> valTable;
                 if (m_valSymParabolaMethod == ValSymParabolaMethods.VAL_SYM_PARA_METHOD_LENGTH)
                 {
@@ -758,7 +762,6 @@ namespace Brimeto.SCS900.Data.ProData
                     valTable = valRadiusTable;
                 }
 
-                valTable.RemoveAll();
                 if (valElementList.Count == 0)
                 {
                     valTable.AddElement(new ValPOBElement(0.0, 0.0));
