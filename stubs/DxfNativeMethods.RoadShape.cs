@@ -1,7 +1,7 @@
 // DxfNativeMethods, road part: stand-in for the road-template calls that the maker's native DXF library
 // (SCS900DxfUnmanaged native DLL) exports for the road engine: NativeRoadShape_* (template shapes: nodes with
-// offset and elevation, slopes, insertion into a road's template) and zq (SCS900DxfUnmanagedLib.SaveProToFile).
-// They are not DXF work: they hand on to the road engine stand-in (P3EngVcAPI): zq to TMO_SaveProToFile; the shapes
+// offset and elevation, slopes, insertion into a road's template) and SaveProToFile (of SCS900DxfUnmanagedLib).
+// They are not DXF work: they hand on to the road engine stand-in (P3EngVcAPI): SaveProToFile to TMO_SaveProToFile; the shapes
 // to the road's templates and their shapes (told in P3EngVcAPI.Templates.cs).
 //
 // A NativeRoadShape (in the handle table of DxfNativeMethods.cs) is a shape being edited for a side (0 left, 1 right)
@@ -37,7 +37,7 @@ internal static partial class DxfNativeMethods
         internal void Keep() => Saved = Shape.Copy();
     }
 
-    internal static bool zq(string projectPath, string designName, string proFileName, string roadName)
+    internal static bool SaveProToFile(string projectPath, string designName, string proFileName, string roadName)
         => P3EngVcAPI.TMO_SaveProToFile(projectPath, designName, proFileName, roadName) == 0;
 
     internal static IntPtr new_NativeRoadShape(int roadIndex, int sideOfTemplate, int use)

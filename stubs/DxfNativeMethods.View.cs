@@ -1,5 +1,5 @@
 // DxfNativeMethods, view part: stand-in for the view transform of the maker's native DXF library (SCS900DxfUnmanaged
-// native DLL): NativeTransformer_* and NativeDxfEntity.IsInView (rz). Three spaces:
+// native DLL): NativeTransformer_* and NativeDxfEntity_IsInView. Three spaces:
 //  - world: drawing units (x, y) as the entities hold them; z is carried through where a location goes in and out.
 //  - view: world after the mirror flags: MirrorX(true) negates x, MirrorY(true) negates y (each is its own inverse).
 //    NativeDxfExtents given to the transformer (IsInView, ViewToDevice, ZoomRect) are view boxes; ResetView's limits
@@ -170,7 +170,7 @@ internal static partial class DxfNativeMethods
         With<View, Ext, bool>(self, extents, (v, x) => !x.Empty && v.Meets(x.L, x.R, x.B, x.T));
 
     // NativeDxfEntity.IsInView: does the entity's plan box (world; the transform is the identity) meet the view?
-    internal static bool rz(IntPtr self, IntPtr transformer, IntPtr dxfTransform) => With<Ent, View, bool>(self, transformer, (e, v) =>
+    internal static bool NativeDxfEntity_IsInView(IntPtr self, IntPtr transformer, IntPtr dxfTransform) => With<Ent, View, bool>(self, transformer, (e, v) =>
     {
         var x = new Ext();
         if (!AddBox(e, x)) return false;

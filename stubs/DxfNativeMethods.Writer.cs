@@ -1,6 +1,6 @@
 // DxfNativeMethods, writer part: stand-in for the writing side of the maker's native DXF library (SCS900DxfUnmanaged
 // native DLL): NativeWorkToDXFWriter_* (the host's work, as points, point blocks, polylines, arcs, circles and layers,
-// into an in-memory NativeDxfFile) and NativeDxfWriter (xg, xh, xi: a NativeDxfFile to an ASCII DXF file).
+// into an in-memory NativeDxfFile) and NativeDxfWriter (a NativeDxfFile to an ASCII DXF file).
 //  - StartConversion(unit, precision, file) binds the writer to the file and sets the file's unit (the $INSUNITS code,
 //    as SetDocUnit) and the decimals of the reals WriteToFile writes (negative: as many as a round trip needs). Until
 //    then, or once the file is deleted, every call returns false (AddLayerToDxf: null).
@@ -113,14 +113,14 @@ internal static partial class DxfNativeMethods
         Put(self, layer, f => radius > 0 ? new Circle { C = new V(cx, cy, cz), R = radius, Name = name ?? "" } : null);
 
     // ---- NativeDxfWriter
-    internal static IntPtr xg(IntPtr dxfFile, string fileName, bool bBinary, bool bIsXNorthing)
+    internal static IntPtr new_NativeDxfWriter(IntPtr dxfFile, string fileName, bool bBinary, bool bIsXNorthing)
     {
         lock (Gate) return H(new DxfWriter { F = Get<FileData>(dxfFile), Path = fileName, Binary = bBinary, XNorthing = bIsXNorthing });
     }
 
-    internal static void xh(IntPtr self) => Delete<DxfWriter>(self);
+    internal static void delete_NativeDxfWriter(IntPtr self) => Delete<DxfWriter>(self);
 
-    internal static int xi(IntPtr self)
+    internal static int NativeDxfWriter_WriteToFile(IntPtr self)
     {
         string text, path;
         lock (Gate)

@@ -1,7 +1,7 @@
 // DxfNativeMethods: managed stand-in for the maker's native DXF library (the SCS900DxfUnmanaged native DLL behind the
 // SWIG wrappers in namespace SCS900DxfUnmanaged), which cannot be had. It declares every function the wrappers call,
 // with the call sites' signatures, in the global namespace (NativeTransformer.cs calls global::DxfNativeMethods).
-// The road-template calls (NativeRoadShape_*, zq) are in DxfNativeMethods.RoadShape.cs, the writing side (and the
+// The road-template calls (NativeRoadShape_*, SaveProToFile) are in DxfNativeMethods.RoadShape.cs, the writing side (and the
 // surface export) in DxfNativeMethods.Writer.cs, the view transform in DxfNativeMethods.View.cs.
 //
 // In memory, each behind an IntPtr handle: drawings (NativeDxfFile: layer table, block definitions, model-space
@@ -10,12 +10,12 @@
 //    first handed out; handles come from a counter and are never reused, so an entity keeps its handle while its file
 //    lives. Deleting an unknown or stale handle, or an object a container owns (an entity or layer of a file, a
 //    3DFACE corner), does nothing. Deleting a file frees its layers, blocks and entities (AddEntity ones too).
-//  - Upcasts (zr, zs, zt, *_SWIGUpcast) are identity, 0 -> 0: an entity has one handle for all of its types.
+//  - Upcasts (*_SWIGUpcast) are identity, 0 -> 0: an entity has one handle for all of its types.
 //  - A string returned as IntPtr is a NUL-terminated UTF-16 buffer (Marshal.StringToHGlobalUni) owned by its object,
 //    one per string slot, replaced when the value changes and freed with the object. StringBuilder outputs are
 //    cleared, then written, only when the call returns true.
 //  - A location that cannot be given (bad handle, vertex out of range) is a fresh one holding the missing value
-//    -9.99e27, never 0; Invalidate (ow) sets x, y, z to it. A default location is 0,0,0.
+//    -9.99e27, never 0; Invalidate sets x, y, z to it. A default location is 0,0,0.
 //  - Drawing units throughout. Polylines, arcs, circles, text and inserts keep OCS data and their extrusion
 //    (210/220/230); Wcs getters apply the DXF arbitrary-axis algorithm. POINT, LINE, 3DFACE and 3D polylines are WCS.
 //    Angles are degrees as DXF stores them; arcs run counter-clockwise about the extrusion from start to end. An arc's
@@ -38,7 +38,7 @@
 //    256 = BYLAYER; 0 = BYBLOCK kept). An entity made by new_* has a private layer "0" (colour 7) until AddEntity.
 //    SetLayer on an entity of a file attaches that file's layer of the same name, creating it like the given one.
 //  - Doc unit: the DXF $INSUNITS code (0 unitless, 1 inch, 2 foot, 4 mm, 5 cm, 6 m, ...), also for SetDocUnit.
-//  - ReadDXF (wn): 0 ok; 1 file missing or unreadable; 2 not an ASCII DXF (a group code that is not an integer, or no
+//  - ReadDXF: 0 ok; 1 file missing or unreadable; 2 not an ASCII DXF (a group code that is not an integer, or no
 //    SECTION); 3 bad reader or file handle; 4 binary DXF (not read here). It reads HEADER $INSUNITS, TABLES/LAYER,
 //    BLOCKS (kept), and POINT, LINE, LWPOLYLINE, POLYLINE/VERTEX/SEQEND (meshes and spline frame points skipped),
 //    ARC, CIRCLE, TEXT, 3DFACE, INSERT/ATTRIB/SEQEND; other entities are skipped. UTF-8 (else Latin-1), \U+XXXX
@@ -690,20 +690,20 @@ internal static partial class DxfNativeMethods
     // ================================================================ functions
 
     // ---- NativeDxfReader
-    internal static IntPtr wl(bool bIsXNorthing) => New(new Reader { XNorthing = bIsXNorthing });
-    internal static void wm(IntPtr self) => Delete<Reader>(self);
-    internal static void wo(IntPtr self) => Do<Reader>(self, r => r.NoAttribs = true);
+    internal static IntPtr new_NativeDxfReader(bool bIsXNorthing) => New(new Reader { XNorthing = bIsXNorthing });
+    internal static void delete_NativeDxfReader(IntPtr self) => Delete<Reader>(self);
+    internal static void NativeDxfReader_IgnoreAttributes(IntPtr self) => Do<Reader>(self, r => r.NoAttribs = true);
 
     // ---- NativeClosedAreaDxfReader: the same reader keeping only closed areas
-    internal static IntPtr wp(bool bIsXNorthing) => New(new Reader { XNorthing = bIsXNorthing, ClosedOnly = true });
-    internal static IntPtr wq() => wp(false);
-    internal static void wr(IntPtr self) => Delete<Reader>(self);
-    internal static uint ws(IntPtr self, string fileName, IntPtr dxfFile) => wn(self, fileName, dxfFile);
-    internal static void wt(IntPtr self) => wo(self);
+    internal static IntPtr new_NativeClosedAreaDxfReader__SWIG_0(bool bIsXNorthing) => New(new Reader { XNorthing = bIsXNorthing, ClosedOnly = true });
+    internal static IntPtr new_NativeClosedAreaDxfReader__SWIG_1() => new_NativeClosedAreaDxfReader__SWIG_0(false);
+    internal static void delete_NativeClosedAreaDxfReader(IntPtr self) => Delete<Reader>(self);
+    internal static uint NativeClosedAreaDxfReader_ReadDXF(IntPtr self, string fileName, IntPtr dxfFile) => NativeDxfReader_ReadDXF(self, fileName, dxfFile);
+    internal static void NativeClosedAreaDxfReader_IgnoreAttributes(IntPtr self) => NativeDxfReader_IgnoreAttributes(self);
 
     static bool IsArea(Ent e) => e.Kind == RecType.Circle || e is PLine p && p.Vx.Count > 2 && (p.Closed || p.Vx[0].P == p.Vx[^1].P);
 
-    internal static uint wn(IntPtr self, string fileName, IntPtr dxfFile)
+    internal static uint NativeDxfReader_ReadDXF(IntPtr self, string fileName, IntPtr dxfFile)
     {
         uint code = Parser.Load(fileName, out var pairs); // the file is read outside the lock
         if (code != ReadOk) return code;
@@ -799,32 +799,32 @@ internal static partial class DxfNativeMethods
     internal static IntPtr NativeDxfLineIterator_Iterate(IntPtr self) => With<Iter, IntPtr>(self, it => H(it.Next()));
 
     // ---- NativeDxfLocation
-    internal static IntPtr oq(double x, double y, double z) => New(new Loc { P = new V(x, y, z) });
-    internal static IntPtr os() => New(new Loc());
-    internal static IntPtr ot(IntPtr src) { lock (Gate) return H(new Loc { P = Get<Loc>(src)?.P ?? default }); }
-    internal static void ou(IntPtr self, double x, double y, double z) => Do<Loc>(self, l => l.P = new V(x, y, z));
-    internal static void ov(IntPtr self, IntPtr src) => Do<Loc, Loc>(self, src, (l, s) => l.P = s.P);
-    internal static void ow(IntPtr self) => Do<Loc>(self, l => l.P = MissingV);
-    internal static void ox(IntPtr self, out double x, out double y, out double z) { var p = With<Loc, V>(self, l => l.P, MissingV); (x, y, z) = (p.X, p.Y, p.Z); }
-    internal static void oy(IntPtr self) => Delete<Loc>(self);
+    internal static IntPtr new_NativeDxfLocation__SWIG_0(double x, double y, double z) => New(new Loc { P = new V(x, y, z) });
+    internal static IntPtr new_NativeDxfLocation__SWIG_1() => New(new Loc());
+    internal static IntPtr new_NativeDxfLocation__SWIG_2(IntPtr src) { lock (Gate) return H(new Loc { P = Get<Loc>(src)?.P ?? default }); }
+    internal static void NativeDxfLocation_SetLocation__SWIG_0(IntPtr self, double x, double y, double z) => Do<Loc>(self, l => l.P = new V(x, y, z));
+    internal static void NativeDxfLocation_SetLocation__SWIG_1(IntPtr self, IntPtr src) => Do<Loc, Loc>(self, src, (l, s) => l.P = s.P);
+    internal static void NativeDxfLocation_Invalidate(IntPtr self) => Do<Loc>(self, l => l.P = MissingV);
+    internal static void NativeDxfLocation_GetPosition(IntPtr self, out double x, out double y, out double z) { var p = With<Loc, V>(self, l => l.P, MissingV); (x, y, z) = (p.X, p.Y, p.Z); }
+    internal static void delete_NativeDxfLocation(IntPtr self) => Delete<Loc>(self);
 
     // ---- NativeDxfEntity (base handle = derived handle)
-    internal static IntPtr zr(IntPtr p) => p;
-    internal static IntPtr zs(IntPtr p) => p;
-    internal static IntPtr zt(IntPtr p) => p;
+    internal static IntPtr NativeDxfPLine_SWIGUpcast(IntPtr p) => p;
+    internal static IntPtr NativeDxfPoint_SWIGUpcast(IntPtr p) => p;
+    internal static IntPtr NativeDxfText_SWIGUpcast(IntPtr p) => p;
     internal static IntPtr NativeDxfArc_SWIGUpcast(IntPtr p) => p;
     internal static IntPtr NativeDxfCircle_SWIGUpcast(IntPtr p) => p;
     internal static IntPtr NativeDxf3dFace_SWIGUpcast(IntPtr p) => p;
 
-    internal static IntPtr sb(IntPtr self) => With<Ent, IntPtr>(self, e => H(e.Layer));
-    internal static int sc(IntPtr self) => With<Ent, int>(self, e => (int)e.Kind);
-    internal static int sd(IntPtr self) => With<Ent, int>(self, e => e.Color, 7); // not 256: the wrapper would ask a missing layer
-    internal static void se(IntPtr self, int color) => Do<Ent>(self, e => e.Color = color);
+    internal static IntPtr NativeDxfEntity_GetLayer(IntPtr self) => With<Ent, IntPtr>(self, e => H(e.Layer));
+    internal static int NativeDxfEntity_GetRecType(IntPtr self) => With<Ent, int>(self, e => (int)e.Kind);
+    internal static int NativeDxfEntity_GetColorIndex(IntPtr self) => With<Ent, int>(self, e => e.Color, 7); // not 256: the wrapper would ask a missing layer
+    internal static void NativeDxfEntity_SetColor(IntPtr self, int color) => Do<Ent>(self, e => e.Color = color);
 
-    internal static void sa(IntPtr self, IntPtr layer) => Do<Ent, Layer>(self, layer, (e, l) => e.Layer = e.Doc != null && l.Doc != e.Doc ? e.Doc.LayerFor(l.Name, l) : l);
+    internal static void NativeDxfEntity_SetLayer(IntPtr self, IntPtr layer) => Do<Ent, Layer>(self, layer, (e, l) => e.Layer = e.Doc != null && l.Doc != e.Doc ? e.Doc.LayerFor(l.Name, l) : l);
 
     // GetExtents: widens the extents by the entity's plan box (every transform is the identity).
-    internal static bool ry(IntPtr self, IntPtr extents, IntPtr dxfTransform) => With<Ent, Ext, bool>(self, extents, AddBox);
+    internal static bool NativeDxfEntity_GetExtents(IntPtr self, IntPtr extents, IntPtr dxfTransform) => With<Ent, Ext, bool>(self, extents, AddBox);
 
     // Widens x by the entity's plan box; false when the entity has no geometry.
     static bool AddBox(Ent e, Ext x)
@@ -837,24 +837,24 @@ internal static partial class DxfNativeMethods
     static IntPtr NameOf(IntPtr self) => With<Ent, IntPtr>(self, e => e.Pin(0, e.Name));
 
     // ---- NativeDxfPoint
-    internal static IntPtr sv() => NewFree(new Point());
-    internal static void sy(IntPtr self) => Delete<Point>(self);
-    internal static IntPtr sw(IntPtr self) => LocOf<Point>(self, p => p.P);
-    internal static void sx(IntPtr self, IntPtr loc) => Do<Point, Loc>(self, loc, (p, l) => p.P = l.P);
+    internal static IntPtr new_NativeDxfPoint() => NewFree(new Point());
+    internal static void delete_NativeDxfPoint(IntPtr self) => Delete<Point>(self);
+    internal static IntPtr NativeDxfPoint_GetLocation(IntPtr self) => LocOf<Point>(self, p => p.P);
+    internal static void NativeDxfPoint_SetLocation(IntPtr self, IntPtr loc) => Do<Point, Loc>(self, loc, (p, l) => p.P = l.P);
 
     // ---- NativeDxfPLine
-    internal static IntPtr sk() => NewFree(new PLine());
-    internal static void sl(IntPtr self) => Delete<PLine>(self);
-    internal static IntPtr sm(IntPtr self, int i) => LocOf<PLine>(self, p => i >= 0 && i < p.Vx.Count ? Wcs(p.N, p.Vx[i].P) : MissingV);
-    internal static void sn(IntPtr self, out double dBulge, int i) => dBulge = With<PLine, double>(self, p => i >= 0 && i < p.Vx.Count ? (p.N.Z < 0 ? -p.Vx[i].B : p.Vx[i].B) : 0);
-    internal static IntPtr so(IntPtr self) => NameOf(self);
-    internal static bool sp(IntPtr self, int i) => With<PLine, bool>(self, p => i >= 0 && i < p.Vx.Count && p.Vx[i].B != 0);
-    internal static int sr(IntPtr self) => With<PLine, int>(self, p => p.Vx.Count);
-    internal static void st(IntPtr self, bool bClosed) => Do<PLine>(self, p => p.Closed = bClosed);
-    internal static bool su(IntPtr self) => With<PLine, bool>(self, p => p.Closed);
+    internal static IntPtr new_NativeDxfPLine() => NewFree(new PLine());
+    internal static void delete_NativeDxfPLine(IntPtr self) => Delete<PLine>(self);
+    internal static IntPtr NativeDxfPLine_GetVertexWcsLoc(IntPtr self, int i) => LocOf<PLine>(self, p => i >= 0 && i < p.Vx.Count ? Wcs(p.N, p.Vx[i].P) : MissingV);
+    internal static void NativeDxfPLine_GetBulge(IntPtr self, out double dBulge, int i) => dBulge = With<PLine, double>(self, p => i >= 0 && i < p.Vx.Count ? (p.N.Z < 0 ? -p.Vx[i].B : p.Vx[i].B) : 0);
+    internal static IntPtr NativeDxfPLine_GetName(IntPtr self) => NameOf(self);
+    internal static bool NativeDxfPLine_HasBulge(IntPtr self, int i) => With<PLine, bool>(self, p => i >= 0 && i < p.Vx.Count && p.Vx[i].B != 0);
+    internal static int NativeDxfPLine_GetVertexCount(IntPtr self) => With<PLine, int>(self, p => p.Vx.Count);
+    internal static void NativeDxfPLine_SetClosed(IntPtr self, bool bClosed) => Do<PLine>(self, p => p.Closed = bClosed);
+    internal static bool NativeDxfPLine_IsClosed(IntPtr self) => With<PLine, bool>(self, p => p.Closed);
 
     // GetBulgeAsOcsArc: fills the caller's arc with segment i's arc (OCS centre, radius, angles, the pline's extrusion).
-    internal static bool sq(IntPtr self, int iVertex, IntPtr arc) => With<PLine, Arc, bool>(self, arc, (p, a) =>
+    internal static bool NativeDxfPLine_GetBulgeAsOcsArc(IntPtr self, int iVertex, IntPtr arc) => With<PLine, Arc, bool>(self, arc, (p, a) =>
     {
         if (!p.BulgeArc(iVertex, out var c, out var r, out var a0, out var a1)) return false;
         (a.C, a.R, a.A0, a.A1, a.N) = (c, r, a0, a1, p.N);
@@ -862,14 +862,14 @@ internal static partial class DxfNativeMethods
     });
 
     // SetOcsVertices: copies the buffer's OCS vertices and bulges (the buffer stays the caller's).
-    internal static void ss(IntPtr self, IntPtr buffer) => Do<PLine, Buf>(self, buffer, (p, b) => { p.Vx.Clear(); p.Vx.AddRange(b.Vx); });
+    internal static void NativeDxfPLine_SetOcsVertices(IntPtr self, IntPtr buffer) => Do<PLine, Buf>(self, buffer, (p, b) => { p.Vx.Clear(); p.Vx.AddRange(b.Vx); });
 
     // ---- NativeDxf3dVertexBuffer
-    internal static IntPtr sf() => New(new Buf());
-    internal static void sg(IntPtr self) => Delete<Buf>(self);
-    internal static void sh(IntPtr self, double x, double y, double z, double dBulge) => Do<Buf>(self, b => b.Vx.Add(new Vx(new V(x, y, z), dBulge)));
-    internal static void si(IntPtr self) => Do<Buf>(self, b => b.Vx.Clear());
-    internal static bool sj(IntPtr self) => With<Buf, bool>(self, b => b.Vx.Count > 2 && b.Vx[0].P == b.Vx[^1].P); // first vertex repeated last
+    internal static IntPtr new_NativeDxf3dVertexBuffer() => New(new Buf());
+    internal static void delete_NativeDxf3dVertexBuffer(IntPtr self) => Delete<Buf>(self);
+    internal static void NativeDxf3dVertexBuffer_AddVertex(IntPtr self, double x, double y, double z, double dBulge) => Do<Buf>(self, b => b.Vx.Add(new Vx(new V(x, y, z), dBulge)));
+    internal static void NativeDxf3dVertexBuffer_RemoveAll(IntPtr self) => Do<Buf>(self, b => b.Vx.Clear());
+    internal static bool NativeDxf3dVertexBuffer_IsClosed(IntPtr self) => With<Buf, bool>(self, b => b.Vx.Count > 2 && b.Vx[0].P == b.Vx[^1].P); // first vertex repeated last
 
     // ---- NativeDxfArc
     internal static IntPtr new_NativeDxfArc() => NewFree(new Arc());
@@ -896,30 +896,30 @@ internal static partial class DxfNativeMethods
     internal static void NativeDxfCircle_GetRadius(IntPtr self, out double dRadius) => dRadius = With<Circle, double>(self, c => c.R);
 
     // ---- NativeDxfText (locations, angles and flags as the DXF stores them: OCS, degrees, 71 bit 2 backward, bit 4 upside down)
-    internal static IntPtr sz() => NewFree(new Text());
-    internal static void ta(IntPtr self) => Delete<Text>(self);
-    internal static IntPtr tb(IntPtr self) => LocOf<Text>(self, t => t.Ins);
-    internal static void tc(IntPtr self, IntPtr loc) => Do<Text, Loc>(self, loc, (t, l) => t.Ins = l.P);
-    internal static IntPtr td(IntPtr self) => LocOf<Text>(self, t => t.Align);
-    internal static void te(IntPtr self, IntPtr loc) => Do<Text, Loc>(self, loc, (t, l) => t.Align = l.P);
-    internal static void tf(IntPtr self, double v) => Do<Text>(self, t => t.Height = v);
-    internal static void tg(IntPtr self, double v) => Do<Text>(self, t => t.Angle = v);
-    internal static void th(IntPtr self, double v) => Do<Text>(self, t => t.XScale = v);
-    internal static void ti(IntPtr self, double v) => Do<Text>(self, t => t.Oblique = v);
-    internal static bool tj(IntPtr self) => With<Text, bool>(self, t => (t.Flags & 2) != 0);
-    internal static void tk(IntPtr self, bool on) => Do<Text>(self, t => t.Flag(2, on));
-    internal static bool tl(IntPtr self) => With<Text, bool>(self, t => (t.Flags & 4) != 0);
-    internal static void tm(IntPtr self, bool on) => Do<Text>(self, t => t.Flag(4, on));
-    internal static IntPtr tn(IntPtr self) => With<Text, IntPtr>(self, t => t.Pin(1, t.Str));
-    internal static void to(IntPtr self, string text) => Do<Text>(self, t => t.Str = text ?? "");
-    internal static int tp(IntPtr self) => With<Text, int>(self, t => t.VAlign);
-    internal static void tq(IntPtr self, int v) => Do<Text>(self, t => t.VAlign = v);
-    internal static int tr(IntPtr self) => With<Text, int>(self, t => t.HAlign);
-    internal static void ts(IntPtr self, int v) => Do<Text>(self, t => t.HAlign = v);
-    internal static void tt(IntPtr self, out double v) => v = With<Text, double>(self, t => t.Oblique);
-    internal static void tu(IntPtr self, out double v) => v = With<Text, double>(self, t => t.XScale);
-    internal static void tv(IntPtr self, out double v) => v = With<Text, double>(self, t => t.Height);
-    internal static void tw(IntPtr self, out double v) => v = With<Text, double>(self, t => t.Angle);
+    internal static IntPtr new_NativeDxfText() => NewFree(new Text());
+    internal static void delete_NativeDxfText(IntPtr self) => Delete<Text>(self);
+    internal static IntPtr NativeDxfText_GetInsertionLoc(IntPtr self) => LocOf<Text>(self, t => t.Ins);
+    internal static void NativeDxfText_SetInsertionLoc(IntPtr self, IntPtr loc) => Do<Text, Loc>(self, loc, (t, l) => t.Ins = l.P);
+    internal static IntPtr NativeDxfText_GetAlignmentLoc(IntPtr self) => LocOf<Text>(self, t => t.Align);
+    internal static void NativeDxfText_SetAlignmentLoc(IntPtr self, IntPtr loc) => Do<Text, Loc>(self, loc, (t, l) => t.Align = l.P);
+    internal static void NativeDxfText_SetHeight(IntPtr self, double v) => Do<Text>(self, t => t.Height = v);
+    internal static void NativeDxfText_SetAngle(IntPtr self, double v) => Do<Text>(self, t => t.Angle = v);
+    internal static void NativeDxfText_SetXScale(IntPtr self, double v) => Do<Text>(self, t => t.XScale = v);
+    internal static void NativeDxfText_SetObliqueAngle(IntPtr self, double v) => Do<Text>(self, t => t.Oblique = v);
+    internal static bool NativeDxfText_IsBackward(IntPtr self) => With<Text, bool>(self, t => (t.Flags & 2) != 0);
+    internal static void NativeDxfText_SetIsBackward(IntPtr self, bool on) => Do<Text>(self, t => t.Flag(2, on));
+    internal static bool NativeDxfText_IsUpsideDown(IntPtr self) => With<Text, bool>(self, t => (t.Flags & 4) != 0);
+    internal static void NativeDxfText_SetIsUpsideDown(IntPtr self, bool on) => Do<Text>(self, t => t.Flag(4, on));
+    internal static IntPtr NativeDxfText_GetText(IntPtr self) => With<Text, IntPtr>(self, t => t.Pin(1, t.Str));
+    internal static void NativeDxfText_SetText(IntPtr self, string text) => Do<Text>(self, t => t.Str = text ?? "");
+    internal static int NativeDxfText_GetVerticalAlignment(IntPtr self) => With<Text, int>(self, t => t.VAlign);
+    internal static void NativeDxfText_SetVerticalAlignment(IntPtr self, int v) => Do<Text>(self, t => t.VAlign = v);
+    internal static int NativeDxfText_GetHorizontalAlignment(IntPtr self) => With<Text, int>(self, t => t.HAlign);
+    internal static void NativeDxfText_SetHorizontalAlignment(IntPtr self, int v) => Do<Text>(self, t => t.HAlign = v);
+    internal static void NativeDxfText_GetObliqueAngle(IntPtr self, out double v) => v = With<Text, double>(self, t => t.Oblique);
+    internal static void NativeDxfText_GetXScale(IntPtr self, out double v) => v = With<Text, double>(self, t => t.XScale);
+    internal static void NativeDxfText_GetHeight(IntPtr self, out double v) => v = With<Text, double>(self, t => t.Height);
+    internal static void NativeDxfText_GetAngle(IntPtr self, out double v) => v = With<Text, double>(self, t => t.Angle);
 
     // ---- NativeDxf3dFace (corner getters hand out the face's own corner: writes through it change the face)
     internal static IntPtr new_NativeDxf3dFace() => NewFree(new Face());
@@ -946,29 +946,29 @@ internal static partial class DxfNativeMethods
     internal static bool NativeDxfLayer_m_bFrozen_get(IntPtr self) => With<Layer, bool>(self, l => l.Frozen);
 
     // ---- NativeDxfExtents: constructor and SetExtents take top, bottom, left, right; GetExtent gives left, top, right, bottom
-    internal static IntPtr pp() => New(new Ext());
-    internal static IntPtr pq(double top, double bottom, double left, double right) { var x = new Ext(); x.Set(top, bottom, left, right); return New(x); }
-    internal static IntPtr pr(IntPtr src) { lock (Gate) { var s = Get<Ext>(src); return H(s == null ? new Ext() : new Ext { Empty = s.Empty, L = s.L, R = s.R, B = s.B, T = s.T }); } }
-    internal static IntPtr ps(IntPtr self) => LocOf<Ext>(self, x => x.Corner(x.L, x.T));
-    internal static IntPtr pu(IntPtr self) => LocOf<Ext>(self, x => x.Corner(x.R, x.T));
-    internal static IntPtr pv(IntPtr self) => LocOf<Ext>(self, x => x.Corner(x.L, x.B));
-    internal static IntPtr pw(IntPtr self) => LocOf<Ext>(self, x => x.Corner(x.R, x.B));
-    internal static void px(IntPtr self, double top, double bottom, double left, double right) => Do<Ext>(self, x => x.Set(top, bottom, left, right));
-    internal static void py(IntPtr self, IntPtr other) => Do<Ext, Ext>(self, other, (x, o) => { if (!o.Empty) { x.Add(o.L, o.B); x.Add(o.R, o.T); } });
-    internal static void pz(IntPtr self, IntPtr loc) => Do<Ext, Loc>(self, loc, (x, l) => x.Add(l.P.X, l.P.Y));
-    internal static void qa(IntPtr self, double x, double y, double z) => Do<Ext>(self, e => e.Add(x, y));
-    internal static void qb(IntPtr self, double dValue) => Do<Ext>(self, x => x.Grow(dValue, dValue));
-    internal static void qc(IntPtr self, double dX, double dY) => Do<Ext>(self, x => x.Grow(Math.Max(0, (dX - (x.R - x.L)) / 2), Math.Max(0, (dY - (x.T - x.B)) / 2))); // at least dX wide, dY high
-    internal static void qd(IntPtr self, double dX, double dY) => Do<Ext>(self, x => x.Grow(dX, dY));
-    internal static void qe(IntPtr self, double dX, double dY) => Do<Ext>(self, x => x.Grow(-dX, -dY));
-    internal static bool qg(IntPtr self, double dx, double dy) => With<Ext, bool>(self, x => x.Within(dx, dy, 0, 0));
-    internal static bool qh(IntPtr self, IntPtr loc) => qj(self, loc, 0, 0);
-    internal static bool qi(IntPtr self, IntPtr loc, double fudge) => qj(self, loc, fudge, fudge);
-    internal static bool qj(IntPtr self, IntPtr loc, double tx, double ty) => With<Ext, Loc, bool>(self, loc, (x, l) => x.Within(l.P.X, l.P.Y, tx, ty)); // tolerances in x and y
-    internal static bool qk(IntPtr self) => With<Ext, bool>(self, x => x.Empty, true);
-    internal static void ql(IntPtr self) => Delete<Ext>(self);
+    internal static IntPtr new_NativeDxfExtents__SWIG_0() => New(new Ext());
+    internal static IntPtr new_NativeDxfExtents__SWIG_1(double top, double bottom, double left, double right) { var x = new Ext(); x.Set(top, bottom, left, right); return New(x); }
+    internal static IntPtr new_NativeDxfExtents__SWIG_2(IntPtr src) { lock (Gate) { var s = Get<Ext>(src); return H(s == null ? new Ext() : new Ext { Empty = s.Empty, L = s.L, R = s.R, B = s.B, T = s.T }); } }
+    internal static IntPtr NativeDxfExtents_GetTopLeft(IntPtr self) => LocOf<Ext>(self, x => x.Corner(x.L, x.T));
+    internal static IntPtr NativeDxfExtents_GetTopRight(IntPtr self) => LocOf<Ext>(self, x => x.Corner(x.R, x.T));
+    internal static IntPtr NativeDxfExtents_GetBottomLeft(IntPtr self) => LocOf<Ext>(self, x => x.Corner(x.L, x.B));
+    internal static IntPtr NativeDxfExtents_GetBottomRight(IntPtr self) => LocOf<Ext>(self, x => x.Corner(x.R, x.B));
+    internal static void NativeDxfExtents_SetExtents(IntPtr self, double top, double bottom, double left, double right) => Do<Ext>(self, x => x.Set(top, bottom, left, right));
+    internal static void NativeDxfExtents_UnionExtents(IntPtr self, IntPtr other) => Do<Ext, Ext>(self, other, (x, o) => { if (!o.Empty) { x.Add(o.L, o.B); x.Add(o.R, o.T); } });
+    internal static void NativeDxfExtents_AddPoint__SWIG_0(IntPtr self, IntPtr loc) => Do<Ext, Loc>(self, loc, (x, l) => x.Add(l.P.X, l.P.Y));
+    internal static void NativeDxfExtents_AddPoint__SWIG_1(IntPtr self, double x, double y, double z) => Do<Ext>(self, e => e.Add(x, y));
+    internal static void NativeDxfExtents_AdjustBorder(IntPtr self, double dValue) => Do<Ext>(self, x => x.Grow(dValue, dValue));
+    internal static void NativeDxfExtents_AdjustMins(IntPtr self, double dX, double dY) => Do<Ext>(self, x => x.Grow(Math.Max(0, (dX - (x.R - x.L)) / 2), Math.Max(0, (dY - (x.T - x.B)) / 2))); // at least dX wide, dY high
+    internal static void NativeDxfExtents_InflateExtents(IntPtr self, double dX, double dY) => Do<Ext>(self, x => x.Grow(dX, dY));
+    internal static void NativeDxfExtents_DeflateExtents(IntPtr self, double dX, double dY) => Do<Ext>(self, x => x.Grow(-dX, -dY));
+    internal static bool NativeDxfExtents_IsPointWithinExtents__SWIG_0(IntPtr self, double dx, double dy) => With<Ext, bool>(self, x => x.Within(dx, dy, 0, 0));
+    internal static bool NativeDxfExtents_IsPointWithinExtents__SWIG_1(IntPtr self, IntPtr loc) => NativeDxfExtents_IsPointWithinExtents__SWIG_3(self, loc, 0, 0);
+    internal static bool NativeDxfExtents_IsPointWithinExtents__SWIG_2(IntPtr self, IntPtr loc, double fudge) => NativeDxfExtents_IsPointWithinExtents__SWIG_3(self, loc, fudge, fudge);
+    internal static bool NativeDxfExtents_IsPointWithinExtents__SWIG_3(IntPtr self, IntPtr loc, double tx, double ty) => With<Ext, Loc, bool>(self, loc, (x, l) => x.Within(l.P.X, l.P.Y, tx, ty)); // tolerances in x and y
+    internal static bool NativeDxfExtents_IsEmpty(IntPtr self) => With<Ext, bool>(self, x => x.Empty, true);
+    internal static void delete_NativeDxfExtents(IntPtr self) => Delete<Ext>(self);
 
-    internal static void qf(IntPtr self, out double dLeft, out double dTop, out double dRight, out double dBottom) =>
+    internal static void NativeDxfExtents_GetExtent(IntPtr self, out double dLeft, out double dTop, out double dRight, out double dBottom) =>
         (dLeft, dTop, dRight, dBottom) = With<Ext, (double, double, double, double)>(self, x => x.Empty ? default : (x.L, x.T, x.R, x.B));
 
     // ---- NativeDxfTransform: the identity (scales 1, offsets 0, angle 0, no parent)
@@ -985,16 +985,16 @@ internal static partial class DxfNativeMethods
     internal static bool NativeDxfTransform_HasParentTransform(IntPtr self) => false;
 
     // ---- NativeWindowRect, NativeWindowPoint (device pixels)
-    internal static IntPtr pf() => New(new WinRect());
-    internal static void pg(IntPtr self) => Delete<WinRect>(self);
-    internal static void ph(IntPtr self, int v) => Do<WinRect>(self, r => r.L = v);
-    internal static int pi(IntPtr self) => With<WinRect, int>(self, r => r.L);
-    internal static void pj(IntPtr self, int v) => Do<WinRect>(self, r => r.T = v);
-    internal static int pk(IntPtr self) => With<WinRect, int>(self, r => r.T);
-    internal static void pl(IntPtr self, int v) => Do<WinRect>(self, r => r.R = v);
-    internal static int pm(IntPtr self) => With<WinRect, int>(self, r => r.R);
-    internal static void pn(IntPtr self, int v) => Do<WinRect>(self, r => r.B = v);
-    internal static int po(IntPtr self) => With<WinRect, int>(self, r => r.B);
+    internal static IntPtr new_NativeWindowRect() => New(new WinRect());
+    internal static void delete_NativeWindowRect(IntPtr self) => Delete<WinRect>(self);
+    internal static void NativeWindowRect_left_set(IntPtr self, int v) => Do<WinRect>(self, r => r.L = v);
+    internal static int NativeWindowRect_left_get(IntPtr self) => With<WinRect, int>(self, r => r.L);
+    internal static void NativeWindowRect_top_set(IntPtr self, int v) => Do<WinRect>(self, r => r.T = v);
+    internal static int NativeWindowRect_top_get(IntPtr self) => With<WinRect, int>(self, r => r.T);
+    internal static void NativeWindowRect_right_set(IntPtr self, int v) => Do<WinRect>(self, r => r.R = v);
+    internal static int NativeWindowRect_right_get(IntPtr self) => With<WinRect, int>(self, r => r.R);
+    internal static void NativeWindowRect_bottom_set(IntPtr self, int v) => Do<WinRect>(self, r => r.B = v);
+    internal static int NativeWindowRect_bottom_get(IntPtr self) => With<WinRect, int>(self, r => r.B);
     internal static IntPtr new_NativeWindowPoint() => New(new WinPt());
     internal static void delete_NativeWindowPoint(IntPtr self) => Delete<WinPt>(self);
     internal static void NativeWindowPoint_x_set(IntPtr self, int v) => Do<WinPt>(self, p => p.X = v);
@@ -1003,6 +1003,6 @@ internal static partial class DxfNativeMethods
     internal static int NativeWindowPoint_y_get(IntPtr self) => With<WinPt, int>(self, p => p.Y);
 
     // ---- SCS900DxfUnmanagedLib heaps: managed memory needs no native heap
-    internal static void zo() { }
-    internal static void zp() { }
+    internal static void InitializeDxfHeaps() { }
+    internal static void DestroyDxfHeaps() { }
 }

@@ -39,25 +39,25 @@ public class NativeClosedAreaDxfReader : IDisposable {
     if(swigCPtr != IntPtr.Zero) {
       if(swigCMemOwn) {
         swigCMemOwn = false;
-        DxfNativeMethods.wr(swigCPtr);
+        DxfNativeMethods.delete_NativeClosedAreaDxfReader(swigCPtr);
       }
       swigCPtr = IntPtr.Zero;
     }
     GC.SuppressFinalize(this);
   }
 
-  public NativeClosedAreaDxfReader(bool bIsXNorthing) : this(DxfNativeMethods.wp(bIsXNorthing), true) {
+  public NativeClosedAreaDxfReader(bool bIsXNorthing) : this(DxfNativeMethods.new_NativeClosedAreaDxfReader__SWIG_0(bIsXNorthing), true) {
   }
 
-  public NativeClosedAreaDxfReader() : this(DxfNativeMethods.wq(), true) {
+  public NativeClosedAreaDxfReader() : this(DxfNativeMethods.new_NativeClosedAreaDxfReader__SWIG_1(), true) {
   }
 
   public uint ReadDXF(string fileName, NativeDxfFile dxfFile) {
-    return DxfNativeMethods.ws(swigCPtr, fileName, NativeDxfFile.getCPtr(dxfFile));
+    return DxfNativeMethods.NativeClosedAreaDxfReader_ReadDXF(swigCPtr, fileName, NativeDxfFile.getCPtr(dxfFile));
   }
 
   public void IgnoreAttributes() {
-    DxfNativeMethods.wt(swigCPtr);
+    DxfNativeMethods.NativeClosedAreaDxfReader_IgnoreAttributes(swigCPtr);
   }
 
 }

@@ -39,26 +39,26 @@ public class NativeDxf3dVertexBuffer : IDisposable {
     if(swigCPtr != IntPtr.Zero) {
       if(swigCMemOwn) {
         swigCMemOwn = false;
-        DxfNativeMethods.sg(swigCPtr);
+        DxfNativeMethods.delete_NativeDxf3dVertexBuffer(swigCPtr);
       }
       swigCPtr = IntPtr.Zero;
     }
     GC.SuppressFinalize(this);
   }
 
-  public NativeDxf3dVertexBuffer() : this(DxfNativeMethods.sf(), true) {
+  public NativeDxf3dVertexBuffer() : this(DxfNativeMethods.new_NativeDxf3dVertexBuffer(), true) {
   }
 
   public void AddVertex(double x, double y, double z, double dBulge) {
-    DxfNativeMethods.sh(swigCPtr, x, y, z, dBulge);
+    DxfNativeMethods.NativeDxf3dVertexBuffer_AddVertex(swigCPtr, x, y, z, dBulge);
   }
 
   public void RemoveAll() {
-    DxfNativeMethods.si(swigCPtr);
+    DxfNativeMethods.NativeDxf3dVertexBuffer_RemoveAll(swigCPtr);
   }
 
   public bool IsClosed() {
-    return DxfNativeMethods.sj(swigCPtr);
+    return DxfNativeMethods.NativeDxf3dVertexBuffer_IsClosed(swigCPtr);
   }
 
 }

@@ -45,33 +45,33 @@ public class NativeDxfEntity : IDisposable {
 }
 
   public bool GetExtents( NativeDxfExtents extents, NativeDxfTransform dxfTransform ) {
-    return DxfNativeMethods.ry(swigCPtr , NativeDxfExtents.getCPtr(extents), NativeDxfTransform.getCPtr(dxfTransform));
+    return DxfNativeMethods.NativeDxfEntity_GetExtents(swigCPtr , NativeDxfExtents.getCPtr(extents), NativeDxfTransform.getCPtr(dxfTransform));
   }
 
   public bool IsInView( NativeTransformer transformer, NativeDxfTransform dxfTransform ) {
-    return DxfNativeMethods.rz(swigCPtr , NativeTransformer.getCPtr(transformer), NativeDxfTransform.getCPtr(dxfTransform));
+    return DxfNativeMethods.NativeDxfEntity_IsInView(swigCPtr , NativeTransformer.getCPtr(transformer), NativeDxfTransform.getCPtr(dxfTransform));
   }
 
   public void SetLayer( NativeDxfLayer pLayer ) {
-    DxfNativeMethods.sa(swigCPtr , NativeDxfLayer.getCPtr(pLayer));
+    DxfNativeMethods.NativeDxfEntity_SetLayer(swigCPtr , NativeDxfLayer.getCPtr(pLayer));
   }
 
   public NativeDxfLayer GetLayer() {
-    IntPtr cPtr = DxfNativeMethods.sb(swigCPtr );
+    IntPtr cPtr = DxfNativeMethods.NativeDxfEntity_GetLayer(swigCPtr );
     return (cPtr == IntPtr.Zero) ? null : new NativeDxfLayer(cPtr, false);
   }
 
   public int  GetRecType() {
-    return DxfNativeMethods.sc(swigCPtr );
+    return DxfNativeMethods.NativeDxfEntity_GetRecType(swigCPtr );
   }
 
   public int GetColorIndex() {
-    int l_nColorIndex = DxfNativeMethods.sd(swigCPtr );
+    int l_nColorIndex = DxfNativeMethods.NativeDxfEntity_GetColorIndex(swigCPtr );
     return l_nColorIndex != 256 ? l_nColorIndex : GetLayer().GetLayerColor();  
   }
 
   public void SetColor(int color) {
-    DxfNativeMethods.se(swigCPtr , color);
+    DxfNativeMethods.NativeDxfEntity_SetColor(swigCPtr , color);
   }
 }
 }

@@ -50,43 +50,43 @@ namespace SCS900DxfUnmanaged
                 if (this.swigCMemOwn)
                 {
                     this.swigCMemOwn = false;
-                    DxfNativeMethods.oy(this.swigCPtr);
+                    DxfNativeMethods.delete_NativeDxfLocation(this.swigCPtr);
                 }
                 this.swigCPtr = IntPtr.Zero;
             }
             GC.SuppressFinalize(this);
         }
 
-        public NativeDxfLocation(double vx, double vy, double vz) : this(DxfNativeMethods.oq(vx, vy, vz), true)
+        public NativeDxfLocation(double vx, double vy, double vz) : this(DxfNativeMethods.new_NativeDxfLocation__SWIG_0(vx, vy, vz), true)
         {
         }
 
-        public NativeDxfLocation() : this(DxfNativeMethods.os(), true)
+        public NativeDxfLocation() : this(DxfNativeMethods.new_NativeDxfLocation__SWIG_1(), true)
         {
         }
 
-        public NativeDxfLocation(NativeDxfLocation location) : this(DxfNativeMethods.ot(getCPtr(location)), true)
+        public NativeDxfLocation(NativeDxfLocation location) : this(DxfNativeMethods.new_NativeDxfLocation__SWIG_2(getCPtr(location)), true)
         {
         }
 
         public void SetLocation(double vx, double vy, double vz)
         {
-            DxfNativeMethods.ou(this.swigCPtr, vx, vy, vz);
+            DxfNativeMethods.NativeDxfLocation_SetLocation__SWIG_0(this.swigCPtr, vx, vy, vz);
         }
 
         public void SetLocation(NativeDxfLocation location)
         {
-            DxfNativeMethods.ov(this.swigCPtr, getCPtr(location));
+            DxfNativeMethods.NativeDxfLocation_SetLocation__SWIG_1(this.swigCPtr, getCPtr(location));
         }
 
         public void Invalidate()
         {
-            DxfNativeMethods.ow(this.swigCPtr);
+            DxfNativeMethods.NativeDxfLocation_Invalidate(this.swigCPtr);
         }
 
         public void GetPosition(out double dX, out double dY, out double dZ)
         {
-            DxfNativeMethods.ox(this.swigCPtr, out dX, out dY, out dZ);
+            DxfNativeMethods.NativeDxfLocation_GetPosition(this.swigCPtr, out dX, out dY, out dZ);
         }
     }
 }

@@ -14,7 +14,7 @@ public class NativeDxfPLine : NativeDxfEntity {
     return new NativeDxfPLine(IntPtr.Zero, false);
   }
 
-  public NativeDxfPLine(IntPtr cPtr, bool cMemoryOwn) : base(DxfNativeMethods.zr(cPtr), cMemoryOwn) {
+  public NativeDxfPLine(IntPtr cPtr, bool cMemoryOwn) : base(DxfNativeMethods.NativeDxfPLine_SWIGUpcast(cPtr), cMemoryOwn) {
     swigCPtr = cPtr;
   }
 
@@ -30,50 +30,50 @@ public class NativeDxfPLine : NativeDxfEntity {
     if(swigCPtr != IntPtr.Zero)
     if(swigCMemOwn)
     { swigCMemOwn = false;
-      DxfNativeMethods.sl(swigCPtr);
+      DxfNativeMethods.delete_NativeDxfPLine(swigCPtr);
     }
     swigCPtr  = IntPtr.Zero;
     GC.SuppressFinalize(this);
     base.Dispose();
   }
 
-  public NativeDxfPLine() : this(DxfNativeMethods.sk(), true) {
+  public NativeDxfPLine() : this(DxfNativeMethods.new_NativeDxfPLine(), true) {
   }
 
   public NativeDxfLocation GetVertexWcsLoc( int i ) {
-    return new NativeDxfLocation(DxfNativeMethods.sm(swigCPtr , i), true);
+    return new NativeDxfLocation(DxfNativeMethods.NativeDxfPLine_GetVertexWcsLoc(swigCPtr , i), true);
   }
 
   public void GetBulge( out double dBulge, int i ) {
-    DxfNativeMethods.sn(swigCPtr , out dBulge, i);
+    DxfNativeMethods.NativeDxfPLine_GetBulge(swigCPtr , out dBulge, i);
   }
 
   public string GetName() {
-    return Marshal.PtrToStringUni( DxfNativeMethods.so(swigCPtr ) );
+    return Marshal.PtrToStringUni( DxfNativeMethods.NativeDxfPLine_GetName(swigCPtr ) );
   }
 
   public bool HasBulge( int i ) {
-    return DxfNativeMethods.sp(swigCPtr , i);
+    return DxfNativeMethods.NativeDxfPLine_HasBulge(swigCPtr , i);
   }
 
   public bool GetBulgeAsOcsArc( int iVertex, NativeDxfArc arc ) {
-    return DxfNativeMethods.sq(swigCPtr , iVertex, NativeDxfArc.getCPtr(arc));
+    return DxfNativeMethods.NativeDxfPLine_GetBulgeAsOcsArc(swigCPtr , iVertex, NativeDxfArc.getCPtr(arc));
   }
 
   public int GetVertexCount() {
-    return DxfNativeMethods.sr(swigCPtr );
+    return DxfNativeMethods.NativeDxfPLine_GetVertexCount(swigCPtr );
   }
 
   public void SetOcsVertices( NativeDxf3dVertexBuffer buffer ) {
-    DxfNativeMethods.ss(swigCPtr , NativeDxf3dVertexBuffer.getCPtr(buffer));
+    DxfNativeMethods.NativeDxfPLine_SetOcsVertices(swigCPtr , NativeDxf3dVertexBuffer.getCPtr(buffer));
   }
 
   public void SetClosed( bool bClosed ) {
-    DxfNativeMethods.st(swigCPtr , bClosed);
+    DxfNativeMethods.NativeDxfPLine_SetClosed(swigCPtr , bClosed);
   }
 
   public bool IsClosed() {
-    return DxfNativeMethods.su(swigCPtr );
+    return DxfNativeMethods.NativeDxfPLine_IsClosed(swigCPtr );
   }
 }
 }

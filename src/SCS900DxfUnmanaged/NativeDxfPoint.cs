@@ -16,7 +16,7 @@ namespace SCS900DxfUnmanaged
             return new NativeDxfPoint(IntPtr.Zero, false);
         }
 
-        public NativeDxfPoint(IntPtr cPtr, bool cMemoryOwn) : base(DxfNativeMethods.zs(cPtr), cMemoryOwn)
+        public NativeDxfPoint(IntPtr cPtr, bool cMemoryOwn) : base(DxfNativeMethods.NativeDxfPoint_SWIGUpcast(cPtr), cMemoryOwn)
         {
             this.swigCPtr = cPtr;
         }
@@ -38,7 +38,7 @@ namespace SCS900DxfUnmanaged
                 if (this.swigCMemOwn)
                 {
                     this.swigCMemOwn = false;
-                    DxfNativeMethods.sy(this.swigCPtr);
+                    DxfNativeMethods.delete_NativeDxfPoint(this.swigCPtr);
                 }
             }
             this.swigCPtr = IntPtr.Zero;
@@ -46,18 +46,18 @@ namespace SCS900DxfUnmanaged
             base.Dispose();
         }
 
-        public NativeDxfPoint() : this(DxfNativeMethods.sv(), true)
+        public NativeDxfPoint() : this(DxfNativeMethods.new_NativeDxfPoint(), true)
         {
         }
 
         public NativeDxfLocation GetLocation()
         {
-            return new NativeDxfLocation(DxfNativeMethods.sw(this.swigCPtr), true);
+            return new NativeDxfLocation(DxfNativeMethods.NativeDxfPoint_GetLocation(this.swigCPtr), true);
         }
 
         public void SetLocation(NativeDxfLocation loc)
         {
-            DxfNativeMethods.sx(this.swigCPtr, NativeDxfLocation.getCPtr(loc));
+            DxfNativeMethods.NativeDxfPoint_SetLocation(this.swigCPtr, NativeDxfLocation.getCPtr(loc));
         }
     }
 }

@@ -42,22 +42,22 @@ public class NativeDxfReader : IDisposable {
     if(swigCPtr != IntPtr.Zero) {
       if(swigCMemOwn) {
         swigCMemOwn = false;
-        DxfNativeMethods.wm(swigCPtr);
+        DxfNativeMethods.delete_NativeDxfReader(swigCPtr);
       }
       swigCPtr = IntPtr.Zero;
     }
     GC.SuppressFinalize(this);
   }
 
-  public NativeDxfReader(bool bIsXNorthing) : this(DxfNativeMethods.wl(bIsXNorthing), true) {
+  public NativeDxfReader(bool bIsXNorthing) : this(DxfNativeMethods.new_NativeDxfReader(bIsXNorthing), true) {
   }
 
   public uint ReadDXF(string fileName, NativeDxfFile dxfFile) {
-    return DxfNativeMethods.wn(swigCPtr, fileName, NativeDxfFile.getCPtr(dxfFile));
+    return DxfNativeMethods.NativeDxfReader_ReadDXF(swigCPtr, fileName, NativeDxfFile.getCPtr(dxfFile));
   }
 
   public void IgnoreAttributes() {
-    DxfNativeMethods.wo(swigCPtr);
+    DxfNativeMethods.NativeDxfReader_IgnoreAttributes(swigCPtr);
   }
 
 }

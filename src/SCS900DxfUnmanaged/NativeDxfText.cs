@@ -14,7 +14,7 @@ public class NativeDxfText : NativeDxfEntity {
     return new NativeDxfText(IntPtr.Zero, false);
   }
 
-  public NativeDxfText(IntPtr cPtr, bool cMemoryOwn) : base(DxfNativeMethods.zt(cPtr), cMemoryOwn) {
+  public NativeDxfText(IntPtr cPtr, bool cMemoryOwn) : base(DxfNativeMethods.NativeDxfText_SWIGUpcast(cPtr), cMemoryOwn) {
     swigCPtr = cPtr;
   }
 
@@ -30,102 +30,102 @@ public class NativeDxfText : NativeDxfEntity {
     if(swigCPtr != IntPtr.Zero)
     if(swigCMemOwn)
     { swigCMemOwn = false;
-      DxfNativeMethods.ta(swigCPtr);
+      DxfNativeMethods.delete_NativeDxfText(swigCPtr);
     }
     swigCPtr  = IntPtr.Zero;
     GC.SuppressFinalize(this);
     base.Dispose();
   }
 
-  public NativeDxfText() : this(DxfNativeMethods.sz(), true) {
+  public NativeDxfText() : this(DxfNativeMethods.new_NativeDxfText(), true) {
   }
 
   public NativeDxfLocation GetInsertionLoc() {
-    return new NativeDxfLocation(DxfNativeMethods.tb(swigCPtr ), true);
+    return new NativeDxfLocation(DxfNativeMethods.NativeDxfText_GetInsertionLoc(swigCPtr ), true);
   }
 
   public void SetInsertionLoc( NativeDxfLocation loc ) {
-    DxfNativeMethods.tc(swigCPtr , NativeDxfLocation.getCPtr(loc));
+    DxfNativeMethods.NativeDxfText_SetInsertionLoc(swigCPtr , NativeDxfLocation.getCPtr(loc));
   }
 
   public NativeDxfLocation GetAlignmentLoc() {
-    return new NativeDxfLocation(DxfNativeMethods.td(swigCPtr ), true);
+    return new NativeDxfLocation(DxfNativeMethods.NativeDxfText_GetAlignmentLoc(swigCPtr ), true);
   }
 
   public void SetAlignmentLoc( NativeDxfLocation loc ) {
-    DxfNativeMethods.te(swigCPtr , NativeDxfLocation.getCPtr(loc));
+    DxfNativeMethods.NativeDxfText_SetAlignmentLoc(swigCPtr , NativeDxfLocation.getCPtr(loc));
   }
 
   public void SetHeight( double dHeight ) {
-    DxfNativeMethods.tf(swigCPtr , dHeight);
+    DxfNativeMethods.NativeDxfText_SetHeight(swigCPtr , dHeight);
   }
 
   public void SetAngle( double dAngle ) {
-    DxfNativeMethods.tg(swigCPtr , dAngle);
+    DxfNativeMethods.NativeDxfText_SetAngle(swigCPtr , dAngle);
   }
 
   public void SetXScale( double dXScale ) {
-    DxfNativeMethods.th(swigCPtr , dXScale);
+    DxfNativeMethods.NativeDxfText_SetXScale(swigCPtr , dXScale);
   }
 
   public void SetObliqueAngle( double dAngle ) {
-    DxfNativeMethods.ti(swigCPtr , dAngle);
+    DxfNativeMethods.NativeDxfText_SetObliqueAngle(swigCPtr , dAngle);
   }
 
   public bool IsBackward() {
-    return DxfNativeMethods.tj(swigCPtr );
+    return DxfNativeMethods.NativeDxfText_IsBackward(swigCPtr );
   }
 
   public void SetIsBackward( bool bIsBackward ) {
-    DxfNativeMethods.tk(swigCPtr , bIsBackward);
+    DxfNativeMethods.NativeDxfText_SetIsBackward(swigCPtr , bIsBackward);
   }
 
   public bool IsUpsideDown() {
-    return DxfNativeMethods.tl(swigCPtr );
+    return DxfNativeMethods.NativeDxfText_IsUpsideDown(swigCPtr );
   }
 
   public void SetIsUpsideDown( bool bIsUpsideDown ) {
-    DxfNativeMethods.tm(swigCPtr , bIsUpsideDown);
+    DxfNativeMethods.NativeDxfText_SetIsUpsideDown(swigCPtr , bIsUpsideDown);
   }
 
   public string GetText() {
-    return Marshal.PtrToStringUni( DxfNativeMethods.tn(swigCPtr ) );
+    return Marshal.PtrToStringUni( DxfNativeMethods.NativeDxfText_GetText(swigCPtr ) );
   }
 
   public void SetText( string text ) {
-    DxfNativeMethods.to(swigCPtr , text);
+    DxfNativeMethods.NativeDxfText_SetText(swigCPtr , text);
   }
 
   public int  GetVerticalAlignment() {
-    return DxfNativeMethods.tp(swigCPtr );
+    return DxfNativeMethods.NativeDxfText_GetVerticalAlignment(swigCPtr );
   }
 
   public void SetVerticalAlignment( int eVertAlign ) {
-    DxfNativeMethods.tq(swigCPtr , eVertAlign);
+    DxfNativeMethods.NativeDxfText_SetVerticalAlignment(swigCPtr , eVertAlign);
   }
 
   public int  GetHorizontalAlignment() {
-    return DxfNativeMethods.tr(swigCPtr );
+    return DxfNativeMethods.NativeDxfText_GetHorizontalAlignment(swigCPtr );
   }
 
   public void SetHorizontalAlignment( int eHorzAlign ) {
-    DxfNativeMethods.ts(swigCPtr , eHorzAlign);
+    DxfNativeMethods.NativeDxfText_SetHorizontalAlignment(swigCPtr , eHorzAlign);
   }
 
   public void GetObliqueAngle( out double dObliqueAngle ) {
-    DxfNativeMethods.tt(swigCPtr , out dObliqueAngle);
+    DxfNativeMethods.NativeDxfText_GetObliqueAngle(swigCPtr , out dObliqueAngle);
   }
 
   public void GetXScale( out double dXScale ) {
-    DxfNativeMethods.tu(swigCPtr , out dXScale);
+    DxfNativeMethods.NativeDxfText_GetXScale(swigCPtr , out dXScale);
   }
 
   public void GetHeight( out double dHeight ) {
-    DxfNativeMethods.tv(swigCPtr , out dHeight);
+    DxfNativeMethods.NativeDxfText_GetHeight(swigCPtr , out dHeight);
   }
 
   public void GetAngle( out double dAngle ) {
-    DxfNativeMethods.tw(swigCPtr , out dAngle);
+    DxfNativeMethods.NativeDxfText_GetAngle(swigCPtr , out dAngle);
   }
 }
 }

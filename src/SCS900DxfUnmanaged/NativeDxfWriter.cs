@@ -42,18 +42,18 @@ public class NativeDxfWriter : IDisposable {
     if(swigCPtr != IntPtr.Zero) {
       if(swigCMemOwn) {
         swigCMemOwn = false;
-        DxfNativeMethods.xh(swigCPtr);
+        DxfNativeMethods.delete_NativeDxfWriter(swigCPtr);
       }
       swigCPtr = IntPtr.Zero;
     }
     GC.SuppressFinalize(this);
   }
 
-  public NativeDxfWriter(NativeDxfFile dxfFile, string fileName, bool bBinary, bool bIsXNorthing) : this(DxfNativeMethods.xg(NativeDxfFile.getCPtr(dxfFile), fileName, bBinary, bIsXNorthing), true) {
+  public NativeDxfWriter(NativeDxfFile dxfFile, string fileName, bool bBinary, bool bIsXNorthing) : this(DxfNativeMethods.new_NativeDxfWriter(NativeDxfFile.getCPtr(dxfFile), fileName, bBinary, bIsXNorthing), true) {
   }
 
   public int WriteToFile() {
-    return DxfNativeMethods.xi(swigCPtr);
+    return DxfNativeMethods.NativeDxfWriter_WriteToFile(swigCPtr);
   }
 
 }

@@ -39,49 +39,49 @@ public class NativeWindowRect : IDisposable {
     if(swigCPtr != IntPtr.Zero) {
       if(swigCMemOwn) {
         swigCMemOwn = false;
-        DxfNativeMethods.pg(swigCPtr);
+        DxfNativeMethods.delete_NativeWindowRect(swigCPtr);
       }
       swigCPtr = IntPtr.Zero;
     }
     GC.SuppressFinalize(this);
   }
 
-  public NativeWindowRect() : this(DxfNativeMethods.pf(), true) {
+  public NativeWindowRect() : this(DxfNativeMethods.new_NativeWindowRect(), true) {
   }
 
   public int left {
     set {
-      DxfNativeMethods.ph(swigCPtr, value);
+      DxfNativeMethods.NativeWindowRect_left_set(swigCPtr, value);
     } 
     get {
-      return DxfNativeMethods.pi(swigCPtr);
+      return DxfNativeMethods.NativeWindowRect_left_get(swigCPtr);
     } 
   }
 
   public int top {
     set {
-      DxfNativeMethods.pj(swigCPtr, value);
+      DxfNativeMethods.NativeWindowRect_top_set(swigCPtr, value);
     } 
     get {
-      return DxfNativeMethods.pk(swigCPtr);
+      return DxfNativeMethods.NativeWindowRect_top_get(swigCPtr);
     } 
   }
 
   public int right {
     set {
-      DxfNativeMethods.pl(swigCPtr, value);
+      DxfNativeMethods.NativeWindowRect_right_set(swigCPtr, value);
     } 
     get {
-      return DxfNativeMethods.pm(swigCPtr);
+      return DxfNativeMethods.NativeWindowRect_right_get(swigCPtr);
     } 
   }
 
   public int bottom {
     set {
-      DxfNativeMethods.pn(swigCPtr, value);
+      DxfNativeMethods.NativeWindowRect_bottom_set(swigCPtr, value);
     } 
     get {
-      return DxfNativeMethods.po(swigCPtr);
+      return DxfNativeMethods.NativeWindowRect_bottom_get(swigCPtr);
     } 
   }
 

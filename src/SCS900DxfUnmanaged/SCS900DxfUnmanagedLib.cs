@@ -3,15 +3,15 @@ using System;
 
 public class SCS900DxfUnmanagedLib {
   public static void InitializeDxfHeaps() {
-    DxfNativeMethods.zo();
+    DxfNativeMethods.InitializeDxfHeaps();
   }
 
   public static void DestroyDxfHeaps() {
-    DxfNativeMethods.zp();
+    DxfNativeMethods.DestroyDxfHeaps();
   }
 
   public static bool SaveProToFile(string projectPath, string designName, string proFileName, string roadName) {
-    return DxfNativeMethods.zq(projectPath, designName, proFileName, roadName);
+    return DxfNativeMethods.SaveProToFile(projectPath, designName, proFileName, roadName);
   }
 
   public static void EnableCache(bool bCacheEnabled)
