@@ -675,7 +675,7 @@ namespace Brimeto.SCS900.Data.ProData
         public bool GetGradeFromSurface(NLLocation location,
             double roadSubgrade, ShapeOffsetType subgradeType, out double grade)
         {
-            grade=-9.99e27;
+            grade=NLConstants.MissingValue;
             if (m_ActiveAlignment == null || !m_ActiveAlignment.IsOpen)
             {
                 return false;

@@ -283,18 +283,18 @@ namespace Brimeto.SCS900.Data.ProData
                 return nextStationPt;
 
             double dNextCornerStation = GetNextCornerStation(currentStationPt.Station);
-            double dStationInterval = GetNextRegularStation(currentStationPt.Station);
-            if (dNextCornerStation != InvalidValue && dNextCornerStation <= dStationInterval)
-                dStationInterval = dNextCornerStation;
-            if (dStationInterval > this.EndStationPoint.Station || Brimeto.Notelib.NLMath.IsZeroStationDistance(dStationInterval - this.EndStationPoint.Station))
-                dStationInterval = this.EndStationPoint.Station;
+            double dNextStation = GetNextRegularStation(currentStationPt.Station);
+            if (dNextCornerStation != InvalidValue && dNextCornerStation <= dNextStation)
+                dNextStation = dNextCornerStation;
+            if (dNextStation > this.EndStationPoint.Station || Brimeto.Notelib.NLMath.IsZeroStationDistance(dNextStation - this.EndStationPoint.Station))
+                dNextStation = this.EndStationPoint.Station;
 
             NLLocation loc;
             double dXSectionAngle;
-            if (this.GetOffsetLoc(new StationPoint((NLLocation)null, dStationInterval), 0.0, out loc, out dXSectionAngle) == false)
+            if (this.GetOffsetLoc(new StationPoint(null, dNextStation), 0.0, out loc, out dXSectionAngle) == false)
                 return null;
 
-            return new StationPoint(loc, dStationInterval);
+            return new StationPoint(loc, dNextStation);
         }
 
         private double GetNextCornerStation(double currentStation)
@@ -365,26 +365,26 @@ namespace Brimeto.SCS900.Data.ProData
 
         public StationPoint GetPreviousStation(StationPoint currentStationPt, bool bUseOffsetPointForInCorner)
         {
-            StationPoint nextStationPt = StationPoint.InvalidStationPoint;
+            StationPoint prevStationPt = StationPoint.InvalidStationPoint;
             if (this.stationInterval == InvalidValue)
-                return nextStationPt;
+                return prevStationPt;
 
             if (Brimeto.Notelib.NLMath.IsZeroDistance(this.stationInterval))
-                return nextStationPt;
+                return prevStationPt;
 
             double dPrevCornerStation = GetPrevCornerStation(currentStationPt.Station);
-            double dStationInterval = GetPrevRegularStation(currentStationPt.Station);
-            if (dPrevCornerStation != InvalidValue && dPrevCornerStation >= dStationInterval)
-                dStationInterval = dPrevCornerStation;
-            if (dStationInterval < this.StartStationPoint.Station || Brimeto.Notelib.NLMath.IsZeroDistance(dStationInterval - this.StartStationPoint.Station))
-                dStationInterval = this.StartStationPoint.Station;
+            double dPrevStation = GetPrevRegularStation(currentStationPt.Station);
+            if (dPrevCornerStation != InvalidValue && dPrevCornerStation >= dPrevStation)
+                dPrevStation = dPrevCornerStation;
+            if (dPrevStation < this.StartStationPoint.Station || Brimeto.Notelib.NLMath.IsZeroDistance(dPrevStation - this.StartStationPoint.Station))
+                dPrevStation = this.StartStationPoint.Station;
 
             NLLocation loc;
             double dXSectionAngle;
-            if (this.GetOffsetLoc(new StationPoint((NLLocation)null, dStationInterval), 0.0, out loc, out dXSectionAngle) == false)
+            if (this.GetOffsetLoc(new StationPoint(null, dPrevStation), 0.0, out loc, out dXSectionAngle) == false)
                 return null;
 
-            return new StationPoint(loc, dStationInterval);
+            return new StationPoint(loc, dPrevStation);
         }
 
         private double GetPrevCornerStation(double currentStation)
@@ -432,11 +432,11 @@ namespace Brimeto.SCS900.Data.ProData
                 return currentStation;
 
             // Calculate the previous mod interval
-            double nextModStationInterval = Math.Ceiling(dRemaining / this.stationInterval);
+            double prevModStationInterval = Math.Ceiling(dRemaining / this.stationInterval);
 
-            double dIntervalStation = (--nextModStationInterval) * this.stationInterval;
+            double dIntervalStation = (--prevModStationInterval) * this.stationInterval;
             if (Brimeto.Notelib.NLMath.IsZeroStationDistance(dIntervalStation - dRemaining))
-                dIntervalStation = (--nextModStationInterval) * this.stationInterval;
+                dIntervalStation = (--prevModStationInterval) * this.stationInterval;
 
             double newStation = currentStation;
             bool bStationFound = OwnerProDocument.RoadStore.GetStationFromSegment(this.roadInfo, dIntervalStation, iSegmentID, out newStation);
@@ -480,7 +480,7 @@ namespace Brimeto.SCS900.Data.ProData
 
             NLLocation loc;
             double dXSectionAngle;
-            if (this.GetOffsetLoc(new StationPoint((NLLocation)null, dPrevStation), 0.0, out loc, out dXSectionAngle) == false)
+            if (this.GetOffsetLoc(new StationPoint(null, dPrevStation), 0.0, out loc, out dXSectionAngle) == false)
                 return false;
 
             prevTemplateStationPt = new StationPoint(loc, dPrevStation);
@@ -509,7 +509,7 @@ namespace Brimeto.SCS900.Data.ProData
 
             NLLocation loc;
             double dXSectionAngle;
-            if (this.GetOffsetLoc(new StationPoint((NLLocation)null, dFirstStation), 0.0, out loc, out dXSectionAngle) == false)
+            if (this.GetOffsetLoc(new StationPoint(null, dFirstStation), 0.0, out loc, out dXSectionAngle) == false)
                 return false;
 
             firstTemplateStationPt = new StationPoint(loc, dFirstStation);
@@ -539,7 +539,7 @@ namespace Brimeto.SCS900.Data.ProData
 
             NLLocation loc;
             double dXSectionAngle;
-            if (this.GetOffsetLoc(new StationPoint((NLLocation)null, dNextStation), 0.0, out loc, out dXSectionAngle) == false)
+            if (this.GetOffsetLoc(new StationPoint(null, dNextStation), 0.0, out loc, out dXSectionAngle) == false)
                 return false;
 
             nextTemplateStationPt = new StationPoint(loc, dNextStation);
@@ -556,7 +556,7 @@ namespace Brimeto.SCS900.Data.ProData
             NLLocation xsLoc = NLLocation.GetInvalidLoc();
             NLLocation offsetLocation;
             double dBearing;
-            if (GetOffsetLoc(new StationPoint((NLLocation)null, dStation), 0.0, out offsetLocation, out dBearing) == false)
+            if (GetOffsetLoc(new StationPoint(null, dStation), 0.0, out offsetLocation, out dBearing) == false)
                 return null;
 
             // Get delta value between station point's location and loc.
@@ -572,7 +572,7 @@ namespace Brimeto.SCS900.Data.ProData
             NLLocation offsetLocation;
             NLLocation planLoc = NLLocation.GetInvalidLoc();
             double dBearing;
-            if (GetOffsetLoc(new StationPoint((NLLocation)null, dStation), 0.0, out offsetLocation, out dBearing) == false)
+            if (GetOffsetLoc(new StationPoint(null, dStation), 0.0, out offsetLocation, out dBearing) == false)
                 return null;
 
             // Get delta value between station point's location and loc.
@@ -630,7 +630,7 @@ namespace Brimeto.SCS900.Data.ProData
             }
 
             ProXSection xSec;
-            if (OwnerProDocument.RoadStore.GetXSectionWithSlopes(roadInfo, new StationPoint((NLLocation)null, dStation), out xSec))
+            if (OwnerProDocument.RoadStore.GetXSectionWithSlopes(roadInfo, new StationPoint(null, dStation), out xSec))
             {
                 offsetStationPt = xSec.GetOffsetLoc(dOffset);
                 dXSectionAngle = xSec.PlanAzimuth;
@@ -664,7 +664,7 @@ namespace Brimeto.SCS900.Data.ProData
             if (roadInfo.HasXSection)
             {
                 ProXSection xSec = null;
-                if (OwnerProDocument.RoadStore.GetXSectionWithSlopes(roadInfo, new StationPoint((NLLocation)null, dStation), out xSec))
+                if (OwnerProDocument.RoadStore.GetXSectionWithSlopes(roadInfo, new StationPoint(null, dStation), out xSec))
                 {
                     stationPt = new StationPoint(xSec.GetOffsetLoc(0.0), dStation);
                     return true;
@@ -693,7 +693,7 @@ namespace Brimeto.SCS900.Data.ProData
             StationPoint stationPt;
             if (roadInfo.HasXSection)
             {
-                stationPt = new StationPoint((NLLocation)null, dStation);
+                stationPt = new StationPoint(null, dStation);
             }
             else
             {
@@ -793,10 +793,10 @@ namespace Brimeto.SCS900.Data.ProData
             int indexOfColon = sFrom.IndexOf(':');
             if (indexOfColon >= 0)
             {
-                string s = sFrom.Substring(indexOfColon + 1);
-                if (int.TryParse(s, out iSegmentID) == false)
+                string sSegmentID = sFrom.Substring(indexOfColon + 1);
+                if (int.TryParse(sSegmentID, out iSegmentID) == false)
                     return InvalidValue;
-                sFrom = sFrom.Substring(0, sFrom.Length - (s.Length + 1));
+                sFrom = sFrom.Substring(0, sFrom.Length - (sSegmentID.Length + 1));
             }
 
             if (iSegmentID == 0)

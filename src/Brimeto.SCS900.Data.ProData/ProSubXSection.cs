@@ -40,22 +40,21 @@ namespace Brimeto.SCS900.Data.ProData
         {
             if (dGradeOffset != 0)
             {
-                List<ProXSectionPolyline> list = new List<ProXSectionPolyline>();
+                List<ProXSectionPolyline> offsetPolylines = new List<ProXSectionPolyline>();
 
-                foreach (ProXSectionPolyline i in GetBasePolylines(2))
+                foreach (ProXSectionPolyline basePolyline in GetBasePolylines(2))
                 {
-                    if (i.TemplateUse > 0)
+                    if (basePolyline.TemplateUse > 0)
                         continue;
 
-                    ProXSectionPolyline item = null;
-                    item = i.GetGradeOffsetPolyLine(dGradeOffset, eType, XSectionPlane);
+                    ProXSectionPolyline offsetPolyline = basePolyline.GetGradeOffsetPolyLine(dGradeOffset, eType, XSectionPlane);
 
-                    if(null == item)
+                    if(null == offsetPolyline)
                         continue;
-                    list.Add(item);
+                    offsetPolylines.Add(offsetPolyline);
                 }
 
-                XSectionPolylines = list;
+                XSectionPolylines = offsetPolylines;
                 m_Extents = null;
             }
             else
@@ -72,20 +71,20 @@ namespace Brimeto.SCS900.Data.ProData
                 m_Extents = new NLExtents();
                 if (StationLoc.Is3d())
                 {
-                    NLLocation l;
-                    XSectionPlane.MapPointOntoXSection(StationLoc, out l);
-                    m_Extents.AddPoint(l);
+                    NLLocation stationXSectionLoc;
+                    XSectionPlane.MapPointOntoXSection(StationLoc, out stationXSectionLoc);
+                    m_Extents.AddPoint(stationXSectionLoc);
                 }
-                foreach (ProXSectionPolyline i in XSectionPolylines)
+                foreach (ProXSectionPolyline xSecPoly in XSectionPolylines)
                 {
-                    if (i.Boundary != null)
+                    if (xSecPoly.Boundary != null)
                     {
-                        NLLocation m;
-                        XSectionPlane.MapPointOntoXSection(i.Boundary.MaxLoc, out m);
-                        m_Extents.AddPoint(m);
-                        NLLocation mn;
-                        XSectionPlane.MapPointOntoXSection(i.Boundary.MinLoc, out mn);
-                        m_Extents.AddPoint(mn);
+                        NLLocation maxLoc;
+                        XSectionPlane.MapPointOntoXSection(xSecPoly.Boundary.MaxLoc, out maxLoc);
+                        m_Extents.AddPoint(maxLoc);
+                        NLLocation minLoc;
+                        XSectionPlane.MapPointOntoXSection(xSecPoly.Boundary.MinLoc, out minLoc);
+                        m_Extents.AddPoint(minLoc);
                     }
                 }
             }
@@ -117,29 +116,29 @@ namespace Brimeto.SCS900.Data.ProData
 
         public override IEnumerable<IGCPolyline> GetBasePolylines(uint segType)
         {
-            foreach (ProXSectionPolyline i in null != m_BaseXSection ? m_BaseXSection.XSectionPolylines : XSectionPolylines)
+            foreach (ProXSectionPolyline xSecPolyline in null != m_BaseXSection ? m_BaseXSection.XSectionPolylines : XSectionPolylines)
             {
-                switch (i.TemplateUse)
+                switch (xSecPolyline.TemplateUse)
                 {
                     case 0:
                         if (0 == (segType & uint.MaxValue))
                             continue;
-                        yield return i;
+                        yield return xSecPolyline;
                         break;
                     case 1:
                         if (0 == (segType & uint.MaxValue))
                             continue;
-                        yield return i;
+                        yield return xSecPolyline;
                         break;
                     case 2:
                         if (0 == (segType & uint.MaxValue))
                             continue;
-                        yield return i;
+                        yield return xSecPolyline;
                         break;
                     case 3:
                         if (0 == (segType & uint.MaxValue))
                             continue;
-                        yield return i;
+                        yield return xSecPolyline;
                         break;
                 }
             }
@@ -187,77 +186,75 @@ namespace Brimeto.SCS900.Data.ProData
             if(null == ptQueryXsection)
                 return null;
 
-            ProSubXSection subxs = this;
-
-            if(ptQueryXsection == subxs)
+            if(ptQueryXsection == this)
             {
                 return ptQuery;
             }
 
-            int idx = -1;
-            ProXSectionPolyline pl = null;
+            int nPointIndex = -1;
+            ProXSectionPolyline queryPolyline = null;
             if (bUseBasePolylines)
             {
-                foreach (ProXSectionPolyline i in ptQueryXsection.GetBasePolylines(uint.MaxValue).OrderBy(p => ((ProXSectionPolyline)p).TemplateUse))
+                foreach (ProXSectionPolyline poly in ptQueryXsection.GetBasePolylines(uint.MaxValue).OrderBy(p => ((ProXSectionPolyline)p).TemplateUse))
                 {
-                    if ((idx = i.FindPoint(ptQuery as ProXSectionPoint)) < 0)
+                    if ((nPointIndex = poly.FindPoint(ptQuery as ProXSectionPoint)) < 0)
                         continue;
-                    pl = i;
+                    queryPolyline = poly;
                     break;
                 }
             }
             else
             {
-                foreach (ProXSectionPolyline i in ptQueryXsection.GetPolylines(uint.MaxValue).OrderBy(p => ((ProXSectionPolyline)p).TemplateUse))
+                foreach (ProXSectionPolyline poly in ptQueryXsection.GetPolylines(uint.MaxValue).OrderBy(p => ((ProXSectionPolyline)p).TemplateUse))
                 {
-                    if ((idx = i.FindPoint(ptQuery as ProXSectionPoint)) < 0)
+                    if ((nPointIndex = poly.FindPoint(ptQuery as ProXSectionPoint)) < 0)
                         continue;
-                    pl = i;
+                    queryPolyline = poly;
                     break;
                 }
             }
 
-            if(null == pl)
+            if(null == queryPolyline)
                 return null;
 
-            List<ProXSectionPolyline> ll = bUseBasePolylines && null != m_BaseXSection ? m_BaseXSection.XSectionPolylines : XSectionPolylines;
+            List<ProXSectionPolyline> targetPolylines = bUseBasePolylines && null != m_BaseXSection ? m_BaseXSection.XSectionPolylines : XSectionPolylines;
 
-            foreach (ProXSectionPolyline p1 in ll)
+            foreach (ProXSectionPolyline target in targetPolylines)
             {
-                if (p1.RoadwayID != pl.RoadwayID)
+                if (target.RoadwayID != queryPolyline.RoadwayID)
                     continue;
-                if (p1.LrSide != pl.LrSide)
+                if (target.LrSide != queryPolyline.LrSide)
                     continue;
-                if (p1.TemplateUse != pl.TemplateUse)
+                if (target.TemplateUse != queryPolyline.TemplateUse)
                     continue;
-                if (p1.SitIndex != pl.SitIndex)
+                if (target.SitIndex != queryPolyline.SitIndex)
                     continue;
-                if (pl.FindUniquePoint(ptQuery as ProXSectionPoint) >= 0)
+                if (queryPolyline.FindUniquePoint(ptQuery as ProXSectionPoint) >= 0)
                 {
-                    int i = p1.FindUniquePoint(ptQuery as ProXSectionPoint);
-                    if (i >= 0)
+                    int targetIndex = target.FindUniquePoint(ptQuery as ProXSectionPoint);
+                    if (targetIndex >= 0)
                     {
-                        return p1.GetPoint(i);
+                        return target.GetPoint(targetIndex);
                     }
                 }
-                if (p1.PointCount == pl.PointCount)
-                    return p1.GetPoint(idx);
+                if (target.PointCount == queryPolyline.PointCount)
+                    return target.GetPoint(nPointIndex);
 
-                if (ptQuery.IsVisible() && pl.GetVisiblePointCount()==p1.GetVisiblePointCount())
+                if (ptQuery.IsVisible() && queryPolyline.GetVisiblePointCount()==target.GetVisiblePointCount())
                 {
-                    if(((ProXSectionPoint)p1.GetPoint(p1.GetVisiblePointIndex(pl, idx))).IsNameEqual(pl.GetPoint(idx) as ProXSectionPoint))
-                        return p1.GetPoint(p1.GetVisiblePointIndex(pl, idx));
+                    if(((ProXSectionPoint)target.GetPoint(target.GetVisiblePointIndex(queryPolyline, nPointIndex))).IsNameEqual(queryPolyline.GetPoint(nPointIndex) as ProXSectionPoint))
+                        return target.GetPoint(target.GetVisiblePointIndex(queryPolyline, nPointIndex));
                 }
 
-                double fD = 0;
-                for (int m = 0; m < p1.PointCount - 1; m++)
-                    fD += p1.GetPoint(m).Location.Inverse(p1.GetPoint(m + 1).Location);
-                fD /= p1.PointCount-1;
-                fD *= 0.15;
-                idx = p1.FindPoint(ptQuery as ProXSectionPoint, fD, XSectionPlane);
-                if (idx < 0)
+                double dMeanLength = 0;
+                for (int pointIndex = 0; pointIndex < target.PointCount - 1; pointIndex++)
+                    dMeanLength += target.GetPoint(pointIndex).Location.Inverse(target.GetPoint(pointIndex + 1).Location);
+                dMeanLength /= target.PointCount-1;
+                dMeanLength *= 0.15;
+                nPointIndex = target.FindPoint(ptQuery as ProXSectionPoint, dMeanLength, XSectionPlane);
+                if (nPointIndex < 0)
                     break;
-                return p1.GetPoint(idx);
+                return target.GetPoint(nPointIndex);
             }
 
             return null;

@@ -282,8 +282,7 @@ namespace Brimeto.SCS900.Data.ProData
 
         public NLLocation GetCenterLineLocation()
         {
-            int i = XSectionPolylines.Count;
-            if (i == 0 && StationLoc.Is3d())
+            if (XSectionPolylines.Count == 0 && StationLoc.Is3d())
                 return StationLoc;
 
             IGCPoint prevPoint = null;
@@ -370,13 +369,13 @@ namespace Brimeto.SCS900.Data.ProData
                 if (!xSectionPlane.MapXSectionPtOntoMap(loc1.Offset(dOffset, 0.0, 1.0), out loc1))
                     return null;
 
-                double dElevation = loc0.Inverse(loc1);
+                double dSegmentLength = loc0.Inverse(loc1);
 
-                byte[] data1 = (!(segment.Point1 is ProPoint)) ? null : (segment.Point1 as ProPoint).NameBytes;
-                byte[] data2 = (!(segment.Point2 is ProPoint)) ? null : (segment.Point2 as ProPoint).NameBytes;
+                byte[] nameBytes1 = (!(segment.Point1 is ProPoint)) ? null : (segment.Point1 as ProPoint).NameBytes;
+                byte[] nameBytes2 = (!(segment.Point2 is ProPoint)) ? null : (segment.Point2 as ProPoint).NameBytes;
 
-                ProPoint p0 = new ProPoint(OwnerProDocument, loc0, data1, 0.0);
-                ProPoint p1 = new ProPoint(OwnerProDocument, loc1, data2, dElevation);
+                ProPoint p0 = new ProPoint(OwnerProDocument, loc0, nameBytes1, 0.0);
+                ProPoint p1 = new ProPoint(OwnerProDocument, loc1, nameBytes2, dSegmentLength);
 
                 newSegment = new ProSegment(p0, p1);
             }
@@ -397,13 +396,13 @@ namespace Brimeto.SCS900.Data.ProData
                 if (!xSectionPlane.MapXSectionPtOntoMap(traverse1, out loc1))
                     return null;
 
-                double dElevation = loc0.Inverse(loc1);
+                double dSegmentLength = loc0.Inverse(loc1);
 
-                byte[] data1 = (!(segment.Point1 is ProPoint)) ? null : (segment.Point1 as ProPoint).NameBytes;
-                byte[] data2 = (!(segment.Point2 is ProPoint)) ? null : (segment.Point2 as ProPoint).NameBytes;
+                byte[] nameBytes1 = (!(segment.Point1 is ProPoint)) ? null : (segment.Point1 as ProPoint).NameBytes;
+                byte[] nameBytes2 = (!(segment.Point2 is ProPoint)) ? null : (segment.Point2 as ProPoint).NameBytes;
 
-                ProPoint p0 = new ProPoint(OwnerProDocument, loc0, data1, 0.0);
-                ProPoint p1 = new ProPoint(OwnerProDocument, loc1, data2, dElevation);
+                ProPoint p0 = new ProPoint(OwnerProDocument, loc0, nameBytes1, 0.0);
+                ProPoint p1 = new ProPoint(OwnerProDocument, loc1, nameBytes2, dSegmentLength);
 
                 newSegment = new ProSegment(p0, p1);
             }
@@ -437,20 +436,20 @@ namespace Brimeto.SCS900.Data.ProData
                 if (!xSectionPlane.MapXSectionPtOntoMap(loc1.Offset(dOffset, 0.0, 1.0), out loc1))
                     return null;
 
-                double dElevation = loc0.Inverse(loc1);
+                double dSegmentLength = loc0.Inverse(loc1);
 
-                byte[] data1 = (!(point1 is ProPoint)) ? null : (point1 as ProPoint).NameBytes;
-                byte[] data2 = (!(point2 is ProPoint)) ? null : (point2 as ProPoint).NameBytes;
+                byte[] nameBytes1 = (!(point1 is ProPoint)) ? null : (point1 as ProPoint).NameBytes;
+                byte[] nameBytes2 = (!(point2 is ProPoint)) ? null : (point2 as ProPoint).NameBytes;
 
-                ProPoint p0 = new ProPoint(OwnerProDocument, loc0, data1, 0.0);
-                ProPoint p1 = new ProPoint(OwnerProDocument, loc1, data2, dElevation);
+                ProPoint p0 = new ProPoint(OwnerProDocument, loc0, nameBytes1, 0.0);
+                ProPoint p1 = new ProPoint(OwnerProDocument, loc1, nameBytes2, dSegmentLength);
 
                 newSegment = new ProSegment(p0, p1);
             }
             else
             {
                 double dAngle;
-                double dElevation = (loc0.x <= loc1.x) ? loc0.Inverse(loc1, out dAngle) : loc1.Inverse(loc0, out dAngle);
+                double dSegmentLength = (loc0.x <= loc1.x) ? loc0.Inverse(loc1, out dAngle) : loc1.Inverse(loc0, out dAngle);
 
                 NLLocation traverse1 = loc0.Traverse2D(dAngle + (Math.PI / 2.0), dOffset);
                 NLLocation traverse2 = loc1.Traverse2D(dAngle + (Math.PI / 2.0), dOffset);
@@ -460,11 +459,11 @@ namespace Brimeto.SCS900.Data.ProData
                 if (!xSectionPlane.MapXSectionPtOntoMap(traverse2, out loc1))
                     return null;
 
-                byte[] data1 = (!(point1 is ProPoint)) ? null : (point1 as ProPoint).NameBytes;
-                byte[] data2 = (!(point2 is ProPoint)) ? null : (point2 as ProPoint).NameBytes;
+                byte[] nameBytes1 = (!(point1 is ProPoint)) ? null : (point1 as ProPoint).NameBytes;
+                byte[] nameBytes2 = (!(point2 is ProPoint)) ? null : (point2 as ProPoint).NameBytes;
 
-                ProPoint p0 = new ProPoint(OwnerProDocument, loc0, data1, 0.0);
-                ProPoint p1 = new ProPoint(OwnerProDocument, loc1, data2, dElevation);
+                ProPoint p0 = new ProPoint(OwnerProDocument, loc0, nameBytes1, 0.0);
+                ProPoint p1 = new ProPoint(OwnerProDocument, loc1, nameBytes2, dSegmentLength);
 
                 newSegment = new ProSegment(p0, p1);
             }
@@ -480,13 +479,13 @@ namespace Brimeto.SCS900.Data.ProData
             if (ptQueryXsection == this)
                 return ptQuery;
 
-            int i = -1;
+            int nPointIndex = -1;
             IGCPoint similarPoint = null;
             ProXSectionPolyline queryPolyline = null;
 
             foreach (ProXSectionPolyline poly in ptQueryXsection.GetPolylines(uint.MaxValue).OrderBy(GetPolylineType))
             {
-                if ((i = poly.FindPoint(ptQuery as ProXSectionPoint)) < 0)
+                if ((nPointIndex = poly.FindPoint(ptQuery as ProXSectionPoint)) < 0)
                     continue;
 
                 queryPolyline = poly;
@@ -517,15 +516,15 @@ namespace Brimeto.SCS900.Data.ProData
 
                 if (target.PointCount == queryPolyline.PointCount)
                 {
-                    similarPoint = target.GetPoint(i);
+                    similarPoint = target.GetPoint(nPointIndex);
                     break;
                 }
 
-                if (((IGCShapeObject)ptQuery).IsVisible() &&
+                if (ptQuery.IsVisible() &&
                     queryPolyline.GetVisiblePointCount() == target.GetVisiblePointCount() &&
-                    ((ProXSectionPoint)target.GetPoint(target.GetVisiblePointIndex(queryPolyline, i))).IsNameEqual((ProXSectionPoint)queryPolyline.GetPoint(i)))
+                    ((ProXSectionPoint)target.GetPoint(target.GetVisiblePointIndex(queryPolyline, nPointIndex))).IsNameEqual((ProXSectionPoint)queryPolyline.GetPoint(nPointIndex)))
                 {
-                    similarPoint = target.GetPoint(target.GetVisiblePointIndex(queryPolyline, i));
+                    similarPoint = target.GetPoint(target.GetVisiblePointIndex(queryPolyline, nPointIndex));
                     break;
                 }
 
@@ -537,11 +536,11 @@ namespace Brimeto.SCS900.Data.ProData
                 dMeanLength /= (target.PointCount - 1);
                 dMeanLength *= 0.15;
 
-                i = target.FindPoint(ptQuery as ProXSectionPoint, dMeanLength, XSectionPlane);
-                if (i <= -1)
+                nPointIndex = target.FindPoint(ptQuery as ProXSectionPoint, dMeanLength, XSectionPlane);
+                if (nPointIndex <= -1)
                     break;
 
-                similarPoint = target.GetPoint(i);
+                similarPoint = target.GetPoint(nPointIndex);
                 break;
             }
 
@@ -614,8 +613,8 @@ namespace Brimeto.SCS900.Data.ProData
                     break;
                 }
 
-                if (((IGCShapeObject)segQuery.Point1).IsVisible() &&
-                    ((IGCShapeObject)segQuery.Point2).IsVisible() &&
+                if (segQuery.Point1.IsVisible() &&
+                    segQuery.Point2.IsVisible() &&
                     polyLine.GetVisiblePointCount() == poly.GetVisiblePointCount())
                 {
                     IGCSegment seg1 = poly.GetSegment(poly.GetVisiblePointIndex(polyLine, nPointIndex));
@@ -685,7 +684,7 @@ namespace Brimeto.SCS900.Data.ProData
             if (roadwayId < 0)
                 return null;
 
-            IXSectionSlope prXSectionSlope = null;
+            IXSectionSlope similarSlope = null;
             foreach (ProXSectionSlope slope in GetProXSectionSlope())
             {
                 if (slope.RoadwayId != roadwayId)
@@ -695,23 +694,23 @@ namespace Brimeto.SCS900.Data.ProData
                     (slope.XSectionSlope.SlopeType == SlopeType.CutFill) &&
                     (slopeQuery.Name.Equals(slope.XSectionSlope.Name)))
                 {
-                    prXSectionSlope = slope.XSectionSlope;
+                    similarSlope = slope.XSectionSlope;
                     break;
                 }
 
                 if (slopeQuery.SlopeDirection == slope.XSectionSlope.SlopeDirection)
                 {
-                    prXSectionSlope = slope.XSectionSlope;
+                    similarSlope = slope.XSectionSlope;
                     break;
                 }
             }
 
-            return prXSectionSlope;
+            return similarSlope;
         }
 
         public double GetSegmentSlope(IGCSegment segment, double dXOrign, out double dSplitRight)
         {
-            double dSlope = -9.99E+27;
+            double dSlope = NLConstants.MissingValue;
 
             if (segment == null)
             {
@@ -727,24 +726,24 @@ namespace Brimeto.SCS900.Data.ProData
             NLLocation mappedPoint1, mappedPoint2,
                 leftPoint, rightPoint;
 
-            double dSlope = -9.99E+27;
+            double dSlope = NLConstants.MissingValue;
             double dIntercept;
 
-            dSplitRight = -9.99E+27;
+            dSplitRight = NLConstants.MissingValue;
 
             if (!segLoc1.IsValid())
-                return -9.99E+27;
+                return NLConstants.MissingValue;
             if (!segLoc2.IsValid())
-                return -9.99E+27;
+                return NLConstants.MissingValue;
 
             if (XSectionPlane.MapPointOntoXSection(segLoc1, out mappedPoint1) == false)
-                return -9.99E+27;
+                return NLConstants.MissingValue;
 
             if (XSectionPlane.MapPointOntoXSection(segLoc2, out mappedPoint2) == false)
-                return -9.99E+27;
+                return NLConstants.MissingValue;
 
             if (NLMath.IsSameDistance(mappedPoint1.x, mappedPoint2.x))
-                return -9.99E+27;
+                return NLConstants.MissingValue;
 
             // gets points on left and right regions separately
             if (mappedPoint1.x <= mappedPoint2.x)
@@ -803,13 +802,13 @@ namespace Brimeto.SCS900.Data.ProData
         private double CompXSectionDesignElevationFromOffset(double dXOffset)
         {
             IXSectionPlane plane = new CPBasedXSectionPlane(StationLoc, PlanAzimuth, false);
-            double dElevation = -9.99E+27;
+            double dElevation = NLConstants.MissingValue;
 
             for (int i = 0; i < XSectionPolylines.Count; i++)
             {
                 dElevation = XSectionPolylines[i].GetDesignElevationFromOffset(dXOffset, plane);
 
-                if (dElevation != -9.99E+27)
+                if (dElevation != NLConstants.MissingValue)
                     break;
             }
 
