@@ -84,8 +84,8 @@ namespace Brimeto.SCS900.Data.ProData
         {
             if (!m_isPIBased)
             {
-                TpPoint newPoint = null;
-                double m_lastAzimuth = kOffScreenValue;
+                TpPoint startPoint = null;
+                double lastAzimuth = kOffScreenValue;
                 if (m_polyseq != null)
                 {
                     m_polyseq.Clear();
@@ -98,10 +98,10 @@ namespace Brimeto.SCS900.Data.ProData
                     }
                     else
                     {
-                        m_polyseq.GetLastNode(ref newPoint);
+                        m_polyseq.GetLastNode(ref startPoint);
                         if (i >= 2)
                         {
-                            m_lastAzimuth = GetDirectionFromNorthAzimuth(m_polyseq.GetLastAzimuth(default(GeoAPI.DPT2D)));
+                            lastAzimuth = GetDirectionFromNorthAzimuth(m_polyseq.GetLastAzimuth(default(GeoAPI.DPT2D)));
                         }
                     }
                     IHalElement element = m_elements[i];
@@ -118,10 +118,10 @@ namespace Brimeto.SCS900.Data.ProData
                         double azimuth = halSegmentLine.NorthAzimuth;
                         if (NLConstants.IsMissingValue(halSegmentLine.NorthAzimuth))
                         {
-                            azimuth = m_lastAzimuth;
-                            halSegmentLine.UseCalculatedAzimuth(m_lastAzimuth);
+                            azimuth = lastAzimuth;
+                            halSegmentLine.UseCalculatedAzimuth(lastAzimuth);
                         }
-                        if (line.Solve(newPoint, this.GetNorthAzimuthInDegree(azimuth), halSegmentLine.Length))
+                        if (line.Solve(startPoint, this.GetNorthAzimuthInDegree(azimuth), halSegmentLine.Length))
                         {
                             m_polyseq = m_polyseq.Append(line);
                             TpPoint lastNode = new TpPoint();
@@ -141,10 +141,10 @@ namespace Brimeto.SCS900.Data.ProData
                         double azimuth = halSegmentArc.NorthAzimuth;
                         if (NLConstants.IsMissingValue(halSegmentArc.NorthAzimuth))
                         {
-                            azimuth = m_lastAzimuth;
-                            halSegmentArc.UseCalculatedAzimuth(m_lastAzimuth);
+                            azimuth = lastAzimuth;
+                            halSegmentArc.UseCalculatedAzimuth(lastAzimuth);
                         }
-                        if (curve.Solve(newPoint, GetNorthAzimuthInDegree(azimuth), halSegmentArc.Radius, halSegmentArc.Length, (halSegmentArc.Direction == CurveDirection.Left ? -1 : 1)))
+                        if (curve.Solve(startPoint, GetNorthAzimuthInDegree(azimuth), halSegmentArc.Radius, halSegmentArc.Length, (halSegmentArc.Direction == CurveDirection.Left ? -1 : 1)))
                         {
                             m_polyseq = m_polyseq.Append(curve);
                             TpPoint lastNode = new TpPoint();
@@ -164,10 +164,10 @@ namespace Brimeto.SCS900.Data.ProData
                         double azimuth = halSegmentSpiralIn.NorthAzimuth;
                         if (NLConstants.IsMissingValue(halSegmentSpiralIn.NorthAzimuth))
                         {
-                            azimuth = m_lastAzimuth;
-                            halSegmentSpiralIn.UseCalculatedAzimuth(m_lastAzimuth);
+                            azimuth = lastAzimuth;
+                            halSegmentSpiralIn.UseCalculatedAzimuth(lastAzimuth);
                         }
-                        if (spiral.Solve(newPoint, GetNorthAzimuthInDegree(azimuth), 0, halSegmentSpiralIn.Radius, halSegmentSpiralIn.Length, (halSegmentSpiralIn.Direction == CurveDirection.Left ? -1 : 1)))
+                        if (spiral.Solve(startPoint, GetNorthAzimuthInDegree(azimuth), 0, halSegmentSpiralIn.Radius, halSegmentSpiralIn.Length, (halSegmentSpiralIn.Direction == CurveDirection.Left ? -1 : 1)))
                         {
                             m_polyseq = m_polyseq.Append(spiral);
                             TpPoint lastNode = new TpPoint();
@@ -187,10 +187,10 @@ namespace Brimeto.SCS900.Data.ProData
                         double azimuth = halSegmentSpiralOut.NorthAzimuth;
                         if (NLConstants.IsMissingValue(halSegmentSpiralOut.NorthAzimuth))
                         {
-                            azimuth = m_lastAzimuth;
-                            halSegmentSpiralOut.UseCalculatedAzimuth(m_lastAzimuth);
+                            azimuth = lastAzimuth;
+                            halSegmentSpiralOut.UseCalculatedAzimuth(lastAzimuth);
                         }
-                        if (spiral.Solve(newPoint, GetNorthAzimuthInDegree(azimuth), halSegmentSpiralOut.Radius, 0, halSegmentSpiralOut.Length, (halSegmentSpiralOut.Direction == CurveDirection.Left ? -1 : 1)))
+                        if (spiral.Solve(startPoint, GetNorthAzimuthInDegree(azimuth), halSegmentSpiralOut.Radius, 0, halSegmentSpiralOut.Length, (halSegmentSpiralOut.Direction == CurveDirection.Left ? -1 : 1)))
                         {
                             m_polyseq = m_polyseq.Append(spiral);
                             TpPoint lastNode = new TpPoint();
@@ -217,18 +217,18 @@ namespace Brimeto.SCS900.Data.ProData
                             double azimuth = halSegmentCombiningSpiral.NorthAzimuth;
                             if (NLConstants.IsMissingValue(halSegmentCombiningSpiral.NorthAzimuth))
                             {
-                                azimuth = m_lastAzimuth;
-                                halSegmentCombiningSpiral.UseCalculatedAzimuth(m_lastAzimuth);
+                                azimuth = lastAzimuth;
+                                halSegmentCombiningSpiral.UseCalculatedAzimuth(lastAzimuth);
                             }
                             double radius2 = 0;
                             if (i < (m_elements.Count() - 1))
                             {
                                 if (m_elements[i + 1] is HalSegmentArc)
                                 {
-                                    radius2 = ((HalSegmentCurve)(HalSegmentArc)m_elements[i + 1]).Radius;
+                                    radius2 = ((HalSegmentArc)m_elements[i + 1]).Radius;
                                 }
                             }
-                            if (spiral.Solve(newPoint, GetNorthAzimuthInDegree(azimuth), arc1.Radius, radius2, halSegmentCombiningSpiral.Length, (arc1.Direction == CurveDirection.Left ? -1 : 1)))
+                            if (spiral.Solve(startPoint, GetNorthAzimuthInDegree(azimuth), arc1.Radius, radius2, halSegmentCombiningSpiral.Length, (arc1.Direction == CurveDirection.Left ? -1 : 1)))
                             {
                                 m_polyseq = m_polyseq.Append(spiral);
                                 TpPoint lastNode = new TpPoint();
@@ -251,22 +251,22 @@ namespace Brimeto.SCS900.Data.ProData
                 m_polyline.ResetRecord(true);
                 for (int i = 0; i < m_elements.Count; ++i)
                 {
-                    IHalElement element = (IHalElement)m_elements[i];
+                    IHalElement element = m_elements[i];
                     HalPIBasedElement piBased = element as HalPIBasedElement;
                     if (piBased == null) continue;
                     double x = TpAPI.MetersToTpUnits(piBased.Easting);
                     double y = TpAPI.MetersToTpUnits(piBased.Northing);
-                    double[] hnd = new double[7];
+                    double[] curveParams = new double[7];
                     if (element is HalPISpiral || element is HalPIArc)
                     {
                         double tempRadius = ((element is HalPIArc) ? ((HalPIArc)element).Radius : ((HalPISpiral)element).Radius);
-                        hnd[0] = TpAPI.MetersToTpUnits(tempRadius);
+                        curveParams[0] = TpAPI.MetersToTpUnits(tempRadius);
                     }
                     if (element is HalPISpiral)
                     {
                         HalPISpiral spiral = element as HalPISpiral;
-                        hnd[1] = TpAPI.MetersToTpUnits(spiral.SpiralIn);
-                        hnd[2] = TpAPI.MetersToTpUnits(spiral.SpiralOut);
+                        curveParams[1] = TpAPI.MetersToTpUnits(spiral.SpiralIn);
+                        curveParams[2] = TpAPI.MetersToTpUnits(spiral.SpiralOut);
                     }
 
                     TpPlineNode.ITEMTYPE type = TpPlineNode.ITEMTYPE.POB;
@@ -289,7 +289,7 @@ namespace Brimeto.SCS900.Data.ProData
                             type = TpPlineNode.ITEMTYPE.PTS;
                             break;
                     }
-                    TpPlineNode node = new TpPlineNode(type, x, y, hnd);
+                    TpPlineNode node = new TpPlineNode(type, x, y, curveParams);
                     m_polyline.AppendNode(node);
                 }
                 m_polyline.CreateRecord();
@@ -353,7 +353,7 @@ namespace Brimeto.SCS900.Data.ProData
                 HalPOBElement p = element as HalPOBElement;
                 if (p != null)
                 {
-                    startSta = (double)p.Station;
+                    startSta = p.Station;
                     return startSta;
                 }
             }

@@ -21,14 +21,14 @@ namespace Brimeto.SCS900.Data.ProData
         {
             switch (Brimeto.SCS900.Framework.WorkflowArgs.OpenWOWorkflowArgs.GridCoord.IntValue)
             {
-                case 3:
+                case (int)Brimeto.SCS900.Framework.WorkflowArgs.gridCoordinate.ReverseAutomatic:
                     {
                         iSide = -iSide;
                         break;
                     }
                 default:
                     {
-                        if (Brimeto.SCS900.Framework.WorkflowArgs.OpenWOWorkflowArgs.GridCoord.IntValue == 4)
+                        if (Brimeto.SCS900.Framework.WorkflowArgs.OpenWOWorkflowArgs.GridCoord.IntValue == (int)Brimeto.SCS900.Framework.WorkflowArgs.gridCoordinate.ReverseRight)
                         {
                             iSide = -iSide;
                         }
@@ -246,7 +246,7 @@ namespace Brimeto.SCS900.Data.ProData
             }
 
             int lHal = 0;
-            byte[] sCoordSys = new byte[17];
+            byte[] sRoadNameTP = new byte[17];
             byte[] sDescription = new byte[81];
             byte[] sAlignmentName = new byte[32];
             System.Collections.Generic.List<IHalElement> halSegElementList = new System.Collections.Generic.List<IHalElement>();
@@ -259,12 +259,12 @@ namespace Brimeto.SCS900.Data.ProData
                 int lPav = 0;
                 int lCrs = 0;
                 int lAux = 0;
-                if (0 != P3EngVcAPI.TM_GetRoad(iRoad, sCoordSys, sDescription,
+                if (0 != P3EngVcAPI.TM_GetRoad(iRoad, sRoadNameTP, sDescription,
                     ref lHal, ref lVal, ref lPav, ref lCrs, ref lAux))
                 {
                     return false;
                 }
-                string sRoadName = ((TpContext)GlobalData.RoadContext).TpTextToString(sCoordSys);
+                string sRoadName = ((TpContext)GlobalData.RoadContext).TpTextToString(sRoadNameTP);
 
                 if (sRoadName == strRoadName)
                 {
@@ -275,13 +275,13 @@ namespace Brimeto.SCS900.Data.ProData
             {
                 return false;
             }
-            int iHalSegmentEntryMethod = 0;
+            int iEntryMethods = 0;
             int iRetFind = -1;
-            P3EngVcAPI.TM_GetIntProjVar(((TpContext)GlobalData.RoadContext).StringToTpText(strRoadName), ref iHalSegmentEntryMethod, ref iRetFind);
+            P3EngVcAPI.TM_GetIntProjVar(((TpContext)GlobalData.RoadContext).StringToTpText(strRoadName), ref iEntryMethods, ref iRetFind);
             if (iRetFind == 1)
             {
-                m_halSegmentEntryMethod = (HalSegmentEntryMethods)(iHalSegmentEntryMethod & 3);
-                m_valSymParabolaMethod = (ValSymParabolaMethods)(iHalSegmentEntryMethod & 12);
+                m_halSegmentEntryMethod = (HalSegmentEntryMethods)(iEntryMethods & 3);
+                m_valSymParabolaMethod = (ValSymParabolaMethods)(iEntryMethods & 12);
             }
             else
             {
@@ -316,11 +316,11 @@ namespace Brimeto.SCS900.Data.ProData
                 }
 
                 double s = 0.0;
-                int lSegments1Index = 0;
-                int lSegments2Index = 0;
+                int lDummy = 0;
+                int lNodeCount = 0;
                 P3EngVcAPI.TM_GetHeaderPolyseg(piPolyseg, ref s, ref s, ref s, ref s, ref s,
-                    ref lSegments1Index, ref lSegments2Index, ref lSegments1Index, ref lSegments1Index, ref lSegments1Index, ref lSegments1Index);
-                if (lSegments2Index > 10000)
+                    ref lDummy, ref lNodeCount, ref lDummy, ref lDummy, ref lDummy, ref lDummy);
+                if (lNodeCount > 10000)
                 {
                     P3EngVcAPI.TM_DeletePolyseg(piPolyseg);
                     return false;
@@ -345,8 +345,8 @@ namespace Brimeto.SCS900.Data.ProData
                     PolysegAPIConstants.POLYSEG_SEGMENT segment;
                     P3EngVcAPI.PSEG_GetSegmentPolyseg(piPolyseg, lNode, out segment);
 
-                    double dEndAzimuth = -9.99e+27;
-                    double dStartAzimuth = -9.99e+27;
+                    double dEndAzimuth = NLConstants.MissingValue;
+                    double dStartAzimuth = NLConstants.MissingValue;
                     double t = 0.0;
                     P3EngVcAPI.PSEG_AzimuthRateOfPolyseg(piPolyseg, lNode, 1, ref dEndAzimuth, ref t, ref t);
                     P3EngVcAPI.PSEG_AzimuthRateOfPolyseg(piPolyseg, lNode, -1, ref dStartAzimuth, ref t, ref t);
@@ -372,9 +372,9 @@ namespace Brimeto.SCS900.Data.ProData
                         }
                     }
 
-                    double dAzimuth = -9.99e+27;
-                    double dLength = -9.99e+27;
-                    double dRadius1 = -9.99e+27;
+                    double dAzimuth = NLConstants.MissingValue;
+                    double dLength = NLConstants.MissingValue;
+                    double dRadius1 = NLConstants.MissingValue;
                     CurveDirection direction = CurveDirection.CURVE_DIRECTION_RIGHT;
                     switch (segment.segType)
                     {
@@ -469,9 +469,9 @@ namespace Brimeto.SCS900.Data.ProData
             }
             else
             {
-                double dEStation = -9.99e+27;
-                double dNStation = -9.99e+27;
-                if (0 != P3EngVcAPI.TM_PlineGetCp(lHalPline, 1, ref dNStation, ref dEStation))
+                double dNorthing = NLConstants.MissingValue;
+                double dEasting = NLConstants.MissingValue;
+                if (0 != P3EngVcAPI.TM_PlineGetCp(lHalPline, 1, ref dEasting, ref dNorthing))
                 {
                     return false;
                 }
@@ -483,19 +483,19 @@ namespace Brimeto.SCS900.Data.ProData
                 }
 
                 HalPOBElement eHalSegPOB = new HalPOBElement(
-                    TpAPI.TpUnitsToMeters(dOStation), TpAPI.TpUnitsToMeters(dEStation), TpAPI.TpUnitsToMeters(dNStation));
+                    TpAPI.TpUnitsToMeters(dOStation), TpAPI.TpUnitsToMeters(dNorthing), TpAPI.TpUnitsToMeters(dEasting));
 
                 halSegElementList.Add(eHalSegPOB);
 
-                double[] spiralParams = new double[7];
+                double[] curveParams = new double[7];
                 int curveType = 1;
                 for (int n = 1; n < cp_count; ++n)
                 {
-                    if (0 != P3EngVcAPI.TM_PlineGetCp(lHalPline, n + 1, ref dNStation, ref dEStation))
+                    if (0 != P3EngVcAPI.TM_PlineGetCp(lHalPline, n + 1, ref dEasting, ref dNorthing))
                     {
                         return false;
                     }
-                    if (0 != P3EngVcAPI.TM_PlineGetCurveCp(lHalPline, n + 1, ref curveType, spiralParams))
+                    if (0 != P3EngVcAPI.TM_PlineGetCurveCp(lHalPline, n + 1, ref curveType, curveParams))
                     {
                         return false;
                     }
@@ -506,7 +506,7 @@ namespace Brimeto.SCS900.Data.ProData
                         case 1:
                             {
                                 HalPILine eHalPILine = new HalPILine(
-                                    TpAPI.TpUnitsToMeters(dEStation), TpAPI.TpUnitsToMeters(dNStation));
+                                    TpAPI.TpUnitsToMeters(dNorthing), TpAPI.TpUnitsToMeters(dEasting));
 
                                 halSegElementList.Add(eHalPILine);
                                 break;
@@ -514,9 +514,9 @@ namespace Brimeto.SCS900.Data.ProData
                         case 5:
                             {
                                 HalPIArc eHalPIArc = new HalPIArc(
-                                    TpAPI.TpUnitsToMeters(dEStation),
-                                    TpAPI.TpUnitsToMeters(dNStation),
-                                    TpAPI.TpUnitsToMeters(spiralParams[0]));
+                                    TpAPI.TpUnitsToMeters(dNorthing),
+                                    TpAPI.TpUnitsToMeters(dEasting),
+                                    TpAPI.TpUnitsToMeters(curveParams[0]));
 
                                 halSegElementList.Add(eHalPIArc);
                                 break;
@@ -524,11 +524,11 @@ namespace Brimeto.SCS900.Data.ProData
                         case 11:
                             {
                                 HalPISpiral eHalPISpiral = new HalPISpiral(
-                                    TpAPI.TpUnitsToMeters(dEStation),
-                                    TpAPI.TpUnitsToMeters(dNStation),
-                                    TpAPI.TpUnitsToMeters(spiralParams[0]),
-                                    TpAPI.TpUnitsToMeters(spiralParams[1]),
-                                    TpAPI.TpUnitsToMeters(spiralParams[2]));
+                                    TpAPI.TpUnitsToMeters(dNorthing),
+                                    TpAPI.TpUnitsToMeters(dEasting),
+                                    TpAPI.TpUnitsToMeters(curveParams[0]),
+                                    TpAPI.TpUnitsToMeters(curveParams[1]),
+                                    TpAPI.TpUnitsToMeters(curveParams[2]));
 
                                 halSegElementList.Add(eHalPISpiral);
                                 break;
@@ -541,7 +541,7 @@ namespace Brimeto.SCS900.Data.ProData
             int lValChars1 = 0;
             int lPavChars1 = 0;
             int lPavCrs = 0;
-            if (0 == P3EngVcAPI.TM_GetRoadway(iRoad, 0, ref lHal, ref lValIndex, ref lValChars1, ref lPavChars1, ref lPavCrs, sCoordSys) &&
+            if (0 == P3EngVcAPI.TM_GetRoadway(iRoad, 0, ref lHal, ref lValIndex, ref lValChars1, ref lPavChars1, ref lPavCrs, sRoadNameTP) &&
                 lValIndex >= 0)
             {
                 int lValPline = 0;
@@ -552,9 +552,9 @@ namespace Brimeto.SCS900.Data.ProData
 
                 sValName = ((TpContext)GlobalData.RoadContext).TpTextToString(sAlignmentName);
 
-                double dEStation = -9.99e+27;
-                double dNStation = -9.99e+27;
-                if (0 != P3EngVcAPI.TM_PlineGetCp(lValPline, 1, ref dEStation, ref dNStation))
+                double dStation = NLConstants.MissingValue;
+                double dElevation = NLConstants.MissingValue;
+                if (0 != P3EngVcAPI.TM_PlineGetCp(lValPline, 1, ref dStation, ref dElevation))
                 {
                     return false;
                 }
@@ -566,20 +566,20 @@ namespace Brimeto.SCS900.Data.ProData
                 }
 
                 ValPOBElement eValSegPOB = new ValPOBElement(
-                    TpAPI.TpUnitsToMeters(dEStation), TpAPI.TpUnitsToMeters(dNStation));
+                    TpAPI.TpUnitsToMeters(dStation), TpAPI.TpUnitsToMeters(dElevation));
 
                 valElementList.Add(eValSegPOB);
 
                 double dSlope1 = 0.0;
-                double[] spiralParams = new double[7];
+                double[] curveParams = new double[7];
                 int curveType = 1;
-                double dBeginStation = dEStation;
-                double dBeginElevation = dNStation;
+                double dBeginStation = dStation;
+                double dBeginElevation = dElevation;
                 double dAttributes = 0.0;
-                double dNextStation = -9.99e+27;
-                double dNextElevation = -9.99e+27;
+                double dNextStation = NLConstants.MissingValue;
+                double dNextElevation = NLConstants.MissingValue;
                 bool bIsParabola = false;
-                double dPrevSlope = -9.99e+27;
+                double dPrevSlope = NLConstants.MissingValue;
                 for (int n = 2; n <= cp_count; ++n)
                 {
                     if (n <= cp_count - 1)
@@ -588,26 +588,26 @@ namespace Brimeto.SCS900.Data.ProData
                         {
                             return false;
                         }
-                        if (0 != P3EngVcAPI.TM_PlineGetCurveCp(lValPline, n + 1, ref curveType, spiralParams))
+                        if (0 != P3EngVcAPI.TM_PlineGetCurveCp(lValPline, n + 1, ref curveType, curveParams))
                         {
                             return false;
                         }
                     }
                     else
                     {
-                        dNextStation = -9.99e+27;
-                        dNextElevation = -9.99e+27;
+                        dNextStation = NLConstants.MissingValue;
+                        dNextElevation = NLConstants.MissingValue;
                     }
-                    if (0 != P3EngVcAPI.TM_PlineGetCp(lValPline, n, ref dEStation, ref dNStation))
+                    if (0 != P3EngVcAPI.TM_PlineGetCp(lValPline, n, ref dStation, ref dElevation))
                     {
                         return false;
                     }
-                    if (0 != P3EngVcAPI.TM_PlineGetCurveCp(lValPline, n, ref curveType, spiralParams))
+                    if (0 != P3EngVcAPI.TM_PlineGetCurveCp(lValPline, n, ref curveType, curveParams))
                     {
                         return false;
                     }
 
-                    dSlope1 = (dNStation - dBeginElevation) / (dEStation - dBeginStation);
+                    dSlope1 = (dElevation - dBeginElevation) / (dStation - dBeginStation);
 
                     switch (curveType)
                     {
@@ -620,7 +620,7 @@ namespace Brimeto.SCS900.Data.ProData
                                 }
 
                                 ValPIGradeBreak eValPIGBreak = new ValPIGradeBreak(
-                                    TpAPI.TpUnitsToMeters(dEStation), TpAPI.TpUnitsToMeters(dNStation));
+                                    TpAPI.TpUnitsToMeters(dStation), TpAPI.TpUnitsToMeters(dElevation));
 
                                 valElementList.Add(eValPIGBreak);
                                 break;
@@ -634,9 +634,9 @@ namespace Brimeto.SCS900.Data.ProData
                                 }
 
                                 ValPIArc eValPIArc = new ValPIArc(
-                                    TpAPI.TpUnitsToMeters(dEStation),
-                                    TpAPI.TpUnitsToMeters(dNStation),
-                                    TpAPI.TpUnitsToMeters(spiralParams[0]));
+                                    TpAPI.TpUnitsToMeters(dStation),
+                                    TpAPI.TpUnitsToMeters(dElevation),
+                                    TpAPI.TpUnitsToMeters(curveParams[0]));
 
                                 valElementList.Add(eValPIArc);
                                 break;
@@ -646,7 +646,7 @@ namespace Brimeto.SCS900.Data.ProData
                                 if (bIsParabola)
                                 {
                                     if (Brimeto.Notelib.NLMath.IsZeroDistance(
-                                        TpAPI.TpUnitsToMeters(Math.Abs(dEStation - dBeginStation) - dAttributes / 2.0 - spiralParams[0] / 2.0))
+                                        TpAPI.TpUnitsToMeters(Math.Abs(dStation - dBeginStation) - dAttributes / 2.0 - curveParams[0] / 2.0))
                                         == false)
                                     {
                                         bIsParabola = false;
@@ -657,7 +657,7 @@ namespace Brimeto.SCS900.Data.ProData
                                 {
                                     bIsParabola = false;
                                     double dKeyStation = dBeginStation + dAttributes / 2;
-                                    if (dBeginStation > dEStation)
+                                    if (dBeginStation > dStation)
                                     {
                                         dKeyStation = dBeginStation - dAttributes / 2.0;
                                     }
@@ -665,7 +665,7 @@ namespace Brimeto.SCS900.Data.ProData
                                     double dOppKeyElevation = TpAPI.MetersToTpUnits(((ValPIBasedElement)valElementList.Last()).Elevation);
                                     double dKeyElevation = (dBeginElevation - dOppKeyElevation) / (dBeginStation - dOppKeyStation) * (dKeyStation - dBeginStation) + dBeginElevation;
                                     double dGradeLength = dAttributes;
-                                    double dCurveLength = spiralParams[0];
+                                    double dCurveLength = curveParams[0];
 
                                     ValPIAsymParabola eValPIAP = new ValPIAsymParabola(
                                         TpAPI.TpUnitsToMeters(dKeyStation),
@@ -692,10 +692,10 @@ namespace Brimeto.SCS900.Data.ProData
                             }
                     }
 
-                    dBeginStation = dEStation;
-                    dBeginElevation = dNStation;
+                    dBeginStation = dStation;
+                    dBeginElevation = dElevation;
 
-                    dAttributes = spiralParams[0];
+                    dAttributes = curveParams[0];
                     dPrevSlope = dSlope1;
                 }
             }
@@ -781,8 +781,7 @@ namespace Brimeto.SCS900.Data.ProData
             m_HalTableBuilder.RemoveAll();
 
             {
-                KeyInProHalTableBuilder halTableBuilder = m_HalTableBuilder;
-                halTableBuilder.IsPIBased = false;
+                m_HalTableBuilder.IsPIBased = false;
                 foreach (IHalElement element in elements)
                 {
                     if ((element as HalPIBasedElement) == null)
@@ -955,7 +954,7 @@ namespace Brimeto.SCS900.Data.ProData
                 int iNumOfRoads = 0;
                 P3EngVcAPI.TM_GetNumberRoad(ref iNumOfRoads);
                 int lHal = 0;
-                byte[] sCoordSys = new byte[17];
+                byte[] sExistingRoadNameTP = new byte[17];
                 byte[] sDescription = new byte[81];
                 int iRoad = 0;
                 for (; iRoad < iNumOfRoads; ++iRoad)
@@ -964,14 +963,14 @@ namespace Brimeto.SCS900.Data.ProData
                     int lPav = 0;
                     int lCrs = 0;
                     int lAux = 0;
-                    if (0 != P3EngVcAPI.TM_GetRoad(iRoad, sCoordSys, sDescription,
+                    if (0 != P3EngVcAPI.TM_GetRoad(iRoad, sExistingRoadNameTP, sDescription,
                         ref lHal, ref lVal, ref lPav, ref lCrs, ref lAux))
                     {
                         return false;
                     }
-                    string sCrsName = ((TpContext)GlobalData.RoadContext).TpTextToString(sCoordSys);
+                    string sExistingRoadName = ((TpContext)GlobalData.RoadContext).TpTextToString(sExistingRoadNameTP);
 
-                    if (sCrsName == sRoadName)
+                    if (sExistingRoadName == sRoadName)
                     {
                         break;
                     }
@@ -1106,10 +1105,10 @@ namespace Brimeto.SCS900.Data.ProData
                 {
                     oContext.CreateXLinesAtStation(dStation, iHalID);
 
-                    string strCName0 = "";
+                    string strNextCName = "";
                     while (P3EngVcAPI.TE_GetNextTemplateStation(iRoadID,
                                                             iHalID, dStation,
-                                                            out dStation, ref strCName0,
+                                                            out dStation, ref strNextCName,
                                                             (int)((TpContext)GlobalData.RoadContext).GetTMFormatUnit(),
                                                             (int)((TpContext)GlobalData.RoadContext).GetUserTMFormatUnit()))
                     {

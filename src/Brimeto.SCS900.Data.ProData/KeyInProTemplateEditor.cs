@@ -350,6 +350,6 @@ namespace Brimeto.SCS900.Data.ProData
 
         protected int m_iHalIndex = 0;
         protected int m_iRoadIndex = 0;
-        protected double m_dStation = -9.99e27;
+        protected double m_dStation = NLConstants.MissingValue;
     }
 }

@@ -74,18 +74,16 @@ namespace Brimeto.SCS900.Data.ProData
         /// </summary>
         public double GetStartStation()
         {
-            ValPOBElement pobElement = null;
             double pobStation = 0;
 
             foreach (IValElement element in m_ElementList)
             {
-                ValPOBElement pob_element = element as ValPOBElement;
+                ValPOBElement pobElement = element as ValPOBElement;
 
-                if (pob_element == null)
+                if (pobElement == null)
                     continue;
 
-                pobElement = pob_element;
-                pobStation = ((ValPIBasedElement)pobElement).Station;
+                pobStation = pobElement.Station;
                 break;
             }
 
@@ -109,7 +107,7 @@ namespace Brimeto.SCS900.Data.ProData
         public double GetEndStation()
         {
             if (m_polyline.GetRecord() <= 0)
-                return -9.99e+27;
+                return NLConstants.MissingValue;
 
             return m_polyline.GetEndStation();
         }
@@ -143,7 +141,7 @@ namespace Brimeto.SCS900.Data.ProData
                 if (element is ValEmptyElement)
                     continue;
 
-                double selectedBackStation = -9.99e+27;
+                double selectedBackStation = NLConstants.MissingValue;
 
                 //grab a station if there is an element after curve
                 ValPIBasedElement selectedBackElement = elementIndex >= m_ElementList.Count - 1 ? null : m_ElementList[elementIndex + 1] as ValPIBasedElement;
@@ -313,8 +311,8 @@ namespace Brimeto.SCS900.Data.ProData
                     {
                         //back grade tangent
                         double backTangentLength = asymParabola.ApproachCurveLength;
-                        double backTangentStation = ((ValPIBasedElement)asymParabola).Station - backTangentLength / 2.0;
-                        double backTangentElevation = ((ValPIBasedElement)asymParabola).Elevation - backGrade * (backTangentLength / 2.0);
+                        double backTangentStation = asymParabola.Station - backTangentLength / 2.0;
+                        double backTangentElevation = asymParabola.Elevation - backGrade * (backTangentLength / 2.0);
                         itemType = TpPlineNode.ITEMTYPE.VERT;
                         station = TpAPI.MetersToTpUnits(backTangentStation);
                         elevation = TpAPI.MetersToTpUnits(backTangentElevation);
@@ -327,8 +325,8 @@ namespace Brimeto.SCS900.Data.ProData
                     {
                         //ahead grade tangent
                         double aheadTangentLength = asymParabola.DepartureCurveLength;
-                        double aheadTangentStation = ((ValPIBasedElement)asymParabola).Station + aheadTangentLength / 2.0;
-                        double aheadTangentElevation = ((ValPIBasedElement)asymParabola).Elevation + aheadGrade * (aheadTangentLength / 2.0);
+                        double aheadTangentStation = asymParabola.Station + aheadTangentLength / 2.0;
+                        double aheadTangentElevation = asymParabola.Elevation + aheadGrade * (aheadTangentLength / 2.0);
                         itemType = TpPlineNode.ITEMTYPE.VERT;
                         station = TpAPI.MetersToTpUnits(aheadTangentStation);
                         elevation = TpAPI.MetersToTpUnits(aheadTangentElevation);

@@ -395,9 +395,9 @@ namespace Brimeto.SCS900.Data.ProData
             int nNoPoints = 0;
             int segmentType = 0;
             int nPolysegIndex = 0;
-            byte[] f = new byte[17];
+            byte[] halName = new byte[17];
 
-            if (P3EngVcAPI.TM_GetHal(nHalIndex, ref tpStation, ref nNoPoints, ref segmentType, ref nPolysegIndex, f) != 0)
+            if (P3EngVcAPI.TM_GetHal(nHalIndex, ref tpStation, ref nNoPoints, ref segmentType, ref nPolysegIndex, halName) != 0)
                 return;
 
             double idealStation = TpAPI.MetersToTpUnits(station);
@@ -429,9 +429,9 @@ namespace Brimeto.SCS900.Data.ProData
             int nNoPoints = 0;
             int segmentType = 0;
             int nPolysegIndex = 0;
-            byte[] vertex = new byte[17];
+            byte[] halName = new byte[17];
 
-            if (P3EngVcAPI.TM_GetHal(nHalIndex, ref tpStation, ref nNoPoints, ref segmentType, ref nPolysegIndex, vertex) != 0)
+            if (P3EngVcAPI.TM_GetHal(nHalIndex, ref tpStation, ref nNoPoints, ref segmentType, ref nPolysegIndex, halName) != 0)
                 return;
 
             double dIdealEnd = TpAPI.MetersToTpUnits(dEndStation);
@@ -463,17 +463,17 @@ namespace Brimeto.SCS900.Data.ProData
                 int nNoPoints = 0;
                 int segmentType = 0;
                 int nPolysegIndex = 0;
-                byte[] vertex = new byte[32];
+                byte[] halName = new byte[32];
 
-                if (P3EngVcAPI.TM_GetHal(nHalIndex, ref tpStation, ref nNoPoints, ref segmentType, ref nPolysegIndex, vertex) == 0)
+                if (P3EngVcAPI.TM_GetHal(nHalIndex, ref tpStation, ref nNoPoints, ref segmentType, ref nPolysegIndex, halName) == 0)
                 {
                     int nTempPolyseg = 0;
                     if (P3EngVcAPI.TM_ComputePolysegRec(nPolysegIndex, 1, 0d, ref tpStation, ref dEnd, ref nTempPolyseg) == 0)
                     {
                         double dummy = 0.0;
+                        int dummyInt = 0;
                         int pointCount = 0;
-                        int flags = 0;
-                        P3EngVcAPI.TM_GetHeaderPolyseg(nTempPolyseg, ref dummy, ref dummy, ref dummy, ref dummy, ref dummy, ref pointCount, ref flags, ref pointCount, ref pointCount, ref pointCount, ref pointCount);
+                        P3EngVcAPI.TM_GetHeaderPolyseg(nTempPolyseg, ref dummy, ref dummy, ref dummy, ref dummy, ref dummy, ref dummyInt, ref pointCount, ref dummyInt, ref dummyInt, ref dummyInt, ref dummyInt);
 
                         TpPolysegHeader polysegHeader = new TpPolysegHeader(new IntPtr(nTempPolyseg));
                         TpPolyseg poly = new TpPolyseg(polysegHeader);
