@@ -74,7 +74,7 @@ namespace Brimeto.SCS900.Data.ProData
 
 			if (pNode == null)
 			{
-				m_nError = (slErrorNumber == 1) ? 1 : 3;
+				m_nError = (slErrorNumber == 1) ? TPOBJECT_OUTOFMEMORY : TPOBJECT_FAILEDAPPEND;
 				return;
 			}
 
@@ -228,7 +228,7 @@ namespace Brimeto.SCS900.Data.ProData
 
 			if (pNode == null)
 			{
-				m_nError = (slErrorNumber == 1) ? 1 : 3;
+				m_nError = (slErrorNumber == 1) ? TPOBJECT_OUTOFMEMORY : TPOBJECT_FAILEDAPPEND;
 				return;
 			}
 

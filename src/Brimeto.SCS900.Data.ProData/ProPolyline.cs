@@ -28,7 +28,7 @@ namespace Brimeto.SCS900.Data.ProData
         /// <summary>
         /// Station at the Point of BEGINNING (POB).
         /// </summary>
-        protected double m_dStationOrigin = -9.99e+27;
+        protected double m_dStationOrigin = NLConstants.MissingValue;
 
         /// <summary>
         /// Created with reference to the document that contains it.

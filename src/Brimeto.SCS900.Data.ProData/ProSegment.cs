@@ -20,10 +20,10 @@ namespace Brimeto.SCS900.Data.ProData
         public ProPoint ProPoint2 => this.point2;
 
         [Obsolete]
-        public double Length => -9.99E+27;
+        public double Length => NLConstants.MissingValue;
 
         [Obsolete]
-        public double FinalAzimuth => -9.99E+27;
+        public double FinalAzimuth => NLConstants.MissingValue;
 
         public virtual SegmentType Type => SegmentType.LineSegment;
 

@@ -207,7 +207,7 @@ namespace Brimeto.SCS900.Data.ProData
             NLLocation s2;
             if(!GetSegmentFromOffset(dHOffset, xSectionPlane, out s1, out s2))
             {
-                return -9.99e+27;
+                return NLConstants.MissingValue;
             }
             if (NLMath.IsSameDistance(s1.x, dHOffset))
             {
@@ -281,7 +281,7 @@ namespace Brimeto.SCS900.Data.ProData
             if (point == null)
                 return (-1);
 
-            double closestPointCalculatedDistance = -9.99e+27;
+            double closestPointCalculatedDistance = NLConstants.MissingValue;
             int closestPointIndex = -1; //Index into m_Points
             double actualDistance = double.MaxValue; //actual planimetric distance calculated from the point to the profile points
             for (int i = 0; i < PointCount; i++)
@@ -309,7 +309,7 @@ namespace Brimeto.SCS900.Data.ProData
             if (point == null)
                 return (-1);
 
-            double closestPointCalculatedDistance = -9.99e+27;
+            double closestPointCalculatedDistance = NLConstants.MissingValue;
             double actualDistance = double.MaxValue; //actual planimetric distance calculated from the point to the profile points
             int closestPointIndex = -1; //Index into m_Points
 

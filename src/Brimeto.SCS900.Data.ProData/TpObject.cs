@@ -40,18 +40,18 @@ public class TpObject
 	{
 		return m_nError switch
 		{
-			1 => SCS900Strings.Lbl_OutOfMemory, 
-			2 => SCS900Strings.Lbl_SegmentNotCreated, 
-			3 => SCS900Strings.Lbl_NodeNotAdded, 
-			4 => SCS900Strings.Lbl_NotValidRecord, 
-			5 => SCS900Strings.Lbl_NoRecordInfo, 
-			6 => SCS900Strings.Lbl_NeedMorePoints, 
-			7 => SCS900Strings.Lbl_HorizontalAlignmentNotSaved, 
-			8 => SCS900Strings.Lbl_VerticalAlignmentNotSaved, 
-			9 => SCS900Strings.Lbl_HorizontalAlignmentNotUpdated, 
-			10 => SCS900Strings.Lbl_VerticalAlignmentNotUpdated, 
-			11 => SCS900Strings.Lbl_BeginningStationNotUpdated, 
-			12 => SCS900Strings.Lbl_AlignmentMustEndWithGradeBreak, 
+			TPOBJECT_OUTOFMEMORY => SCS900Strings.Lbl_OutOfMemory, 
+			TPOBJECT_FAILEDCREATESEGMENT => SCS900Strings.Lbl_SegmentNotCreated, 
+			TPOBJECT_FAILEDAPPEND => SCS900Strings.Lbl_NodeNotAdded, 
+			TPOBJECT_NOTVALIDEREC => SCS900Strings.Lbl_NotValidRecord, 
+			TPOBJECT_FAILEDGETRECINFO => SCS900Strings.Lbl_NoRecordInfo, 
+			TPOBJECT_NEEDMOREPOINTS => SCS900Strings.Lbl_NeedMorePoints, 
+			TPOBJECT_FAILEDSAVEHAL => SCS900Strings.Lbl_HorizontalAlignmentNotSaved, 
+			TPOBJECT_FAILEDSAVEVAL => SCS900Strings.Lbl_VerticalAlignmentNotSaved, 
+			TPOBJECT_FAILEDUPDATEHAL => SCS900Strings.Lbl_HorizontalAlignmentNotUpdated, 
+			TPOBJECT_FAILEDUPDATEVAL => SCS900Strings.Lbl_VerticalAlignmentNotUpdated, 
+			TPOBJECT_FAILEDSETSTATION => SCS900Strings.Lbl_BeginningStationNotUpdated, 
+			TPOBJECT_NEEDGRADEBREAK => SCS900Strings.Lbl_AlignmentMustEndWithGradeBreak, 
 			_ => SCS900Strings.Lbl_UnknownError, 
 		};
 	}

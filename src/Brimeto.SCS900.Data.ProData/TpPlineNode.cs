@@ -98,27 +98,27 @@ namespace Brimeto.SCS900.Data.ProData
 		{
 			if(plineRec <= 0)
 			{
-				m_nError = 4;
+				m_nError = TPOBJECT_NOTVALIDEREC;
 				return false;
 			}
 
 			if(P3EngVcAPI.TM_ValidRec(plineRec, 0) != 0)
 			{
-				m_nError = 4;
+				m_nError = TPOBJECT_NOTVALIDEREC;
 				return false;
 			}
 
 			// change anchor point
 			if(P3EngVcAPI.TM_PlineMoveCp(m_dX, m_dY, plineRec, lNode + 1) != 0)
 			{
-				m_nError = 3;
+				m_nError = TPOBJECT_FAILEDAPPEND;
 				return false;
 			}
 
 			// change curve points
 			if(P3EngVcAPI.TM_PlineAddCurveCp(plineRec, lNode + 1, TranslateType(m_eType), m_dCurveAttrib) != 0)
 			{
-				m_nError = 3;
+				m_nError = TPOBJECT_FAILEDAPPEND;
 				return false;
 			}
 
@@ -144,25 +144,25 @@ namespace Brimeto.SCS900.Data.ProData
 			
 			if(plineRec == 0)
 			{
-				m_nError = 4;
+				m_nError = TPOBJECT_NOTVALIDEREC;
 				return false;
 			}
 
 			if(P3EngVcAPI.TM_ValidRec(plineRec, 0) != 0)
 			{
-				m_nError = 4;
+				m_nError = TPOBJECT_NOTVALIDEREC;
 				return false;
 			}
 
 			if(P3EngVcAPI.TM_GetRecInfo((int)plineRec, ref nType, ref j, ref i, ref k, ref h, ref nAtFront, ref nCurve, ref m, ref nLast) != 0)
 			{
-				m_nError = 5;
+				m_nError = TPOBJECT_FAILEDGETRECINFO;
 				return false;
 			}
 
 			if(P3EngVcAPI.TM_PlineAddCp(m_dX, m_dY, plineRec, nLast + 1) != 0)
 			{
-				m_nError = 3;
+				m_nError = TPOBJECT_FAILEDAPPEND;
 				return false;
 			}
 
@@ -172,7 +172,7 @@ namespace Brimeto.SCS900.Data.ProData
 			// add curve points
 			if(P3EngVcAPI.TM_PlineAddCurveCp(plineRec, nLast + 1, TranslateType(m_eType), m_dCurveAttrib) != 0)
 			{
-				m_nError = 3;
+				m_nError = TPOBJECT_FAILEDAPPEND;
 				return false;
 			}
 			return true;

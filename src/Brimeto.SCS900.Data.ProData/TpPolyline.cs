@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Brimeto.Notelib;
 using Brimeto.SCS900.Framework.Data;
 
 namespace Brimeto.SCS900.Data.ProData {
@@ -41,12 +42,12 @@ namespace Brimeto.SCS900.Data.ProData {
 			}
 			TpPolyseg cSeg = new TpPolyseg();
 			if (!cSeg.CreateFromPline(this)) {
-				m_nError = 2;
+				m_nError = TPOBJECT_FAILEDCREATESEGMENT;
 				return false;
 			}
 			if (!cSeg.ConvertPolysegToPolyline(ref polyline, 30, dStartStation, ref tangentPoints)) {
 				cSeg.Clear();
-				m_nError = 2;
+				m_nError = TPOBJECT_FAILEDCREATESEGMENT;
 				return false;
 			}
 			cSeg.Clear();
@@ -58,12 +59,12 @@ namespace Brimeto.SCS900.Data.ProData {
 			if (m_lRecord <= 0) {
 				bResult = CreateRecord();
 				if (m_lRecord <= 0 || !bResult)
-					return -9.99e+27;
+					return NLConstants.MissingValue;
 			}
 			TpPolyseg cSeg = new TpPolyseg();
 			if (!cSeg.CreateFromPline(this)) {
-				m_nError = 2;
-				return -9.99e+27;
+				m_nError = TPOBJECT_FAILEDCREATESEGMENT;
+				return NLConstants.MissingValue;
 			}
 
 			double dEnd = cSeg.GetEndStation();
@@ -81,12 +82,12 @@ namespace Brimeto.SCS900.Data.ProData {
 					return bResult;
 			}
 			if (P3EngVcAPI.TM_PlineGetHeader(m_lRecord, out ptDirection, out dElev, out dAngle) != 0) {
-				m_nError = 11;
+				m_nError = TPOBJECT_FAILEDSETSTATION;
 				return false;
 			}
 			if (P3EngVcAPI.TM_PlineSetHeader(m_lRecord, ptDirection, TpAPI.MetersToTpUnits(dBeginStation),
 				dAngle) != 0) {
-				m_nError = 11;
+				m_nError = TPOBJECT_FAILEDSETSTATION;
 				return false;
 			}
 			return true;
@@ -103,7 +104,7 @@ namespace Brimeto.SCS900.Data.ProData {
 			if (lValInfoRecNum <= 0)
 				return false;
 			if (P3EngVcAPI.TM_DeleteRecs(lValInfoRecNum) != 0) {
-				m_nError = 10;
+				m_nError = TPOBJECT_FAILEDUPDATEVAL;
 				return false;
 			}
 			return true;
@@ -134,18 +135,18 @@ namespace Brimeto.SCS900.Data.ProData {
 				nValInfoSize = 0;
 				nValSize = 0;
 				if (P3EngVcAPI.TM_SaveVal(m_lRecord, szTpText, out nValInfoSize, out nValSize) != 0) {
-					m_nError = 8;
+					m_nError = TPOBJECT_FAILEDSAVEVAL;
 					return false;
 				}
 			}
 			else {
 				if (P3EngVcAPI.TM_EditVal(lValRecNum, m_lRecord, szTpText, out int hValInfoRecNum) != 0 ||
 					hValInfoRecNum != 0) {
-					m_nError = 10;
+					m_nError = TPOBJECT_FAILEDUPDATEVAL;
 					return false;
 				}
 				if (P3EngVcAPI.TM_DeleteRecs(lValInfoRecNum) != 0) {
-					m_nError = 10;
+					m_nError = TPOBJECT_FAILEDUPDATEVAL;
 					return false;
 				}
 			}
@@ -179,7 +180,7 @@ namespace Brimeto.SCS900.Data.ProData {
 			}
 			if (P3EngVcAPI.TM_PlineGetHeader(m_lRecord, out P3EngVcAPIContants.tpDIRECTION _, out dBeginStation,
 				out dAngle) != 0) {
-				m_nError = 5;
+				m_nError = TPOBJECT_FAILEDGETRECINFO;
 				return false;
 			}
 			dHorizontalIncrement = dBeginStation;
@@ -188,17 +189,17 @@ namespace Brimeto.SCS900.Data.ProData {
 				nValInfoSize = 0;
 				if (P3EngVcAPI.TM_SaveHal(dHorizontalIncrement, m_lRecord, szTpText, ref hValInfoRecNum,
 					ref nValInfoSize) != 0) {
-					m_nError = 7;
+					m_nError = TPOBJECT_FAILEDSAVEHAL;
 					return false;
 				}
 			}
 			else {
 				if (P3EngVcAPI.TM_EditHal(dHorizontalIncrement, lValRecNum, m_lRecord, szTpText, ref hValRecNum) != 0 || hValRecNum != 0) {
-					m_nError = 9;
+					m_nError = TPOBJECT_FAILEDUPDATEHAL;
 					return false;
 				}
 				if (P3EngVcAPI.TM_DeleteRecs(lValInfoRecNum) != 0) {
-					m_nError = 9;
+					m_nError = TPOBJECT_FAILEDUPDATEHAL;
 					return false;
 				}
 			}
@@ -220,11 +221,11 @@ namespace Brimeto.SCS900.Data.ProData {
 
 			int nCount = m_NodeList.Count();
 			if (nCount < 2) {
-				m_nError = 12;
+				m_nError = TPOBJECT_NEEDGRADEBREAK;
 				return false;
 			}
 			if (nCount == 2 && m_NodeList[1].GetCurveType() != TpPlineNode.ITEMTYPE.PTS) {
-				m_nError = 12;
+				m_nError = TPOBJECT_NEEDGRADEBREAK;
 				return false;
 			}
 
@@ -242,7 +243,7 @@ namespace Brimeto.SCS900.Data.ProData {
 				P3EngVcAPI.TM_GetLayerIndex(szLayerName, ref lLayerRec);
 
 			if ((P3EngVcAPI.TM_NewPlineRec(lLayerRec, m_bViewProfile ? 1 : 0, nPoints, nodes, out m_lRecord) != 0)) {
-				m_nError = 2;
+				m_nError = TPOBJECT_FAILEDCREATESEGMENT;
 				return false;
 			}
 
@@ -279,12 +280,12 @@ namespace Brimeto.SCS900.Data.ProData {
 			}
 			TpPolyseg cSeg = new TpPolyseg();
 			if (!cSeg.CreateFromPline(this)) {
-				m_nError = 2;
+				m_nError = TPOBJECT_FAILEDCREATESEGMENT;
 				return false;
 			}
 			if (!cSeg.GetPolysegTangentPoints(points)) {
 				cSeg.Clear();
-				m_nError = 2;
+				m_nError = TPOBJECT_FAILEDCREATESEGMENT;
 				return false;
 			}
 			cSeg.Clear();

@@ -86,12 +86,12 @@ public class TpPolyseg : TpObject
       return false;
     else
     {
-      double nStationFirst = -9.99e+27;
+      double nStationFirst = NLConstants.MissingValue;
       int nRet = P3EngVcAPI.TM_StationPolyseg(TpAPI.MetersToTpUnits(dBegStation), (int)(IntPtr)m_PolysegHeader, ref nStationFirst);
       if (nRet != (int)ReturnCode.NormalReturn)
         return false;
 
-      if (nStationFirst == -9.99e+27)
+      if (nStationFirst == NLConstants.MissingValue)
         return false;
 
       // Cause a resync of the polyseg header structure
@@ -117,7 +117,7 @@ public class TpPolyseg : TpObject
     }
     else
       // Return invalid station because there is no polyseg
-      return -9.99e+27;
+      return NLConstants.MissingValue;
   }
 
 	/// <summary>
@@ -155,7 +155,7 @@ public class TpPolyseg : TpObject
 	  if (m_PolysegHeader == null)
 	    Init();
 
-	  double azimuth=-9.99e+27, gradient=0.0, lgstation=0.0;
+	  double azimuth=NLConstants.MissingValue, gradient=0.0, lgstation=0.0;
 	  GeoAPI.DPT3D p3D;
 	  PolysegAPIConstants.POLYSEG_HEADER header;
 	  int ip, rc;
@@ -365,7 +365,7 @@ public TpPolyseg Append(TpPoint point)
 	  // Check polyline record
 	  if (nRecord <= 0 || P3EngVcAPI.TM_ValidRec(nRecord, 0) != 0)
 	  {
-		  m_nError = 4;
+		  m_nError = TPOBJECT_NOTVALIDEREC;
 		  return false;
 	  }
 	  
@@ -376,7 +376,7 @@ public TpPolyseg Append(TpPoint point)
 	  // Compute the polyseg of the polyline record
 	  if (P3EngVcAPI.TM_ComputePolysegRec(nRecord, 1, 0.0, ref nLength, ref nStartingStation, ref pHeader) != 0)
 	  {
-		  m_nError = 2; 
+		  m_nError = TPOBJECT_FAILEDCREATESEGMENT; 
 		  return false;
 	  }
 	  
@@ -417,7 +417,7 @@ public TpPolyseg Append(TpPoint point)
     // Make sure our polyseg has at least 2 nodes in it
     if (iQCFlag1 < 2)
     {
-      m_nError = 6;
+      m_nError = TPOBJECT_NEEDMOREPOINTS;
       return false;
     }
 
@@ -607,7 +607,7 @@ public TpPolyseg Append(TpPoint point)
 
     if (m_PolysegHeader == null)
     {
-      m_nError = bOverwrite ? 9 : 7;
+      m_nError = bOverwrite ? TPOBJECT_FAILEDUPDATEHAL : TPOBJECT_FAILEDSAVEHAL;
       return false;
     }
 
@@ -656,19 +656,19 @@ public TpPolyseg Append(TpPoint point)
     if (P3EngVcAPI.TM_PolysegToRec((int)(IntPtr)m_PolysegHeader, 0, 0, 0, nColor, nExistingHAL,
       3, 0, nLayerIndex, 0, 0, ref m_lRecord) != 0)
     {
-      m_nError = bOverwrite ? 9 : 7;
+      m_nError = bOverwrite ? TPOBJECT_FAILEDUPDATEHAL : TPOBJECT_FAILEDSAVEHAL;
       return false;
     }
 
     // Ensure valid record
     if (m_lRecord <= 0)
     {
-      m_nError = bOverwrite ? 9 : 7;
+      m_nError = bOverwrite ? TPOBJECT_FAILEDUPDATEHAL : TPOBJECT_FAILEDSAVEHAL;
       return false;
     }
 
     // Set the record name
-    P3EngVcAPI.TM_PutRecName(m_lRecord, 81, recNameArray);
+    P3EngVcAPI.TM_PutRecName(m_lRecord, (int)P3EngVcAPIContants.tmREC.REC_HAL, recNameArray);
 
     // Get the station of the first node
     PolysegAPIConstants.POLYSEG_NODE firstNode = new PolysegAPIConstants.POLYSEG_NODE();
@@ -687,7 +687,7 @@ public TpPolyseg Append(TpPoint point)
         return true;
       }
 
-      m_nError = 7;
+      m_nError = TPOBJECT_FAILEDSAVEHAL;
 
       // Return failure
       return false;
@@ -700,7 +700,7 @@ public TpPolyseg Append(TpPoint point)
       return true;
     }
 
-    m_nError = 9;
+    m_nError = TPOBJECT_FAILEDUPDATEHAL;
     return false;
   }
 

@@ -131,7 +131,7 @@ namespace Brimeto.SCS900.Data.ProData
 				polySeg.SyncHeader();
 			}
 			else
-				m_nError = (nErr==1)? 1:3;
+				m_nError = (nErr==1)? TPOBJECT_OUTOFMEMORY:TPOBJECT_FAILEDAPPEND;
 		}
 	}
 }
