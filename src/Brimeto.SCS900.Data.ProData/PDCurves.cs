@@ -152,7 +152,7 @@ namespace Brimeto.SCS900.Data.ProData
 		{
 			double slBrg;
 			GeoAPI.DPT2D ptBEG;
-			GeoAPI.DPT2D ptTmp;
+			GeoAPI.DPT2D ptROP;
 			GeoAPI.DPT2D ptEnd;
 			double slDistance;
 			double slDeltaAng;
@@ -172,20 +172,20 @@ namespace Brimeto.SCS900.Data.ProData
 			ptBEG.x = TpAPI.MetersToTpUnits(ptBeg.X());
 			ptBEG.y = TpAPI.MetersToTpUnits(ptBeg.Y());
 
-			ptTmp = new GeoAPI.DPT2D();									// Calulate the Radius Point
+			ptROP = new GeoAPI.DPT2D();									// Calulate the Radius Point
 			ptEnd = new GeoAPI.DPT2D();
 			slDistance = TpAPI.MetersToTpUnits(dRadius);
 
-			GeoAPI.GEO_TraversePolar(ref ptBEG, ref slBrg, ref slDistance, ref ptTmp);
+			GeoAPI.GEO_TraversePolar(ref ptBEG, ref slBrg, ref slDistance, ref ptROP);
 
 			slDeltaAng = NLMath.RAD2DEG(TpAPI.MetersToTpUnits(dLength) / slDistance);
 
 			// Caculate the Tangent Point
 			slBrg = NLMath.Mod360(slBrg + 180.0 + slDeltaAng * m_nCurveDirection);
 
-			GeoAPI.GEO_TraversePolar(ref ptTmp, ref slBrg, ref slDistance, ref ptEnd);
+			GeoAPI.GEO_TraversePolar(ref ptROP, ref slBrg, ref slDistance, ref ptEnd);
 
-			m_RP = new TpPoint(TpAPI.TpUnitsToMeters(ptTmp.x), TpAPI.TpUnitsToMeters(ptTmp.y));
+			m_RP = new TpPoint(TpAPI.TpUnitsToMeters(ptROP.x), TpAPI.TpUnitsToMeters(ptROP.y));
 			m_PT = new TpPoint(TpAPI.TpUnitsToMeters(ptEnd.x), TpAPI.TpUnitsToMeters(ptEnd.y));
 
 			return true;
@@ -194,7 +194,7 @@ namespace Brimeto.SCS900.Data.ProData
 		public void Append(TpPolysegHeader polySeg)
 		{
 			int slErrorNumber = 0;
-			GeoAPI.DPT2D ptRadius, ptCenter;
+			GeoAPI.DPT2D ptROP, ptPC;
 			GeoAPI.DPT3D ptTmpB = new GeoAPI.DPT3D();
 			GeoAPI.DPT3D ptTmpR = new GeoAPI.DPT3D();
 
@@ -212,13 +212,13 @@ namespace Brimeto.SCS900.Data.ProData
 			double slRadius;
 			if (m_dRadius == -9.99e+29)
 			{
-				ptCenter = new GeoAPI.DPT2D();
-				ptRadius = new GeoAPI.DPT2D();
-				ptCenter.x = TpAPI.MetersToTpUnits(m_PC.X());
-				ptCenter.y = TpAPI.MetersToTpUnits(m_PC.Y());
-				ptRadius.x = ptTmpR.x;
-				ptRadius.y = ptTmpR.y;
-				slRadius = GeoAPI.GEO_DistanceLine(ref ptCenter, ref ptRadius);
+				ptPC = new GeoAPI.DPT2D();
+				ptROP = new GeoAPI.DPT2D();
+				ptPC.x = TpAPI.MetersToTpUnits(m_PC.X());
+				ptPC.y = TpAPI.MetersToTpUnits(m_PC.Y());
+				ptROP.x = ptTmpR.x;
+				ptROP.y = ptTmpR.y;
+				slRadius = GeoAPI.GEO_DistanceLine(ref ptPC, ref ptROP);
 			}
 			else
 				slRadius = TpAPI.MetersToTpUnits(m_dRadius);

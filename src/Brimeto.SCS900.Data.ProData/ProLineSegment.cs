@@ -5,7 +5,7 @@ namespace Brimeto.SCS900.Data.ProData
 
     public class ProLineSegment : ProSegment, IGCLineSegment, IGCSegment
     {
-        public ProLineSegment(ProPoint jobPoint1, ProPoint jobPoint2) : base(jobPoint1, jobPoint2)
+        public ProLineSegment(ProPoint proPoint1, ProPoint proPoint2) : base(proPoint1, proPoint2)
         {
         }
 

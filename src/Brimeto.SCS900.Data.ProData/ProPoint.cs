@@ -58,7 +58,7 @@ namespace Brimeto.SCS900.Data.ProData
         public ProPoint(ProDocument ownerDocument, NLLocation location, byte[] name, double dStation) : base(ownerDocument)
         {
             this.location = location;
-            byte[] array = null;
+            byte[] nameBytes = null;
             if ((name != null) && (name.Length > 0))
             {
                 if (name[0] != 0)
@@ -66,12 +66,12 @@ namespace Brimeto.SCS900.Data.ProData
                     int length = P3EngVcAPI.IndexOfBytes(name, (byte) 0) + 1;
                     if ((length > 0) && (length <= name.Length))
                     {
-                        array = new byte[length];
-                        Buffer.BlockCopy(name, 0, array, 0, array.Length);
+                        nameBytes = new byte[length];
+                        Buffer.BlockCopy(name, 0, nameBytes, 0, nameBytes.Length);
                     }
                 }
             }
-            this.nameBytes = array;
+            this.nameBytes = nameBytes;
             this.station = dStation;
         }
 

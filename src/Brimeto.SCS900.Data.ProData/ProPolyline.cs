@@ -89,9 +89,9 @@ namespace Brimeto.SCS900.Data.ProData
         {
             double distanceFromMember = Double.MaxValue;
 
-            foreach (ProSegment bl in m_segments)
+            foreach (ProSegment segment in m_segments)
             {
-                distanceFromMember = Math.Min(distanceFromMember, bl.DistanceFrom(loc));
+                distanceFromMember = Math.Min(distanceFromMember, segment.DistanceFrom(loc));
             }
             return distanceFromMember;
         }
@@ -104,9 +104,7 @@ namespace Brimeto.SCS900.Data.ProData
         {
             get
             {
-                object objReturn = null;
-
-                return objReturn;
+                return null;
             }
         }
 
@@ -355,22 +353,22 @@ namespace Brimeto.SCS900.Data.ProData
         public SCS900Polyline ConvertToPolySeg()
         {
             //Assemble polyline
-            SCS900Polyline label = new SCS900Polyline();
+            SCS900Polyline polyline = new SCS900Polyline();
             foreach (ProSegment seg in m_segments)
             {
                 NLLineSegment lineSegment = new NLLineSegment(seg.Point1.Location, seg.Point2.Location, false/*This line will never be reversed because it holds the actual HP data*/, seg.StartStation, seg.EndStation);
-                label.AddSegment(lineSegment);
+                polyline.AddSegment(lineSegment);
             }
             //Standerdize attributes
-            label.SetStationOrigin(this.StationOrigin, false);
+            polyline.SetStationOrigin(this.StationOrigin, false);
 
-            if (label.GetHSegmentCount() <= 0)
+            if (polyline.GetHSegmentCount() <= 0)
             {
                 return null;
             }
             else
             {
-                return label;
+                return polyline;
             }
         }
 

@@ -74,9 +74,9 @@ namespace Brimeto.SCS900.Data.ProData
             return m_roadName;
         }
 
-        public void AddTangentPt(NLLocation loc, double dist, AlignmentPointType type)
+        public void AddTangentPt(NLLocation loc, double station, AlignmentPointType type)
         {
-            m_tangentPoints.Add(new StationPoint(loc, dist), type);
+            m_tangentPoints.Add(new StationPoint(loc, station), type);
         }
 
         /// <summary>
@@ -105,20 +105,20 @@ namespace Brimeto.SCS900.Data.ProData
             m_tangentPointsFromTemplates.Clear();
         }
 
-        public void AddTangentPtFromTemplates(NLLocation loc, double dist, AlignmentPointType type)
+        public void AddTangentPtFromTemplates(NLLocation loc, double station, AlignmentPointType type)
         {
             // first check whether we have a tangent point at this station from the xml
             foreach (KeyValuePair<StationPoint, AlignmentPointType> kvp in m_tangentPoints)
             {
                 // a tangent point at (nearly) the same station already exists
-                if (NLMath.IsZeroStationDistance(Math.Abs(dist - kvp.Key.Station)))
+                if (NLMath.IsZeroStationDistance(Math.Abs(station - kvp.Key.Station)))
                 {
                     // we have one, so don't add another one
                     return;
                 }
             }            
 
-            StationPoint p = new StationPoint(loc, dist);
+            StationPoint p = new StationPoint(loc, station);
             switch (type)
             {
                 case AlignmentPointType.PC: m_tangentPoints.Add(p, AlignmentPointType.PC); m_tangentPointsFromTemplates.Add(p, AlignmentPointType.PC); break;

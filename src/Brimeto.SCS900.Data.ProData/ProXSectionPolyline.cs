@@ -160,10 +160,10 @@ namespace Brimeto.SCS900.Data.ProData
                 return;
             }
 
-            ProSegment proSegment = new ProLineSegment(m_segments[nIndex - 1].ProPoint1, point);
-            ProSegment proSegment1 = new ProLineSegment(point, m_segments[nIndex - 1].ProPoint2);
-            m_segments.Insert(nIndex, proSegment);
-            m_segments.Insert(nIndex + 1, proSegment1);
+            ProSegment segmentToPoint = new ProLineSegment(m_segments[nIndex - 1].ProPoint1, point);
+            ProSegment segmentFromPoint = new ProLineSegment(point, m_segments[nIndex - 1].ProPoint2);
+            m_segments.Insert(nIndex, segmentToPoint);
+            m_segments.Insert(nIndex + 1, segmentFromPoint);
             m_segments.RemoveAt(nIndex - 1);
         }
 

@@ -154,7 +154,7 @@ namespace Brimeto.SCS900.Data.ProData
 				return false;
 			}
 
-			if(P3EngVcAPI.TM_GetRecInfo((int)plineRec, ref nType, ref j, ref i, ref k, ref h, ref nAtFront, ref nCurve, ref m, ref nLast) != 0)
+			if(P3EngVcAPI.TM_GetRecInfo(plineRec, ref nType, ref j, ref i, ref k, ref h, ref nAtFront, ref nCurve, ref m, ref nLast) != 0)
 			{
 				m_nError = TPOBJECT_FAILEDGETRECINFO;
 				return false;

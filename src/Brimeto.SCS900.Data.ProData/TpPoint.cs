@@ -109,11 +109,11 @@ public class TpPoint : TpObject
 	{
 		if (polySeg != null)
 		{
-			int Chain = 0;
-			DPT3D val = default(DPT3D);
-			val.x = TpAPI.MetersToTpUnits(m_Point.x);
-			val.y = TpAPI.MetersToTpUnits(m_Point.y);
-			P3EngVcAPI.PSEG_InsertNodePolyseg((int)(nint)polySeg, ((PolysegAPIConstants.POLYSEG_HEADER)polySeg).last, 1, ref val, ref Chain);
+			int rc = 0;
+			DPT3D dptPoint = default(DPT3D);
+			dptPoint.x = TpAPI.MetersToTpUnits(m_Point.x);
+			dptPoint.y = TpAPI.MetersToTpUnits(m_Point.y);
+			P3EngVcAPI.PSEG_InsertNodePolyseg((int)(nint)polySeg, ((PolysegAPIConstants.POLYSEG_HEADER)polySeg).last, 1, ref dptPoint, ref rc);
 			polySeg.SyncHeader();
 		}
 	}

@@ -155,9 +155,9 @@ namespace Brimeto.SCS900.Data.ProData {
 		}
 
 		public bool StoreAsHAL(String recName, bool bOverwrite) {
-			int lValRecNum, lValInfoRecNum, hValInfoRecNum = 0, hValRecNum = 0;
+			int lHalRecNum, lHalInfoRecNum, hValInfoRecNum = 0, hValRecNum = 0;
 			int nValInfoSize, nValSize;
-			double dHorizontalIncrement, dBeginStation, dAngle;
+			double dBeginStation, dAngle;
 			bool bResult = false;
 			if (m_lRecord <= 0) {
 				bResult = CreateRecord();
@@ -166,15 +166,15 @@ namespace Brimeto.SCS900.Data.ProData {
 			}
 
 			byte[] szTpText = ((TpContext)GlobalData.RoadContext).StringToTpText(recName);
-			lValInfoRecNum = 0;
-			lValRecNum = -1;
+			lHalInfoRecNum = 0;
+			lHalRecNum = -1;
 			dBeginStation = 0.0;
 			if (bOverwrite) { //Delete Existing Record
-				if (P3EngVcAPI.TM_GetHalIndex(szTpText, ref lValRecNum) == 0 && lValRecNum >= 0) {
+				if (P3EngVcAPI.TM_GetHalIndex(szTpText, ref lHalRecNum) == 0 && lHalRecNum >= 0) {
 					nValSize = 0;
 					byte[] szRecName = new byte[17];
 					P3EngVcAPIContants.tpDIRECTION ptDirection;
-					P3EngVcAPI.TM_GetHal(lValRecNum, out dBeginStation, out ptDirection, out nValSize, out lValInfoRecNum,
+					P3EngVcAPI.TM_GetHal(lHalRecNum, out dBeginStation, out ptDirection, out nValSize, out lHalInfoRecNum,
 						szRecName);
 				}
 			}
@@ -183,22 +183,21 @@ namespace Brimeto.SCS900.Data.ProData {
 				m_nError = TPOBJECT_FAILEDGETRECINFO;
 				return false;
 			}
-			dHorizontalIncrement = dBeginStation;
 			P3EngVcAPI.TM_PutRecName(m_lRecord, (int)P3EngVcAPIContants.tmREC.REC_VAL, szTpText);
-			if (lValRecNum == -1) {
+			if (lHalRecNum == -1) {
 				nValInfoSize = 0;
-				if (P3EngVcAPI.TM_SaveHal(dHorizontalIncrement, m_lRecord, szTpText, ref hValInfoRecNum,
+				if (P3EngVcAPI.TM_SaveHal(dBeginStation, m_lRecord, szTpText, ref hValInfoRecNum,
 					ref nValInfoSize) != 0) {
 					m_nError = TPOBJECT_FAILEDSAVEHAL;
 					return false;
 				}
 			}
 			else {
-				if (P3EngVcAPI.TM_EditHal(dHorizontalIncrement, lValRecNum, m_lRecord, szTpText, ref hValRecNum) != 0 || hValRecNum != 0) {
+				if (P3EngVcAPI.TM_EditHal(dBeginStation, lHalRecNum, m_lRecord, szTpText, ref hValRecNum) != 0 || hValRecNum != 0) {
 					m_nError = TPOBJECT_FAILEDUPDATEHAL;
 					return false;
 				}
-				if (P3EngVcAPI.TM_DeleteRecs(lValInfoRecNum) != 0) {
+				if (P3EngVcAPI.TM_DeleteRecs(lHalInfoRecNum) != 0) {
 					m_nError = TPOBJECT_FAILEDUPDATEHAL;
 					return false;
 				}
@@ -293,18 +292,18 @@ namespace Brimeto.SCS900.Data.ProData {
 		}
 
 		public bool IsCurveFit(int iNode, double dInput) {
-			double[] cp = null;
-			int nSize = -1;
+			double[] dCurveAttrib = null;
+			int nCurveType = -1;
 			bool bResult = false;
 			if (m_lRecord <= 0) {
 				bResult = CreateRecord();
 				if (m_lRecord <= 0 || !bResult)
 					return bResult;
 			}
-			cp = new double[7];
-			P3EngVcAPI.TM_PlineGetCurveCp(m_lRecord, iNode + 1, ref nSize, cp);
-			if (Math.Abs(TpAPI.TpUnitsToMeters(cp[0]) - dInput) > 0.001) {
-				switch (nSize) {
+			dCurveAttrib = new double[7];
+			P3EngVcAPI.TM_PlineGetCurveCp(m_lRecord, iNode + 1, ref nCurveType, dCurveAttrib);
+			if (Math.Abs(TpAPI.TpUnitsToMeters(dCurveAttrib[0]) - dInput) > 0.001) {
+				switch (nCurveType) {
 				case 3:
 				case 5:
 				case 11:

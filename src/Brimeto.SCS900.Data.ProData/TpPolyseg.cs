@@ -484,7 +484,7 @@ public TpPolyseg Append(TpPoint point)
       // Set up for the loop
       int nPrevNode = 0;
       int nCurrentHeader = nFirstHeader;
-      double n1=0.0, n2=0.0, n3=0.0;
+      double dPrevX=0.0, dPrevY=0.0, dPrevZ=0.0;
 
       while (nCurrentHeader != 0)
       {
@@ -504,7 +504,7 @@ public TpPolyseg Append(TpPoint point)
         if (nPrevNode != 0)
         {
           // Construct a new segment of a straight line
-          NLLineSegment line = new NLLineSegment(new NLLocation(n1, n2, n3), new NLLocation(dX, dY, dZ), false, 0.0, 0.0);
+          NLLineSegment line = new NLLineSegment(new NLLocation(dPrevX, dPrevY, dPrevZ), new NLLocation(dX, dY, dZ), false, 0.0, 0.0);
           if (polyline.GetHSegmentCount() == 0)
           {
             polyline.SetPOB(((INLPointLocation)line.Point1).Location);
@@ -516,9 +516,9 @@ public TpPolyseg Append(TpPoint point)
         // Set up for next
         nPrevNode = nCurrentHeader;
         nCurrentHeader = nNextNode;
-        n1 = dX;
-        n2 = dY;
-        n3 = dZ;
+        dPrevX = dX;
+        dPrevY = dY;
+        dPrevZ = dZ;
       }
 
       // Don't return the polyline if it has no points in it
@@ -547,7 +547,7 @@ public TpPolyseg Append(TpPoint point)
   /// <returns></returns>
   public bool GetPolysegTangentPoints(Dictionary<StationPoint, AlignmentPointType> points)
   {
-    int nFirstNode = 0, nLastNode=0, nNextNode=0, nPrevNode=0;
+    int nFirstNode = 0, nLastNode=0, nNode=0, nPrevNode=0;
     int nPolyseg = 0;
 
     // Work on a copy of the current polyseg
@@ -559,27 +559,27 @@ public TpPolyseg Append(TpPoint point)
     else
     {
       P3EngVcAPI.TM_PolysegHead(nPolyseg, ref nFirstNode, ref nLastNode);
-      nNextNode = nFirstNode;
+      nNode = nFirstNode;
 
-      while (nNextNode != 0)
+      while (nNode != 0)
       {
-        int nSurveyRecord=0, nNextSameNameRecord=0, nPreviousSameNameRecord=0, nNextPassword=0, nSwingPolysegMode=0, nFlags=0, nFollowingNode=0;
-        double n1=0.0, n2=0.0, n3=0.0, nStation=0;
+        int nSurveyRecord=0, nNextSameNameRecord=0, nPreviousSameNameRecord=0, nNextPassword=0, nSwingPolysegMode=0, nFlags=0, nNextNode=0;
+        double dX=0.0, dY=0.0, dZ=0.0, nStation=0;
         
-        P3EngVcAPI.TM_PolysegNode(nNextNode, ref nSurveyRecord, ref nNextSameNameRecord, ref nPreviousSameNameRecord, ref nNextPassword, ref nSwingPolysegMode,
-          ref nFlags, ref nPrevNode, ref nFollowingNode, ref n1, ref n2, ref n3, ref nStation);
+        P3EngVcAPI.TM_PolysegNode(nNode, ref nSurveyRecord, ref nNextSameNameRecord, ref nPreviousSameNameRecord, ref nNextPassword, ref nSwingPolysegMode,
+          ref nFlags, ref nPrevNode, ref nNextNode, ref dX, ref dY, ref dZ, ref nStation);
 
-        n1 = TpAPI.TpUnitsToMeters(n1);
-        n2 = TpAPI.TpUnitsToMeters(n2);
-        n3 = TpAPI.TpUnitsToMeters(n3);
+        dX = TpAPI.TpUnitsToMeters(dX);
+        dY = TpAPI.TpUnitsToMeters(dY);
+        dZ = TpAPI.TpUnitsToMeters(dZ);
         nStation = TpAPI.TpUnitsToMeters(nStation);
 
-        StationPoint stationPoint = new StationPoint(new NLLocation(n1,n2,n3), nStation);
+        StationPoint stationPoint = new StationPoint(new NLLocation(dX,dY,dZ), nStation);
 
         points.Add(stationPoint, AlignmentPointType.Point);
 
-        nPrevNode = nNextNode;
-        nNextNode = nFollowingNode;
+        nPrevNode = nNode;
+        nNode = nNextNode;
       }
 
       // Free the polyseg
@@ -603,7 +603,7 @@ public TpPolyseg Append(TpPoint point)
     int nColor;
     int nExistingHAL;
     byte[] szTmpLayer;
-    double pPos;
+    double dStartStation;
 
     if (m_PolysegHeader == null)
     {
@@ -674,14 +674,14 @@ public TpPolyseg Append(TpPoint point)
     PolysegAPIConstants.POLYSEG_NODE firstNode = new PolysegAPIConstants.POLYSEG_NODE();
     polysegHeader = (PolysegAPIConstants.POLYSEG_HEADER)m_PolysegHeader;
     P3EngVcAPI.TMO_MarshalPolysegNode(polysegHeader.first, out firstNode);
-    pPos = firstNode.station;
+    dStartStation = firstNode.station;
 
     // Save a new HAL record
     if (halRecord == -1)
     {
       int nEditRecord = 0;
       int rc = 0;
-      if (P3EngVcAPI.TM_SaveHal(pPos, m_lRecord, recNameArray, ref nEditRecord, ref rc) == 0)
+      if (P3EngVcAPI.TM_SaveHal(dStartStation, m_lRecord, recNameArray, ref nEditRecord, ref rc) == 0)
       {
         // Exit on NormalReturn
         return true;
@@ -695,7 +695,7 @@ public TpPolyseg Append(TpPoint point)
 
     // Edit the existing HAL record
     int nEditRec = 0;
-    if (P3EngVcAPI.TM_EditHal(pPos, halRecord, m_lRecord, recNameArray, ref nEditRec) == 0 && nEditRec == 0)
+    if (P3EngVcAPI.TM_EditHal(dStartStation, halRecord, m_lRecord, recNameArray, ref nEditRec) == 0 && nEditRec == 0)
     {
       return true;
     }
