@@ -20,15 +20,15 @@ internal class DxfGeometryBase : SCS900Polyline
 	/// </summary>
 	public static NLLocation  ToNlLocation(NativeDxfLocation nativeLocIn)
 	{
-		double Z;
-		double X;
-		double Y;
-		nativeLocIn.GetPosition(out Z, out X, out Y);
-		if (Y == 0 || Y == -999d || NLConstants.IsMissingValue(Y)) 
+		double dX;
+		double dY;
+		double dZ;
+		nativeLocIn.GetPosition(out dX, out dY, out dZ);
+		if (dZ == 0 || dZ == -999d || NLConstants.IsMissingValue(dZ)) 
 		{
-			Y = -9.99e27;
+			dZ = NLConstants.MissingValue;
 		}
-		return (new NLLocation(Z, X, Y));
+		return (new NLLocation(dX, dY, dZ));
 	}
 
 }

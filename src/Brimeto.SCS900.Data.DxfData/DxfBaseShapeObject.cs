@@ -21,7 +21,7 @@ namespace Brimeto.SCS900.Data.DxfData
 
         public abstract object this[ShapeAttribute attribute] { get; }
         public abstract IShapeAttributeMap this[params ShapeAttribute[] atttributes] { get; }
-        public virtual bool Equals(IGCShapeObject other) => base.Equals((object) other);
+        public virtual bool Equals(IGCShapeObject other) => base.Equals(other);
 
         public override bool Equals(object obj) => base.Equals(obj);
         public override int GetHashCode() => base.GetHashCode();

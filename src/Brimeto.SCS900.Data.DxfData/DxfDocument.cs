@@ -55,8 +55,7 @@ namespace Brimeto.SCS900.Data.DxfData
 			try
 			{
 				nativeDxfReader = new SCS900DxfUnmanaged.NativeDxfReader(false);
-				uint result = default(uint);
-				if (nativeDxfReader.ReadDXF(fileName, m_DxfDoc) != result)
+				if (nativeDxfReader.ReadDXF(fileName, m_DxfDoc) != 0)
 				{
 					CloseDocument();
 					return false;
@@ -69,7 +68,7 @@ namespace Brimeto.SCS900.Data.DxfData
 			{
 				if (nativeDxfReader != null)
 				{
-					((IDisposable)nativeDxfReader).Dispose();
+					nativeDxfReader.Dispose();
 				}
 			}
 			return true;
@@ -77,10 +76,9 @@ namespace Brimeto.SCS900.Data.DxfData
 
 		public bool CloseDocument()
 		{
-			SCS900DxfUnmanaged.NativeDxfFile dxfDoc = m_DxfDoc;
-			if (dxfDoc != null)
+			if (m_DxfDoc != null)
 			{
-				((IDisposable)dxfDoc).Dispose();
+				m_DxfDoc.Dispose();
 				m_DxfDoc = null;
 			}
 			m_Filename = "";
@@ -92,39 +90,39 @@ namespace Brimeto.SCS900.Data.DxfData
 		public bool LoadShapeObjects(IShapeObjectStore store, IGCUIFactory uiFactory)
 		{
 			SurveyUnits surveyUnits = (SurveyUnits)Framework.WorkflowArgs.OpenWOWorkflowArgs.SurveyUnit.IntValue;
-			StringBuilder stringBuilder = new StringBuilder(1024);
-			StringBuilder stringBuilder2 = new StringBuilder(1024);
+			StringBuilder nameBuilder = new StringBuilder(1024);
+			StringBuilder descriptionBuilder = new StringBuilder(1024);
 			using SCS900DxfUnmanaged.NativeDxfObjectIterator nativeDxfObjectIterator = new SCS900DxfUnmanaged.NativeDxfObjectIterator(m_DxfDoc, false);
 			nativeDxfObjectIterator.StartIterate();
 			SCS900DxfUnmanaged.NativeDxfEntity nativeDxfEntity = nativeDxfObjectIterator.Iterate();
 			while (nativeDxfEntity != null)
 			{
-				stringBuilder.Length = 0;
-				stringBuilder2.Length = 0;
+				nameBuilder.Length = 0;
+				descriptionBuilder.Length = 0;
 				using SCS900DxfUnmanaged.NativeDxfLocation nativeDxfLocation = new SCS900DxfUnmanaged.NativeDxfLocation();
-				if (m_DxfDoc.GetDxfPointBlock(nativeDxfEntity, stringBuilder, stringBuilder2, nativeDxfLocation))
+				if (m_DxfDoc.GetDxfPointBlock(nativeDxfEntity, nameBuilder, descriptionBuilder, nativeDxfLocation))
 				{
 					nativeDxfLocation.GetPosition(out var x, out var y, out var z);
 					NLConvert.UserUnitsToMeters(surveyUnits, ref x, ref y, ref z);
-					NLLocation nLLocation = new NLLocation(x, y, z);
+					NLLocation location = new NLLocation(x, y, z);
 					if (!ShouldLoadStakeoutPoints)
 					{
-						DxfPoint value = new DxfPoint(this, nLLocation, stringBuilder.ToString(), stringBuilder2.ToString());
-						store.AddPoint(value);
+						DxfPoint dxfPoint = new DxfPoint(this, location, nameBuilder.ToString(), descriptionBuilder.ToString());
+						store.AddPoint(dxfPoint);
 					}
 					else
 					{
-						DxfStakeoutShapePoint value2 = new DxfStakeoutShapePoint(this, nLLocation, stringBuilder.ToString(), stringBuilder2.ToString());
-						store.AddStakeoutPoint(value2);
+						DxfStakeoutShapePoint stakeoutPoint = new DxfStakeoutShapePoint(this, location, nameBuilder.ToString(), descriptionBuilder.ToString());
+						store.AddStakeoutPoint(stakeoutPoint);
 					}
 				}
-				else if (ShouldLoadArc && m_DxfDoc.GetDxfArcBlock(nativeDxfEntity, stringBuilder))
+				else if (ShouldLoadArc && m_DxfDoc.GetDxfArcBlock(nativeDxfEntity, nameBuilder))
 				{
-					AddArcName(stringBuilder.ToString());
+					AddArcName(nameBuilder.ToString());
 				}
-				else if (ShouldLoadCircle && m_DxfDoc.GetDxfCircleBlock(nativeDxfEntity, stringBuilder))
+				else if (ShouldLoadCircle && m_DxfDoc.GetDxfCircleBlock(nativeDxfEntity, nameBuilder))
 				{
-					AddCircleName(stringBuilder.ToString());
+					AddCircleName(nameBuilder.ToString());
 				}
 				nativeDxfEntity = nativeDxfObjectIterator.Iterate();
 			}

@@ -53,7 +53,7 @@ namespace Brimeto.SCS900.Data.DxfData
 
         public override int GetHashCode() => this.Name.GetHashCode();
 
-        private double designElevation = -9.99E+27;
+        private double designElevation = NLConstants.MissingValue;
         public bool GetDesignElevation(ref double dDesignElevation)
         {
             if (!this.hasDesignElevation)
@@ -72,7 +72,7 @@ namespace Brimeto.SCS900.Data.DxfData
 
         public void ClearDesignElevation()
         {
-            this.designElevation = -9.99E+27;
+            this.designElevation = NLConstants.MissingValue;
             this.hasDesignElevation = false;
         }
 

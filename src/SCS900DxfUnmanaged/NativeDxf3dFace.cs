@@ -44,8 +44,8 @@ public class NativeDxf3dFace : NativeDxfEntity {
 			DxfNativeMethods.NativeDxf3dFace_m_loc1_set(swigCPtr, NativeDxfLocation.getCPtr(value));
 		} 
     get {
-      IntPtr gg = DxfNativeMethods.NativeDxf3dFace_m_loc1_get(swigCPtr);
-    return (gg == IntPtr.Zero) ? null : new NativeDxfLocation(gg, false);
+      IntPtr cPtr = DxfNativeMethods.NativeDxf3dFace_m_loc1_get(swigCPtr);
+    return (cPtr == IntPtr.Zero) ? null : new NativeDxfLocation(cPtr, false);
 		} 
 	}
 
@@ -54,8 +54,8 @@ public class NativeDxf3dFace : NativeDxfEntity {
 			DxfNativeMethods.NativeDxf3dFace_m_loc2_set(swigCPtr, NativeDxfLocation.getCPtr(value));
 		} 
     get {
-      IntPtr gg = DxfNativeMethods.NativeDxf3dFace_m_loc2_get(swigCPtr);
-    return (gg == IntPtr.Zero) ? null : new NativeDxfLocation(gg, false);
+      IntPtr cPtr = DxfNativeMethods.NativeDxf3dFace_m_loc2_get(swigCPtr);
+    return (cPtr == IntPtr.Zero) ? null : new NativeDxfLocation(cPtr, false);
 		} 
 	}
 
@@ -64,8 +64,8 @@ public class NativeDxf3dFace : NativeDxfEntity {
 			DxfNativeMethods.NativeDxf3dFace_m_loc3_set(swigCPtr, NativeDxfLocation.getCPtr(value));
 		} 
     get {
-      IntPtr gg = DxfNativeMethods.NativeDxf3dFace_m_loc3_get(swigCPtr);
-    return (gg == IntPtr.Zero) ? null : new NativeDxfLocation(gg, false);
+      IntPtr cPtr = DxfNativeMethods.NativeDxf3dFace_m_loc3_get(swigCPtr);
+    return (cPtr == IntPtr.Zero) ? null : new NativeDxfLocation(cPtr, false);
 		} 
 	}
 

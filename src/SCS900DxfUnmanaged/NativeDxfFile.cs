@@ -3,13 +3,13 @@ using System.Text;
 
 namespace SCS900DxfUnmanaged {
   public class NativeDxfFile : IDisposable {
-    private IntPtr ih;
+    private IntPtr swigCPtr;
     protected bool swigCMemOwn;
 
         #region Ignored code for ImportManager
         public bool IsNullPointer()
         {
-            return ih == IntPtr.Zero;
+            return swigCPtr == IntPtr.Zero;
         }
 
         public bool IsPointerOwner()
@@ -29,11 +29,11 @@ namespace SCS900DxfUnmanaged {
         #endregion
         public NativeDxfFile(IntPtr cPtr, bool cMemoryOwn) {
             swigCMemOwn = cMemoryOwn;
-            ih = cPtr;
+            swigCPtr = cPtr;
         }
 
     public static IntPtr getCPtr(NativeDxfFile obj) {
-      return (obj == null) ? IntPtr.Zero : obj.ih;
+      return (obj == null) ? IntPtr.Zero : obj.swigCPtr;
     }
 
     ~NativeDxfFile() {
@@ -41,12 +41,12 @@ namespace SCS900DxfUnmanaged {
     }
 
     public virtual void Dispose() {
-      if(ih != IntPtr.Zero) {
+      if(swigCPtr != IntPtr.Zero) {
         if(swigCMemOwn) {
           swigCMemOwn = false;
-          DxfNativeMethods.delete_NativeDxfFile(ih);
+          DxfNativeMethods.delete_NativeDxfFile(swigCPtr);
         }
-        ih = IntPtr.Zero;
+        swigCPtr = IntPtr.Zero;
       }
       GC.SuppressFinalize(this);
     }
@@ -55,62 +55,62 @@ namespace SCS900DxfUnmanaged {
     }
 
     public NativeDxfExtents GetExtents(bool bVisibleOnly) {
-      return new NativeDxfExtents(DxfNativeMethods.NativeDxfFile_GetExtents(ih, bVisibleOnly), true);
+      return new NativeDxfExtents(DxfNativeMethods.NativeDxfFile_GetExtents(swigCPtr, bVisibleOnly), true);
     }
 
     public void SetEmptyExtents() {
-      DxfNativeMethods.NativeDxfFile_SetEmptyExtents(ih);
+      DxfNativeMethods.NativeDxfFile_SetEmptyExtents(swigCPtr);
     }
 
     public void StripStakeoutPoints() {
-      DxfNativeMethods.NativeDxfFile_StripStakeoutPoints(ih);
+      DxfNativeMethods.NativeDxfFile_StripStakeoutPoints(swigCPtr);
     }
 
     public NativeDxfLayer AddLayer(string layerName) {
-      IntPtr cPtr = DxfNativeMethods.NativeDxfFile_AddLayer(ih, layerName);
+      IntPtr cPtr = DxfNativeMethods.NativeDxfFile_AddLayer(swigCPtr, layerName);
       return (cPtr == IntPtr.Zero) ? null : new NativeDxfLayer(cPtr, false);
     }
 
     public NativeDxfLayer GetLayer(string layerName) {
-      IntPtr cPtr = DxfNativeMethods.NativeDxfFile_GetLayer(ih, layerName);
+      IntPtr cPtr = DxfNativeMethods.NativeDxfFile_GetLayer(swigCPtr, layerName);
       return (cPtr == IntPtr.Zero) ? null : new NativeDxfLayer(cPtr, false);
     }
 
     public bool GetDxfPointBlock(NativeDxfEntity dxfEntity, StringBuilder name, StringBuilder desc, NativeDxfLocation location) {
-      bool ret = DxfNativeMethods.NativeDxfFile_GetDxfPointBlock(ih, NativeDxfEntity.getCPtr(dxfEntity), name, desc, NativeDxfLocation.getCPtr(location));
+      bool ret = DxfNativeMethods.NativeDxfFile_GetDxfPointBlock(swigCPtr, NativeDxfEntity.getCPtr(dxfEntity), name, desc, NativeDxfLocation.getCPtr(location));
       return ret;
     }
 
     public bool GetDxfArcBlock(NativeDxfEntity dxfEntity, StringBuilder name) {
-      bool ret = DxfNativeMethods.NativeDxfFile_GetDxfArcBlock(ih, NativeDxfEntity.getCPtr(dxfEntity), name);
+      bool ret = DxfNativeMethods.NativeDxfFile_GetDxfArcBlock(swigCPtr, NativeDxfEntity.getCPtr(dxfEntity), name);
       return ret;
     }
 
     public bool GetDxfCircleBlock(NativeDxfEntity dxfEntity, StringBuilder name) {
-      bool ret = DxfNativeMethods.NativeDxfFile_GetDxfCircleBlock(ih, NativeDxfEntity.getCPtr(dxfEntity), name);
+      bool ret = DxfNativeMethods.NativeDxfFile_GetDxfCircleBlock(swigCPtr, NativeDxfEntity.getCPtr(dxfEntity), name);
       return ret;
     }
 
     public bool ConvertSurfaceDxfToTTM(string ttmFileName) {
-      return DxfNativeMethods.NativeDxfFile_ConvertSurfaceDxfToTTM(ih, ttmFileName);
+      return DxfNativeMethods.NativeDxfFile_ConvertSurfaceDxfToTTM(swigCPtr, ttmFileName);
     }
 
     public void SetDocUnit(int iDocUnit) {
-      DxfNativeMethods.NativeDxfFile_SetDocUnit(ih, iDocUnit);
+      DxfNativeMethods.NativeDxfFile_SetDocUnit(swigCPtr, iDocUnit);
     }
 
     public int GetLayerCount() {
-      return DxfNativeMethods.NativeDxfFile_GetLayerCount(ih);
+      return DxfNativeMethods.NativeDxfFile_GetLayerCount(swigCPtr);
     }
 
     public NativeDxfLayer GetLayer(int iIndex) {
-      IntPtr cPtr = DxfNativeMethods.NativeDxfFile_GetLayer__SWIG_0(ih, iIndex);
+      IntPtr cPtr = DxfNativeMethods.NativeDxfFile_GetLayer__SWIG_0(swigCPtr, iIndex);
       return (cPtr == IntPtr.Zero) ? null : new NativeDxfLayer(cPtr, false);
     }
 
     public void AddEntity(NativeDxfEntity GIVEUPPOINTER) {
       GIVEUPPOINTER.GiveUpPointerOwnership();
-      DxfNativeMethods.NativeDxfFile_AddEntity(ih, NativeDxfEntity.getCPtr(GIVEUPPOINTER));
+      DxfNativeMethods.NativeDxfFile_AddEntity(swigCPtr, NativeDxfEntity.getCPtr(GIVEUPPOINTER));
     }
 
   }

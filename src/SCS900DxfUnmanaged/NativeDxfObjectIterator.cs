@@ -55,8 +55,8 @@ public class NativeDxfObjectIterator : IDisposable {
 	}
 
 	public NativeDxfEntity Iterate() {
-	IntPtr gg = DxfNativeMethods.NativeDxfObjectIterator_Iterate(swigCPtr);
-    return (gg == IntPtr.Zero) ? null : new NativeDxfEntity(gg, false);
+	IntPtr cPtr = DxfNativeMethods.NativeDxfObjectIterator_Iterate(swigCPtr);
+    return (cPtr == IntPtr.Zero) ? null : new NativeDxfEntity(cPtr, false);
 	}
 
 }
