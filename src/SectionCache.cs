@@ -6,15 +6,15 @@ internal class SectionCache
 	private class Entry
 	{
 		public ProXSection Section;
-		public int Station;
-		public double Offset;
-		public int Kind;
-		public Entry(ProXSection section, int station, double offset, int kind)
+		public int Hal;
+		public double Station;
+		public int Segment;
+		public Entry(ProXSection section, int hal, double station, int segment)
 		{
 			this.Section = section;
+			this.Hal = hal;
 			this.Station = station;
-			this.Offset = offset;
-			this.Kind = kind;
+			this.Segment = segment;
 		}
 	}
 
@@ -25,7 +25,7 @@ internal class SectionCache
 		_entries = new Entry[length]; // defaults to nulls
 	}
 
-	public ProXSection Find(int station, double offset, int kind)
+	public ProXSection Find(int hal, double station, int segment)
 	{
 		Entry value = null;
 		for (int ii = 0; ii < _entries.Length; ++ii)
@@ -33,9 +33,9 @@ internal class SectionCache
 			Entry entry = _entries[ii];
 			if (
 				entry != null &&
-				entry.Kind == kind &&
-				entry.Station == station &&
-				NLMath.IsSameDistance(entry.Offset, offset)
+				entry.Segment == segment &&
+				entry.Hal == hal &&
+				NLMath.IsSameDistance(entry.Station, station)
 			)
 			{
 				value = entry;
@@ -58,9 +58,9 @@ internal class SectionCache
 		}
 	}
 
-	public void Insert(ProXSection xSection, int station, double offset, int kind)
+	public void Insert(ProXSection xSection, int hal, double station, int segment)
 	{
-		Entry value = new Entry(xSection, station, offset, kind);
+		Entry value = new Entry(xSection, hal, station, segment);
 		for (int ii = 0; ii < _entries.Length; ++ii)
 		{
 			if (_entries[ii] == null)

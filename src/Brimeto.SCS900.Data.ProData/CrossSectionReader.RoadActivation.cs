@@ -11,13 +11,13 @@ internal partial class CrossSectionReader
     {
         roadInfo = null;
 
-        int profileIndex = 0;
+        int halIndex = 0;
         int profileAlignment = 0;
         int drapeAlignmentPS = 0;
         int horzAlignmentPS = 0;
         int vertAlignmentPS = 0;
 
-        String profile, halName, filename;
+        String roadName, halName, valName;
 
         bool includeMinor = true;
         bool hasDtm = false;
@@ -26,8 +26,8 @@ internal partial class CrossSectionReader
 
         ClearCaches();
 
-        if (!ReadRoadData(roadIndex, out profileIndex, out profileAlignment, out drapeAlignmentPS, out horzAlignmentPS, out vertAlignmentPS,
-            out hasDtm, out includeMinor, out profile, out halName, out filename, out profilePoints))
+        if (!ReadRoadData(roadIndex, out halIndex, out profileAlignment, out drapeAlignmentPS, out horzAlignmentPS, out vertAlignmentPS,
+            out hasDtm, out includeMinor, out roadName, out halName, out valName, out profilePoints))
             return false;
 
         // the requested road replaces the road that is currently open
@@ -37,7 +37,7 @@ internal partial class CrossSectionReader
             ((TpContext)GlobalData.RoadContext).CloseXsections();
 
         // open the road project
-        if (!((TpContext)GlobalData.RoadContext).OpenXsections(profileIndex, roadIndex))
+        if (!((TpContext)GlobalData.RoadContext).OpenXsections(halIndex, roadIndex))
         {
             if (horzAlignmentPS != 0)
                 P3EngVcAPI.TM_DeletePolyseg(horzAlignmentPS);
@@ -51,17 +51,17 @@ internal partial class CrossSectionReader
             return false;
         }
 
-        bool manyProfiles = false;
-        bool foundValue = false;
+        bool hasXSection = false;
+        bool hasTemplate = false;
 
-        StationPoint sourcePOBFirst = null;
-        StationPoint sourcePOBLast = null;
+        StationPoint startStation = null;
+        StationPoint endStation = null;
 
-        StationPoint rangePOBFirst = null;
-        StationPoint rangePOBLast = null;
+        StationPoint halStartStation = null;
+        StationPoint halEndStation = null;
 
-        if (!ComputeStationPoints(includeMinor, roadIndex, drapeAlignmentPS, profileIndex, horzAlignmentPS, ref manyProfiles, ref foundValue,
-            ref sourcePOBFirst, ref sourcePOBLast, ref rangePOBFirst, ref rangePOBLast))
+        if (!ComputeStationPoints(includeMinor, roadIndex, drapeAlignmentPS, halIndex, horzAlignmentPS, ref hasXSection, ref hasTemplate,
+            ref startStation, ref endStation, ref halStartStation, ref halEndStation))
         {
             if (horzAlignmentPS != 0)
                 P3EngVcAPI.TM_DeletePolyseg(horzAlignmentPS);
@@ -78,8 +78,8 @@ internal partial class CrossSectionReader
         }
 
         // now create a new road info based on the opened profile
-        roadInfo = new ProRoadInfo(roadIndex, profileIndex, horzAlignmentPS, vertAlignmentPS, hasDtm, halName, filename, profile, manyProfiles,
-            foundValue, sourcePOBFirst, sourcePOBLast, rangePOBFirst, rangePOBLast, profilePoints);
+        roadInfo = new ProRoadInfo(roadIndex, halIndex, horzAlignmentPS, vertAlignmentPS, hasDtm, halName, valName, roadName, hasXSection,
+            hasTemplate, startStation, endStation, halStartStation, halEndStation, profilePoints);
 
         if (!isCurrentRoad)
         {
@@ -113,19 +113,19 @@ internal partial class CrossSectionReader
     // get the profile information:
     // - reads the road, its HAL and its vertical alignment
     // - collects the station points of the profile
-    private bool ReadRoadData(int roadIndex, out int profileIndex, out int profileAlignment, out int drapeAlignmentPS,
+    private bool ReadRoadData(int roadIndex, out int halIndex, out int profileAlignment, out int drapeAlignmentPS,
         out int horzAlignmentPS, out int vertAlignmentPS, out bool hasDtm, out bool includeMinor,
-        out String profileName, out String halName, out String filename, out List<StationPoint> profilePoints)
+        out String roadName, out String halName, out String valName, out List<StationPoint> profilePoints)
     {
-        profileIndex = 0;
+        halIndex = 0;
         profileAlignment = -1;
         drapeAlignmentPS = 0;
         horzAlignmentPS = 0;
         vertAlignmentPS = 0;
 
-        profileName = string.Empty;
+        roadName = string.Empty;
         halName = string.Empty;
-        filename = string.Empty;
+        valName = string.Empty;
 
         includeMinor = true;
         hasDtm = false;
@@ -136,11 +136,11 @@ internal partial class CrossSectionReader
 
         profilePoints = new List<StationPoint>();
 
-        if (P3EngVcAPI.TM_GetRoad(roadIndex, primaryBuffer, headerBuffer, ref profileIndex, ref drapeAlignmentPS,
+        if (P3EngVcAPI.TM_GetRoad(roadIndex, primaryBuffer, headerBuffer, ref halIndex, ref drapeAlignmentPS,
             ref roadHorzAlignment, ref roadVertAlignment, ref roadFlags) != 0)
             return false;
 
-        profileName = ((TpContext)GlobalData.RoadContext).TpTextToString(primaryBuffer);
+        roadName = ((TpContext)GlobalData.RoadContext).TpTextToString(primaryBuffer);
 
         // get the number of surfaces of the road
         int numSurfaces = 0;
@@ -180,7 +180,7 @@ internal partial class CrossSectionReader
         int halAlignmentPS = 0;
 
         // retrieve the current road HAL point...
-        if (P3EngVcAPI.TM_GetHal(profileIndex, ref northing, ref halRecords, ref halFlags, ref halAlignmentPS, primaryBuffer) != 0)
+        if (P3EngVcAPI.TM_GetHal(halIndex, ref northing, ref halRecords, ref halFlags, ref halAlignmentPS, primaryBuffer) != 0)
             return false;
 
         halName = ((TpContext)GlobalData.RoadContext).TpTextToString(primaryBuffer);
@@ -208,15 +208,15 @@ internal partial class CrossSectionReader
             return false;
         }
 
-        int previousProfileIndex = profileIndex;
+        int previousHalIndex = halIndex;
         int horsz = 0, ensz = 0, lhasz = 0;
 
-        if (P3EngVcAPI.TM_GetRoadway(roadIndex, 0, ref profileIndex, ref profileAlignment, ref horsz, ref ensz,
+        if (P3EngVcAPI.TM_GetRoadway(roadIndex, 0, ref halIndex, ref profileAlignment, ref horsz, ref ensz,
             ref lhasz, primaryBuffer) != 0)
         {
-            if (profileIndex < 0)
+            if (halIndex < 0)
             {
-                profileIndex = previousProfileIndex;
+                halIndex = previousHalIndex;
                 return true;
             }
             else
@@ -237,7 +237,7 @@ internal partial class CrossSectionReader
             return false;
         }
 
-        filename = ((TpContext)GlobalData.RoadContext).TpTextToString(primaryBuffer);
+        valName = ((TpContext)GlobalData.RoadContext).TpTextToString(primaryBuffer);
 
         double verNorthing, verEasting;
         verNorthing = verEasting = 0.0;
@@ -274,8 +274,8 @@ internal partial class CrossSectionReader
 
             P3EngVcAPI.TM_PolysegHead(allocPsTemp, ref firstNode, ref ptr1);
 
-            double station = -9.99E+27;
-            double elevation = -9.99E+27;
+            double station = UndefinedValue;
+            double elevation = UndefinedValue;
             double offset;
             NLLocation posDrape = NLLocation.GetInvalidLoc();
 
@@ -296,7 +296,7 @@ internal partial class CrossSectionReader
                 station = nodeStation;
                 elevation = nodeElevation;
 
-                TryLocateStationPoint(roadIndex, profileIndex, horzAlignmentPS, Document.TMUnitsToMeters(station), out posDrape, out offset);
+                TryLocateStationPoint(roadIndex, halIndex, horzAlignmentPS, Document.TMUnitsToMeters(station), out posDrape, out offset);
 
                 NLLocation pos = new NLLocation(posDrape.x, posDrape.y, elevation);
 
@@ -309,8 +309,8 @@ internal partial class CrossSectionReader
             P3EngVcAPI.TM_DeletePolyseg(allocPsTemp);
         }
 
-        double pc_x = -9.99E+27;
-        double pc_y = -9.99E+27;
+        double pc_x = UndefinedValue;
+        double pc_y = UndefinedValue;
         NLLocation sourcePoint = NLLocation.GetInvalidLoc();
         double sourceOffset;
 
@@ -330,11 +330,11 @@ internal partial class CrossSectionReader
         int index = 1;
         double nextX = pc_x;
         double nextY = pc_y;
-        double nextSegmentX = -9.99E+27;
-        double nextSegmentY = -9.99E+27;
+        double nextSegmentX = UndefinedValue;
+        double nextSegmentY = UndefinedValue;
 
         double slope = 0.0;
-        double nextSegmentSlope = -9.99E+27;
+        double nextSegmentSlope = UndefinedValue;
 
         while (index < count)
         {
@@ -350,8 +350,8 @@ internal partial class CrossSectionReader
             }
             else
             {
-                nextSegmentX = -9.99E+27;
-                nextSegmentY = -9.99E+27;
+                nextSegmentX = UndefinedValue;
+                nextSegmentY = UndefinedValue;
             }
 
             if (P3EngVcAPI.TM_PlineGetCp(vsphpt, index, ref pc_x, ref pc_y) != 0)
@@ -361,14 +361,14 @@ internal partial class CrossSectionReader
                 return false;
 
             slope = (pc_y - nextY) / (pc_x - nextX);
-            nextSegmentSlope = -9.99E+27;
+            nextSegmentSlope = UndefinedValue;
 
             if (NLConstants.IsMissingValue(nextSegmentX) == false)
             {
                 nextSegmentSlope = (nextSegmentY - pc_y) / (nextSegmentX - pc_x);
             }
 
-            TryLocateStationPoint(roadIndex, profileIndex, horzAlignmentPS, Document.TMUnitsToMeters(pc_x), out sourcePoint, out sourceOffset);
+            TryLocateStationPoint(roadIndex, halIndex, horzAlignmentPS, Document.TMUnitsToMeters(pc_x), out sourcePoint, out sourceOffset);
 
             // 3 - SYM_PARABOLA
             if (curveType == 3)
@@ -377,13 +377,13 @@ internal partial class CrossSectionReader
                 NLLocation locationPC = NLLocation.GetInvalidLoc();
                 NLLocation locationExit = NLLocation.GetInvalidLoc();
 
-                double stationPC = -9.99E+27;
-                double stationExit = -9.99E+27;
-                double length = -9.99E+27;
+                double stationPC = UndefinedValue;
+                double stationExit = UndefinedValue;
+                double length = UndefinedValue;
 
                 foreach (StationPoint sp in profilePoints)
                 {
-                    if ((stationPC != -9.99E+27) && (stationPC < pc_x) && (sp.Station > pc_x))
+                    if ((stationPC != UndefinedValue) && (stationPC < pc_x) && (sp.Station > pc_x))
                     {
                         locationExit = new NLLocation(sp.Point.x, sp.Point.y, sp.Point.z);
                         stationExit = sp.Station;
@@ -404,7 +404,7 @@ internal partial class CrossSectionReader
                     && (((highLowElevation > locationPC.z) && (highLowElevation > locationExit.z))
                     || ((highLowElevation < locationPC.z) && (highLowElevation < locationExit.z))))
                 {
-                    TryLocateStationPoint(roadIndex, profileIndex, horzAlignmentPS, Document.TMUnitsToMeters(highLowStation), out sourcePoint, out sourceOffset);
+                    TryLocateStationPoint(roadIndex, halIndex, horzAlignmentPS, Document.TMUnitsToMeters(highLowStation), out sourcePoint, out sourceOffset);
                     NLLocation loc = new NLLocation(sourcePoint.x, sourcePoint.y, highLowElevation);
 
                     if (loc != null && loc.Is3d())

@@ -59,22 +59,18 @@ internal partial class CrossSectionReader
     /// Gets a RoadwayPolyline's polyline data from ProData using the file's 
 	/// name and polyline id.
     /// </summary>
-	public bool TryGetPolyline(int maxExtent, string designName, int designStation, 
-		int sitDesign, double sitStation, double fileOffset, 
+	public bool TryGetPolyline(int roadIndex, string roadName, int alignmentPolyseg, 
+		int unusedPolyseg, double startStation, double endStation, 
 		List<StationPoint> secant, out ProRoadwayPolyline polyline)
     {
-		polyline = new ProRoadwayPolyline(Document, maxExtent, designName);
-		bool returnValue = false;
+		polyline = new ProRoadwayPolyline(Document, roadIndex, roadName);
 		ProDataIPC.PRO_SEGMENT[] proSegs;    // Segments from the P3E API
 	    bool allRetrieved = false;   // True if we have got all the data we want
 
-        ProDataIPC.PRO_SEGMENT segment = new ProDataIPC.PRO_SEGMENT();
-        ProDataIPC.PRO_SEGMENT[] segmentArray = new ProDataIPC.PRO_SEGMENT[1];
-		segmentArray[0] = segment;
-		proSegs = segmentArray;
+		proSegs = new ProDataIPC.PRO_SEGMENT[] { new ProDataIPC.PRO_SEGMENT() };
 														 
         P3EngVcAPI.TMO_GetPolyline((TMFormatUnits.LinearType)GlobalData.RoadContext.GetTMFormatUnitInt(),
-			designStation, sitStation, fileOffset, ref allRetrieved, ref proSegs);
+			alignmentPolyseg, startStation, endStation, ref allRetrieved, ref proSegs);
         if (allRetrieved)
         {
 			foreach(ProDataIPC.PRO_SEGMENT proSeg in proSegs)
@@ -88,13 +84,12 @@ internal partial class CrossSectionReader
 			} // of looping thru ProData Sub-Segments
         } // of we successfully got the individual segments
 
-		LoadTangentPoints(designStation, secant, ref polyline);
+		LoadTangentPoints(alignmentPolyseg, secant, ref polyline);
 
-		polyline.StationOrigin = sitStation;
-		returnValue = true;
+		polyline.StationOrigin = startStation;
 
 		// Done
-        return returnValue;
+        return true;
     } // of CrossSectionReader.TryGetPolyline
 
 	/// <summary>

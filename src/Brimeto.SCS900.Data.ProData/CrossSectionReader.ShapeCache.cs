@@ -10,29 +10,29 @@ internal partial class CrossSectionReader
 	{
 		private static byte[] headerBuffer = new byte[81];
 
-		public static PolysegHandle OpenShape(int templateId, int shapeId, int kind, int row, int column, int slot, ref int count)
+		public static PolysegHandle OpenShape(int designIndex, int roadwayId, int side, int subIndex, int templateIndex, int slopeIndex, ref int shapeType)
 		{
 			int unused = 0;
-			int shapeHandle = 0;
-			int shapeIndex = 0;
-			int flags = 0;
-			int type = 0;
-			int id = 0;
-			double value = -9.99E+27;
-			if (P3EngVcAPI.TM_GetShapeinTemplate(templateId, shapeId, row, column, kind, slot, ref value, ref value, ref value, ref shapeHandle, ref shapeIndex, ref unused, ref unused, ref unused, ref unused, ref unused, ref unused, ref unused, ref unused, ref unused, ref unused, ref unused, ref unused, ref unused, ref unused, ref unused) != 0)
+			int templateId = 0;
+			int shapeId = 0;
+			int lastValue = 0;
+			int active = 0;
+			int pointCount = 0;
+			double value = UndefinedValue;
+			if (P3EngVcAPI.TM_GetShapeinTemplate(designIndex, roadwayId, subIndex, templateIndex, side, slopeIndex, ref value, ref value, ref value, ref templateId, ref shapeId, ref unused, ref unused, ref unused, ref unused, ref unused, ref unused, ref unused, ref unused, ref unused, ref unused, ref unused, ref unused, ref unused, ref unused, ref unused) != 0)
 			{
 				return null;
 			}
-			if (P3EngVcAPI.TM_GetShapeHeader(shapeHandle, shapeIndex, ref value, ref unused, ref unused, ref count, ref unused, ref unused, ref unused, ref type, ref unused, ref unused, ref unused, ref unused, ref id, ref flags, headerBuffer) != 0)
+			if (P3EngVcAPI.TM_GetShapeHeader(templateId, shapeId, ref value, ref unused, ref unused, ref shapeType, ref unused, ref unused, ref unused, ref active, ref unused, ref unused, ref unused, ref unused, ref pointCount, ref lastValue, headerBuffer) != 0)
 			{
 				return null;
 			}
-			if (type != 1 || count <= 0)
+			if (active != 1 || shapeType <= 0)
 			{
 				return null;
 			}
 			PolysegHandle result = new PolysegHandle();
-			if (result.TryGetShape(shapeHandle, shapeIndex, ref count, ref type, ref headerBuffer))
+			if (result.TryGetShape(templateId, shapeId, ref shapeType, ref active, ref headerBuffer))
 			{
 				return result;
 			}
@@ -280,7 +280,7 @@ internal partial class CrossSectionReader
 	{
 		private PolysegHandle shape;
 
-		private double length;
+		private double station;
 
 		public PolysegHandle Shape
 		{
@@ -294,22 +294,22 @@ internal partial class CrossSectionReader
 			}
 		}
 
-		public double Length
+		public double Station
 		{
 			get
 			{
-				return length;
+				return station;
 			}
 			private set
 			{
-				length = value;
+				station = value;
 			}
 		}
 
-		public CacheEntry(PolysegHandle shape, double length)
+		public CacheEntry(PolysegHandle shape, double station)
 		{
 			Shape = shape;
-			Length = length;
+			Station = station;
 		}
 	}
 
@@ -317,7 +317,7 @@ internal partial class CrossSectionReader
 	{
 		private PolysegHandle shape;
 
-		private int index;
+		private int slopeKind;
 
 		public PolysegHandle Shape
 		{
@@ -331,22 +331,22 @@ internal partial class CrossSectionReader
 			}
 		}
 
-		public int Index
+		public int SlopeKind
 		{
 			get
 			{
-				return index;
+				return slopeKind;
 			}
 			private set
 			{
-				index = value;
+				slopeKind = value;
 			}
 		}
 
-		public DesignEntry(PolysegHandle shape, int index)
+		public DesignEntry(PolysegHandle shape, int slopeKind)
 		{
 			Shape = shape;
-			Index = index;
+			SlopeKind = slopeKind;
 		}
 	}
 }

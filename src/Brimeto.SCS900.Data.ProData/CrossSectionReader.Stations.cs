@@ -82,9 +82,9 @@ internal partial class CrossSectionReader
 
     public int GetEquationCount(ProRoadInfo inRoadInfo)
     {
-        int num = 0;
-        P3EngVcAPI.TM_GetNumberEquations(inRoadInfo.Hal, ref num);
-        return num;
+        int equationCount = 0;
+        P3EngVcAPI.TM_GetNumberEquations(inRoadInfo.Hal, ref equationCount);
+        return equationCount;
     }
 
     public bool TryGetStationEquation(ProRoadInfo inRoadInfo, int nEquation, out double dblLine1, out double dblLine2)
@@ -106,7 +106,7 @@ internal partial class CrossSectionReader
         /* The points of the input cross section are mapped onto the section plane,
          * offset by the given distance and mapped back onto the map. */
         double x, y;
-        int s = 0;
+        int newNode = 0;
         int polyline = 0;
         int polyline2 = 0;
         int polynewvertexptr = 0;
@@ -123,7 +123,7 @@ internal partial class CrossSectionReader
                 return null;
             }
 
-            int i = 0;
+            int afterNode = 0;
             Dictionary<int, ProXSectionPoint> sourcePoints = new Dictionary<int, ProXSectionPoint>();
             for (int point = 0; point < p3XsPoly.PointCount; point++)
             {
@@ -133,13 +133,13 @@ internal partial class CrossSectionReader
                     pIXSectionPlane.MapPointOntoXSection(((INLPointLocation)p3XsPoly.GetPoint(point)).Location, out localPt);
                     x = Document.MetersToTMUnits(localPt.x);
                     y = Document.MetersToTMUnits(localPt.y);
-                    if (P3EngVcAPI.TM_InsertPointPolyseg(x, y, 0, polyline, i, 1, 0, 0, 0, 0, 0, "", ref s, ref polynewvertexptr) != 0
+                    if (P3EngVcAPI.TM_InsertPointPolyseg(x, y, 0, polyline, afterNode, 1, 0, 0, 0, 0, 0, "", ref newNode, ref polynewvertexptr) != 0
                         || polynewvertexptr != 0)
                     {
                         return null;
                     }
-                    sourcePoints.Add(s, p3XsPoly.GetPoint(point) as ProXSectionPoint);
-                    i = s;
+                    sourcePoints.Add(newNode, p3XsPoly.GetPoint(point) as ProXSectionPoint);
+                    afterNode = newNode;
                 }
             }
 
@@ -161,8 +161,8 @@ internal partial class CrossSectionReader
             while (polysegnode != 0)
             {
                 int nPoint = 0, nFlag = 0, nName = 0, nStatus = 0, nPrev = 0, nNext = 0;
-                double nodeX = 0, nodeY = 0, nodeOther = 0, nodeZ = 0;
-                if (P3EngVcAPI.TM_PolysegNode(polysegnode, ref nFlag, ref nPoint, ref nPoint, ref nPoint, ref nName, ref nStatus, ref nPrev, ref nNext, ref nodeX, ref nodeY, ref nodeOther, ref nodeZ) != 0)
+                double nodeX = 0, nodeY = 0, nodeZ = 0, nodeStation = 0;
+                if (P3EngVcAPI.TM_PolysegNode(polysegnode, ref nFlag, ref nPoint, ref nPoint, ref nPoint, ref nName, ref nStatus, ref nPrev, ref nNext, ref nodeX, ref nodeY, ref nodeZ, ref nodeStation) != 0)
                 {
                     return null;
                 }
@@ -175,7 +175,7 @@ internal partial class CrossSectionReader
                     Document,
                     mapLoc,
                     ((ProPoint)pref).NameBytes,
-                    Document.TMUnitsToMeters(nodeZ),
+                    Document.TMUnitsToMeters(nodeStation),
                     pref.Usage);
 
                 if (xsPoly == null)
@@ -297,7 +297,7 @@ internal partial class CrossSectionReader
             }
         }
 
-        public bool TryGetShape(int tempStr, int tempEnd, ref int numOfPnts, ref int tmPnts, ref byte[] dataBuff)
+        public bool TryGetShape(int templateId, int shapeId, ref int shapeType, ref int tmPnts, ref byte[] dataBuff)
         {
             if (polysegHandle <= 0)
             {
@@ -305,31 +305,31 @@ internal partial class CrossSectionReader
             }
             double ratio = 0;
             int numComps = 0;
-            return (P3EngVcAPI.TM_GetShape(tempStr, tempEnd, polysegHandle,
+            return (P3EngVcAPI.TM_GetShape(templateId, shapeId, polysegHandle,
                                             ref ratio, ref numComps, ref numComps,
-                                            ref numOfPnts, ref numComps, ref numComps, ref numComps,
+                                            ref shapeType, ref numComps, ref numComps, ref numComps,
                                             ref tmPnts, ref numComps, ref numComps, ref numComps,
                                             dataBuff) == 0);
         }
 
-        public static PolysegHandle OpenShape(int nFile, int nIndex, int nSide, int filePosFormat, int showNorthFix, int nShapeType, ref double templateVersion)
+        public static PolysegHandle OpenShape(int nFile, int nIndex, int nSide, int nPortion, int nTemplate, int nShapeType, ref double templateStation)
         {
-            int rodId = 0, firstCount = 0, secondCount = 0;
+            int flags = 0, leftCount = 0, rightCount = 0;
             byte[] tempFeatures = new byte[17];
 
-            if (P3EngVcAPI.TM_GetHeaderTemplate(nFile, nIndex, filePosFormat, showNorthFix, ref templateVersion, ref rodId, ref firstCount, ref secondCount, tempFeatures) != 0)
+            if (P3EngVcAPI.TM_GetHeaderTemplate(nFile, nIndex, nPortion, nTemplate, ref templateStation, ref flags, ref leftCount, ref rightCount, tempFeatures) != 0)
             {
                 return null;
             }
 
-            int refLn = (nSide == 0) ? firstCount : secondCount;
-            for (int k = refLn - 1; k >= 0; k--)
+            int shapeCount = (nSide == 0) ? leftCount : rightCount;
+            for (int k = shapeCount - 1; k >= 0; k--)
             {
                 double dblValue = UndefinedValue;
-                int returnLine = 0, tempStr = 0, returnIn = 0;
+                int templateId = 0, shapeId = 0, returnIn = 0;
 
-                if (P3EngVcAPI.TM_GetShapeinTemplate(nFile, nIndex, filePosFormat, showNorthFix, nSide, k,
-                                                  ref dblValue, ref dblValue, ref dblValue, ref returnLine, ref tempStr,
+                if (P3EngVcAPI.TM_GetShapeinTemplate(nFile, nIndex, nPortion, nTemplate, nSide, k,
+                                                  ref dblValue, ref dblValue, ref dblValue, ref templateId, ref shapeId,
                                                   ref returnIn, ref returnIn, ref returnIn, ref returnIn, ref returnIn,
                                                   ref returnIn, ref returnIn, ref returnIn, ref returnIn, ref returnIn,
                                                   ref returnIn, ref returnIn, ref returnIn, ref returnIn, ref returnIn) != 0)
@@ -337,12 +337,12 @@ internal partial class CrossSectionReader
                     continue;
                 }
 
-                int retType = 0, shapeValue = 0, shapeRef1 = 0, shapeRef2 = 0;
-                if (P3EngVcAPI.TM_GetShapeHeader(returnLine, tempStr, ref dblValue,
-                                                ref returnIn, ref returnIn, ref retType, ref returnIn, ref returnIn, ref returnIn,
-                                                ref shapeValue, ref returnIn, ref returnIn, ref returnIn, ref returnIn,
-                                                ref shapeRef1, ref shapeRef2, tempFeatures) != 0
-                    || nShapeType != retType)
+                int shapeType = 0, active = 0, pointCount = 0, lastValue = 0;
+                if (P3EngVcAPI.TM_GetShapeHeader(templateId, shapeId, ref dblValue,
+                                                ref returnIn, ref returnIn, ref shapeType, ref returnIn, ref returnIn, ref returnIn,
+                                                ref active, ref returnIn, ref returnIn, ref returnIn, ref returnIn,
+                                                ref pointCount, ref lastValue, tempFeatures) != 0
+                    || nShapeType != shapeType)
                 {
                     continue;
                 }
@@ -354,7 +354,7 @@ internal partial class CrossSectionReader
                 }
 
                 int numOfPnts = 0, tmPnts = 0;
-                if (P3EngVcAPI.TM_GetShape(returnLine, tempStr, tp.Handle,
+                if (P3EngVcAPI.TM_GetShape(templateId, shapeId, tp.Handle,
                                         ref dblValue, ref returnIn, ref returnIn,
                                         ref numOfPnts, ref returnIn, ref returnIn, ref returnIn,
                                         ref tmPnts, ref returnIn, ref returnIn, ref returnIn, tempFeatures) == 0)

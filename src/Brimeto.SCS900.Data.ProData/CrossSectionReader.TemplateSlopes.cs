@@ -50,22 +50,22 @@ internal partial class CrossSectionReader
     {
         // vars
         int rightSlopeCount = 0;
-        double tmFormatOverrideValue;
+        double templateStation;
         int flags = 0;
         int portion = 0;
         int leftSlopeCount = 0;
 
-        tmFormatOverrideValue = -9.99e27;
+        templateStation = UndefinedValue;
 
         // get template details from TGM
-        if (P3EngVcAPI.TM_GetHeaderTemplate(designIndex, roadwayId, portion, templateIndex, ref tmFormatOverrideValue, ref flags, ref leftSlopeCount, ref rightSlopeCount, primaryBuffer) != 0)
+        if (P3EngVcAPI.TM_GetHeaderTemplate(designIndex, roadwayId, portion, templateIndex, ref templateStation, ref flags, ref leftSlopeCount, ref rightSlopeCount, primaryBuffer) != 0)
             return;
 
         if (Document.IsSCS900Road())
         {
-            AddSlopesForOffset(station, designIndex, roadwayId, 0, templateIndex, leftSlopeCount, tmFormatOverrideValue, flags, ref slopeDictionary);
+            AddSlopesForOffset(station, designIndex, roadwayId, 0, templateIndex, leftSlopeCount, templateStation, flags, ref slopeDictionary);
 
-            AddSlopesForOffset(station, designIndex, roadwayId, 1, templateIndex, rightSlopeCount, tmFormatOverrideValue, flags, ref slopeDictionary);
+            AddSlopesForOffset(station, designIndex, roadwayId, 1, templateIndex, rightSlopeCount, templateStation, flags, ref slopeDictionary);
         }
         else
         {
@@ -97,7 +97,7 @@ internal partial class CrossSectionReader
             {
                 // conditional slope
                 lbl_line_1 = NLSmartString.FromFixedText("", sideText, emptyText);
-                lbl_line_0 = SCS900Strings.Lbl_RoadwayTieFormat((NLSmartString)NLSmartString.From(roadwayId), lbl_line_1);
+                lbl_line_0 = SCS900Strings.Lbl_RoadwayTieFormat(NLSmartString.From(roadwayId), lbl_line_1);
                 slope = CreateSlope(shape, direction, SlopeType.Conditional, lbl_line_0);
             }
             else
@@ -105,7 +105,7 @@ internal partial class CrossSectionReader
                 SlopeType slopeType = slopeKind == 1 ? SlopeType.Cut : SlopeType.Fill;
                 NLSmartString typeText = slopeType == SlopeType.Cut ? SCS900Strings.Lbl_Cut : SCS900Strings.Lbl_Fill;
                 lbl_line_1 = NLSmartString.FromFixedText("", sideText, typeText);
-                lbl_line_0 = SCS900Strings.Lbl_RoadwayTieFormat((NLSmartString)NLSmartString.From(roadwayId), lbl_line_1);
+                lbl_line_0 = SCS900Strings.Lbl_RoadwayTieFormat(NLSmartString.From(roadwayId), lbl_line_1);
                 slope = CreateSlope(shape, direction, slopeType, lbl_line_0);
             }
 
@@ -161,7 +161,7 @@ internal partial class CrossSectionReader
                 continue;
 
             double slopeCDSC = NLMath.SlopeBetweenXSectionLoc(segment[segment.Count - 1], segment[segment.Count - 2], false);
-            segmentLabel = NLSmartString.FromFixedText("", labelText, (NLSmartString)NLSmartString.From(i));
+            segmentLabel = NLSmartString.FromFixedText("", labelText, NLSmartString.From(i));
 
             // NOTE: order of insertion is important
             if (segment.Count == 2)
@@ -183,7 +183,7 @@ internal partial class CrossSectionReader
         return xSlope;
     }
 
-    private void AddSlopesForOffset(double station, int designIndex, int roadwayId, int side, int templateIndex, int slopeCount, double tmFormatOverrideValue, int flags, ref Dictionary<ulong, IXSectionSlope> slopeDictionary)
+    private void AddSlopesForOffset(double station, int designIndex, int roadwayId, int side, int templateIndex, int slopeCount, double templateStation, int flags, ref Dictionary<ulong, IXSectionSlope> slopeDictionary)
     {
         // local variables to hold the labels
         NLSmartString lbl_line_0, lbl_line_1;
@@ -205,16 +205,16 @@ internal partial class CrossSectionReader
             {
                 // conditional slope
                 lbl_line_1 = NLSmartString.FromFixedText("", sideText, emptyText);
-                lbl_line_0 = SCS900Strings.Lbl_RoadwayTieFormat((NLSmartString)NLSmartString.From(roadwayId), lbl_line_1);
-                slope = CreateSlope(shape, station, designIndex, roadwayId, subIndex, direction, SlopeType.Conditional, lbl_line_0, tmFormatOverrideValue, flags);
+                lbl_line_0 = SCS900Strings.Lbl_RoadwayTieFormat(NLSmartString.From(roadwayId), lbl_line_1);
+                slope = CreateSlope(shape, station, designIndex, roadwayId, subIndex, direction, SlopeType.Conditional, lbl_line_0, templateStation, flags);
             }
             else
             {
                 SlopeType slopeType = slopeKind == 1 ? SlopeType.Cut : SlopeType.Fill;
                 NLSmartString typeText = slopeType == SlopeType.Cut ? SCS900Strings.Lbl_Cut : SCS900Strings.Lbl_Fill;
                 lbl_line_1 = NLSmartString.FromFixedText("", sideText, typeText);
-                lbl_line_0 = SCS900Strings.Lbl_RoadwayTieFormat((NLSmartString)NLSmartString.From(roadwayId), lbl_line_1);
-                slope = CreateSlope(shape, station, designIndex, roadwayId, subIndex, direction, slopeType, lbl_line_0, tmFormatOverrideValue, flags);
+                lbl_line_0 = SCS900Strings.Lbl_RoadwayTieFormat(NLSmartString.From(roadwayId), lbl_line_1);
+                slope = CreateSlope(shape, station, designIndex, roadwayId, subIndex, direction, slopeType, lbl_line_0, templateStation, flags);
             }
 
             // add slopes to the dictionary
@@ -223,19 +223,19 @@ internal partial class CrossSectionReader
         }
     }
 
-    private PolysegHandle GetCachedSlope(int designIndex, int roadwayId, int side, int subIndex, int templateIndex, int slopeIndex, ref double length)
+    private PolysegHandle GetCachedSlope(int designIndex, int roadwayId, int side, int subIndex, int templateIndex, int shapeType, ref double templateStation)
     {
         CacheEntry entry;
-        CacheKey key = new CacheKey(designIndex, roadwayId, side, subIndex, templateIndex, slopeIndex);
+        CacheKey key = new CacheKey(designIndex, roadwayId, side, subIndex, templateIndex, shapeType);
         if (sectionSlopeCache.ContainsKey(key))
         {
             entry = sectionSlopeCache[key];
-            length = entry.Length;
+            templateStation = entry.Station;
             return entry.Shape;
         }
 
-        PolysegHandle shape = PolysegHandle.OpenShape(designIndex, roadwayId, side, subIndex, templateIndex, slopeIndex, ref length);
-        sectionSlopeCache[key] = new CacheEntry(shape, length);
+        PolysegHandle shape = PolysegHandle.OpenShape(designIndex, roadwayId, side, subIndex, templateIndex, shapeType, ref templateStation);
+        sectionSlopeCache[key] = new CacheEntry(shape, templateStation);
         return shape;
     }
 
@@ -246,7 +246,7 @@ internal partial class CrossSectionReader
         if (designCaches.ContainsKey(key))
         {
             entry = designCaches[key];
-            slopeKind = entry.Index;
+            slopeKind = entry.SlopeKind;
             return entry.Shape;
         }
 

@@ -17,7 +17,7 @@ namespace Brimeto.SCS900.Data.ProData
       bool omitCodes,
       out List<ProXSectionPolyline> output)
     {
-      output = (List<ProXSectionPolyline>) null;
+      output = null;
       int head = 0;
       int headInfo = 0;
       P3EngVcAPI.TM_PolysegHead(polyseg, ref head, ref headInfo);
@@ -26,51 +26,48 @@ namespace Brimeto.SCS900.Data.ProData
       int previousNode = 0;
       int node = head;
       output = new List<ProXSectionPolyline>();
-      NLLocation nlLocation1 = (NLLocation) null;
-      ProXSectionPolyline polyline = (ProXSectionPolyline) null;
+      NLLocation previousXsLoc = null;
+      ProXSectionPolyline polyline = null;
       while (node != 0)
       {
         int unused = 0;
         int nodeType = 0;
         int nextNode = 0;
-        double num1 = 0.0;
-        double num2 = 0.0;
-        double num3 = 0.0;
-        double num4 = 0.0;
-        P3EngVcAPI.TM_GetPointPolyseg(polyseg, node, 256, ref num1, ref num2, ref num3, ref unused, ref unused, ref unused, ref unused, ref unused, ref unused, this.lookupTable);
-        P3EngVcAPI.TM_PolysegNode(node, ref nodeType, ref unused, ref unused, ref unused, ref unused, ref unused, ref previousNode, ref nextNode, ref num1, ref num2, ref num3, ref num4);
+        double nodeX = 0.0;
+        double nodeY = 0.0;
+        double nodeZ = 0.0;
+        double nodeStation = 0.0;
+        P3EngVcAPI.TM_GetPointPolyseg(polyseg, node, 256, ref nodeX, ref nodeY, ref nodeZ, ref unused, ref unused, ref unused, ref unused, ref unused, ref unused, this.lookupTable);
+        P3EngVcAPI.TM_PolysegNode(node, ref nodeType, ref unused, ref unused, ref unused, ref unused, ref unused, ref previousNode, ref nextNode, ref nodeX, ref nodeY, ref nodeZ, ref nodeStation);
         if (nodeType == 3)
           return false;
-        double meters1 = this.Document.TMUnitsToMeters(num1);
-        double meters2 = this.Document.TMUnitsToMeters(num2);
-        double meters3 = this.Document.TMUnitsToMeters(num3);
-        NLLocation input1 = new NLLocation(meters1, meters2, meters3);
-        NLLocation output3;
-        plane.MapXSectionPtOntoMap(input1, out output3);
-        int present = num1 >= 0.0 ? 1 : 0;
-        ProXSectionPoint proXsectionPoint1 = new ProXSectionPoint(this.Document, output3, omitCodes ? (byte[]) null : this.lookupTable, station, 0);
+        NLLocation xsLoc = new NLLocation(this.Document.TMUnitsToMeters(nodeX), this.Document.TMUnitsToMeters(nodeY), this.Document.TMUnitsToMeters(nodeZ));
+        NLLocation mapLoc;
+        plane.MapXSectionPtOntoMap(xsLoc, out mapLoc);
+        int present = nodeX >= 0.0 ? 1 : 0;
+        ProXSectionPoint point = new ProXSectionPoint(this.Document, mapLoc, omitCodes ? null : this.lookupTable, station, 0);
         if (polyline == null)
         {
-          polyline = new ProXSectionPolyline(this.Document, proXsectionPoint1, 0, present, -1, -1, 0);
+          polyline = new ProXSectionPolyline(this.Document, point, 0, present, -1, -1, 0);
         }
         else
         {
-          if (nlLocation1 != null && nlLocation1.x < -0.01 && input1.x > 0.01)
+          if (previousXsLoc != null && previousXsLoc.x < -0.01 && xsLoc.x > 0.01)
           {
-            double num5 = NLMath.LinearInterpolate(nlLocation1.x, input1.x, 0.0, nlLocation1.y, input1.y);
-            plane.MapXSectionPtOntoMap(new NLLocation(0.0, num5), out output3);
-            ProXSectionPoint proXsectionPoint2 = new ProXSectionPoint(this.Document, output3, !omitCodes ? new byte[2]
+            double centerElevation = NLMath.LinearInterpolate(previousXsLoc.x, xsLoc.x, 0.0, previousXsLoc.y, xsLoc.y);
+            plane.MapXSectionPtOntoMap(new NLLocation(0.0, centerElevation), out mapLoc);
+            ProXSectionPoint centerPoint = new ProXSectionPoint(this.Document, mapLoc, !omitCodes ? new byte[2]
             {
-              (byte) 67,
-              (byte) 76
-            } : (byte[]) null, station, 0);
-            polyline.AddPoint(proXsectionPoint2);
+              67,
+              76
+            } : null, station, 0);
+            polyline.AddPoint(centerPoint);
           }
-          polyline.AddPoint(proXsectionPoint1);
+          polyline.AddPoint(point);
         }
         previousNode = node;
         node = nextNode;
-        nlLocation1 = input1;
+        previousXsLoc = xsLoc;
       }
       output.Add(polyline);
       return true;
@@ -84,47 +81,47 @@ namespace Brimeto.SCS900.Data.ProData
       bool omitCodes,
       out List<ProXSectionPolyline> output)
     {
-      output = (List<ProXSectionPolyline>) null;
+      output = null;
       return true;
     }
 
     private bool TryLocateStation(int hal, int polyseg, double station, int segment, out double length, out double azimuth)
     {
-      length = -9.99e+27;
-      azimuth = -9.99e+27;
+      length = UndefinedValue;
+      azimuth = UndefinedValue;
       int line = 0;
       P3EngVcAPIContants.tmPOINT3D pointContext = default(P3EngVcAPIContants.tmPOINT3D);
       double distance = 0.0;
-      double x = 0.0;
-      double y = 0.0;
-      double e = 0.0;
-      if (P3EngVcAPI.TM_StationToLengthHal(station, segment, hal, ref e) != 0 || P3EngVcAPI.TM_LocateStationOnPolyseg(polyseg, e, ref line, ref pointContext, ref distance, ref x, ref y) != 0)
+      double normalX = 0.0;
+      double normalY = 0.0;
+      double tmLength = 0.0;
+      if (P3EngVcAPI.TM_StationToLengthHal(station, segment, hal, ref tmLength) != 0 || P3EngVcAPI.TM_LocateStationOnPolyseg(polyseg, tmLength, ref line, ref pointContext, ref distance, ref normalX, ref normalY) != 0)
         return false;
-      NLLocation nlLocation1 = new NLLocation(0.0, 0.0);
-      NLLocation input = new NLLocation(x, y);
-      nlLocation1.Inverse(input, out azimuth);
-      length = e;
+      NLLocation origin = new NLLocation(0.0, 0.0);
+      NLLocation normal = new NLLocation(normalX, normalY);
+      origin.Inverse(normal, out azimuth);
+      length = tmLength;
       return true;
     }
 
     private bool TryGetSectionAtMeters(int hal, int polyseg, double meters, bool hasTemplate, out ProXSection output)
     {
-      output = (ProXSection) null;
+      output = null;
       int segmentContext = 0;
-      double distance = 0.0;
-      if (P3EngVcAPI.TM_LengthToStationHal(this.Document.MetersToTMUnits(meters), hal, ref distance, ref segmentContext) != 0)
+      double station = 0.0;
+      if (P3EngVcAPI.TM_LengthToStationHal(this.Document.MetersToTMUnits(meters), hal, ref station, ref segmentContext) != 0)
         return false;
-      return this.TryLoadXSection(hal, polyseg, distance, segmentContext, hasTemplate, false, out output);
+      return this.TryLoadXSection(hal, polyseg, station, segmentContext, hasTemplate, false, out output);
     }
 
     private bool TryGetSectionAtStation(int hal, int polyseg, double meters, bool hasTemplate, out ProXSection output)
     {
-      output = (ProXSection) null;
+      output = null;
       int segmentContext = 0;
-      double distance = 0.0;
-      if (P3EngVcAPI.TM_LengthToStationHal(this.Document.MetersToTMUnits(meters), hal, ref distance, ref segmentContext) != 0)
+      double station = 0.0;
+      if (P3EngVcAPI.TM_LengthToStationHal(this.Document.MetersToTMUnits(meters), hal, ref station, ref segmentContext) != 0)
         return false;
-      return this.TryLoadXSection(hal, polyseg, distance, segmentContext, hasTemplate, true, out output);
+      return this.TryLoadXSection(hal, polyseg, station, segmentContext, hasTemplate, true, out output);
     }
 
     private bool TryLoadXSection(
@@ -136,7 +133,7 @@ namespace Brimeto.SCS900.Data.ProData
       bool skipCache,
       out ProXSection output)
     {
-      output = (ProXSection) null;
+      output = null;
       if (!skipCache)
       {
         output = this.bufferPool.Find(hal, station, segment);
@@ -158,24 +155,24 @@ namespace Brimeto.SCS900.Data.ProData
       else
       {
         sectionPolylineList = new List<ProXSectionPolyline>();
-        for (int index1 = 0; index1 < lines.Length; ++index1)
+        for (int lineIndex = 0; lineIndex < lines.Length; ++lineIndex)
         {
-          ProDataIPC.PRO_XSECTION_POLYLINE prQuotXsectionPolyline = lines[index1];
-          NLLocation nlLocation1 = new NLLocation(prQuotXsectionPolyline.FirstPoint.X, prQuotXsectionPolyline.FirstPoint.Y, prQuotXsectionPolyline.FirstPoint.Z);
-          ProXSectionPoint pt = new ProXSectionPoint(this.Document, nlLocation1, prQuotXsectionPolyline.FirstPoint.Name, prQuotXsectionPolyline.FirstPoint.Station, prQuotXsectionPolyline.FirstPoint.Usage);
-          pt.IsHidden = prQuotXsectionPolyline.FirstPoint.TieToGround;
-          ProXSectionPolyline output2 = new ProXSectionPolyline(this.Document, pt, prQuotXsectionPolyline.RoadwayID, prQuotXsectionPolyline.Side, prQuotXsectionPolyline.TemplateIndex, prQuotXsectionPolyline.SITIndex, prQuotXsectionPolyline.Usage);
-          output2.SetTextBytes(prQuotXsectionPolyline.Name);
-          ProDataIPC.PRO_XSECTION_SEGMENT[] prQuotXsectionSegmentArray = segments[index1];
-          for (int index2 = 0; index2 < prQuotXsectionSegmentArray.Length; ++index2)
+          ProDataIPC.PRO_XSECTION_POLYLINE line = lines[lineIndex];
+          NLLocation firstLocation = new NLLocation(line.FirstPoint.X, line.FirstPoint.Y, line.FirstPoint.Z);
+          ProXSectionPoint pt = new ProXSectionPoint(this.Document, firstLocation, line.FirstPoint.Name, line.FirstPoint.Station, line.FirstPoint.Usage);
+          pt.IsHidden = line.FirstPoint.TieToGround;
+          ProXSectionPolyline polyline = new ProXSectionPolyline(this.Document, pt, line.RoadwayID, line.Side, line.TemplateIndex, line.SITIndex, line.Usage);
+          polyline.SetTextBytes(line.Name);
+          ProDataIPC.PRO_XSECTION_SEGMENT[] lineSegments = segments[lineIndex];
+          for (int segmentIndex = 0; segmentIndex < lineSegments.Length; ++segmentIndex)
           {
-            ProDataIPC.PRO_XSECTION_SEGMENT prQuotXsectionSegment = prQuotXsectionSegmentArray[index2];
-            NLLocation output1 = new NLLocation(prQuotXsectionSegment.Point2.X, prQuotXsectionSegment.Point2.Y, prQuotXsectionSegment.Point2.Z);
-            ProXSectionPoint proXsectionPoint = new ProXSectionPoint(this.Document, output1, prQuotXsectionSegment.Point2.Name, prQuotXsectionSegment.Point2.Station, prQuotXsectionSegment.Point2.Usage);
-            proXsectionPoint.IsHidden = prQuotXsectionSegment.Point2.TieToGround;
-            output2.AddPoint(proXsectionPoint);
+            ProDataIPC.PRO_XSECTION_SEGMENT lineSegment = lineSegments[segmentIndex];
+            NLLocation location = new NLLocation(lineSegment.Point2.X, lineSegment.Point2.Y, lineSegment.Point2.Z);
+            ProXSectionPoint point = new ProXSectionPoint(this.Document, location, lineSegment.Point2.Name, lineSegment.Point2.Station, lineSegment.Point2.Usage);
+            point.IsHidden = lineSegment.Point2.TieToGround;
+            polyline.AddPoint(point);
           }
-          sectionPolylineList.Add(output2);
+          sectionPolylineList.Add(polyline);
         }
       }
       IXSectionPlane plane = new CPBasedXSectionPlane(centerPoint, direction, false);
@@ -186,36 +183,36 @@ namespace Brimeto.SCS900.Data.ProData
     }
 
     public bool TryGetRoadXSections(
-      ProRoadInfo i,
-      Action n,
-      ref ProXSections x)
+      ProRoadInfo roadInfo,
+      Action progressCallback,
+      ref ProXSections xSections)
     {
-      x = (ProXSections) null;
+      xSections = null;
       this.GetXsectionCount();
       double station = double.MinValue;
       double lastLength = 0.0;
       int segmentContext = 0;
       int nextSegment = 0;
       int flags = 0;
-      List<ProXSection> proXsectionList = new List<ProXSection>();
-      ulong num = 0;
+      List<ProXSection> xSectionList = new List<ProXSection>();
+      ulong loadedCount = 0;
       while (P3EngVcAPI.TM_FindXsection(station, segmentContext, 5, ref station, ref lastLength, ref segmentContext, ref nextSegment, ref flags) == 0)
       {
         ProXSection output;
-        if (!this.TryLoadXSection(i.Hal, i.AlignmentPolySeg, station, segmentContext, i.HasTemplate, false, out output))
+        if (!this.TryLoadXSection(roadInfo.Hal, roadInfo.AlignmentPolySeg, station, segmentContext, roadInfo.HasTemplate, false, out output))
           continue;
-        if (n != null && num++ % 50UL == 0UL)
-          n();
-        proXsectionList.Add(output);
+        if (progressCallback != null && loadedCount++ % 50UL == 0UL)
+          progressCallback();
+        xSectionList.Add(output);
       }
-      x = new ProXSections(proXsectionList);
+      xSections = new ProXSections(xSectionList);
       return true;
     }
 
-    private bool TryApplySlopes(int i, ProXSection n)
+    private bool TryApplySlopes(int roadId, ProXSection xSection)
     {
-      Dictionary<ulong, IXSectionSlope> x = new Dictionary<ulong, IXSectionSlope>();
-      return this.CollectSlopeRoadways(i, n, ref x) && this.AddPolylineSlopes(n, ref x);
+      Dictionary<ulong, IXSectionSlope> slopeDictionary = new Dictionary<ulong, IXSectionSlope>();
+      return this.CollectSlopeRoadways(roadId, xSection, ref slopeDictionary) && this.AddPolylineSlopes(xSection, ref slopeDictionary);
     }
   }
 }

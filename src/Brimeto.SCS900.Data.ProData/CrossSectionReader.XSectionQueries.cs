@@ -16,7 +16,7 @@ internal partial class CrossSectionReader
     /// Creates a slope from the template found at the current station, or from the
     /// slope extension interpolated between the last template station and the current one.
     /// </summary>
-    private IXSectionSlope CreateSlope(PolysegHandle sourceTemplate, double stationCurrent, int fromNode, int toNode, int tempNode, SlopeDirectionType slopeDirection, SlopeType slopeType, NLSmartString smartString, double originalExtensionsStation, int codeProperties)
+    private IXSectionSlope CreateSlope(PolysegHandle sourceTemplate, double stationCurrent, int designIndex, int roadwayId, int subIndex, SlopeDirectionType slopeDirection, SlopeType slopeType, NLSmartString smartString, double originalExtensionsStation, int codeProperties)
     {
         if (sourceTemplate == null || sourceTemplate.Handle <= 0)
             return null;
@@ -25,43 +25,43 @@ internal partial class CrossSectionReader
 
         int found = 0;
         int resultIndex = -1;
-        if (P3EngVcAPI.TM_FindTemplate(stationCurrent, fromNode, toNode, tempNode, 2, codeProperties, ref resultIndex, ref found) == 0 && found == 1)
+        if (P3EngVcAPI.TM_FindTemplate(stationCurrent, designIndex, roadwayId, subIndex, 2, codeProperties, ref resultIndex, ref found) == 0 && found == 1)
         {
-            int nodeType = 3;
+            int shapeType = 3;
             if (slopeType == SlopeType.Cut)
-                nodeType = 1;
+                shapeType = 1;
             else
             if (slopeType == SlopeType.Fill)
-                nodeType = 2;
+                shapeType = 2;
 
             double useStation = stationCurrent;
-            resultTemplate = GetCachedSlope(fromNode, toNode,
+            resultTemplate = GetCachedSlope(designIndex, roadwayId,
                                             (slopeDirection == SlopeDirectionType.Left) ? 0 : 1,
-                                            tempNode, resultIndex, nodeType, ref useStation);
+                                            subIndex, resultIndex, shapeType, ref useStation);
         }
         else
         {
-            int extensionIndex = 0;
-            int found1 = -1;
-            P3EngVcAPI.TM_FindTemplate(stationCurrent, fromNode, toNode, tempNode, 5, codeProperties, ref found1, ref extensionIndex);
+            int extensionFound = 0;
+            int extensionIndex = -1;
+            P3EngVcAPI.TM_FindTemplate(stationCurrent, designIndex, roadwayId, subIndex, 5, codeProperties, ref extensionIndex, ref extensionFound);
 
-            if (extensionIndex == 1)
+            if (extensionFound == 1)
             {
                 double lastXSectionTemplateStation = originalExtensionsStation;
                 if (NLMath.IsZeroStationDistance(stationCurrent - lastXSectionTemplateStation))
                     lastXSectionTemplateStation = stationCurrent;
 
                 double useStation = stationCurrent;
-                int nodeType = 3;
+                int shapeType = 3;
                 if (slopeType == SlopeType.Cut)
-                    nodeType = 1;
+                    shapeType = 1;
                 else
                     if (slopeType == SlopeType.Fill)
-                    nodeType = 2;
+                    shapeType = 2;
 
-                PolysegHandle currentTemplate = GetCachedSlope(fromNode, toNode,
+                PolysegHandle currentTemplate = GetCachedSlope(designIndex, roadwayId,
                                                                (slopeDirection == SlopeDirectionType.Left) ? 0 : 1,
-                                                               tempNode, found1, nodeType, ref useStation);
+                                                               subIndex, extensionIndex, shapeType, ref useStation);
                 if (currentTemplate != null && currentTemplate.Handle > 0)
                 {
                     PolysegHandle newTemplate = new PolysegHandle();
@@ -200,13 +200,13 @@ internal partial class CrossSectionReader
     /// </summary>
     public bool GetStationOffset(ProRoadInfo roadInfo, NLLocation location, out double station, out double offset, bool ignoreRange)
     {
-        station = -9.99e+27;
-        offset = -9.99e+27;
+        station = UndefinedValue;
+        offset = UndefinedValue;
 
         double easting = Document.MetersToTMUnits(location.x);
         double northing = Document.MetersToTMUnits(location.y);
-        double tmStation = -9.99e+27;
-        double tmOffset = -9.99e+27;
+        double tmStation = UndefinedValue;
+        double tmOffset = UndefinedValue;
         int equation = 0;
         if (P3EngVcAPI.TM_LocatePointPolysegHal(easting, northing, roadInfo.Hal, ref tmOffset, ref tmStation, ref equation) != 0)
             return false;
@@ -221,7 +221,7 @@ internal partial class CrossSectionReader
 
         if (station < roadInfo.HalStartStation.Station || station > roadInfo.HalEndStation.Station)
         {
-            station = offset = -9.99e+27;
+            station = offset = UndefinedValue;
             return false;
         }
         return true;
@@ -233,16 +233,16 @@ internal partial class CrossSectionReader
     public bool TryLocateStationPoint(int roadId, int hal, int polyseg, double station, out NLLocation location, out double normalAzimuth)
     {
         location = NLLocation.GetInvalidLoc();
-        normalAzimuth = -9.99e+27;
-        if (station == -9.99e+27)
+        normalAzimuth = UndefinedValue;
+        if (station == UndefinedValue)
             return false;
 
-        double tmStation = -9.99e+27;
+        double tmStation = UndefinedValue;
         int equation = 0;
         if (P3EngVcAPI.TM_LengthToStationHal(Document.MetersToTMUnits(station), hal, ref tmStation, ref equation) != 0)
             return false;
 
-        double length = -9.99e+27;
+        double length = UndefinedValue;
         if (P3EngVcAPI.TM_StationToLengthHal(tmStation, equation, hal, ref length) != 0)
             return false;
 
@@ -259,16 +259,16 @@ internal partial class CrossSectionReader
 
         double x = Document.TMUnitsToMeters(point.x);
         double y = Document.TMUnitsToMeters(point.y);
-        double elevation = -9.99e+27;
+        double elevation = UndefinedValue;
 
-        int offsetIndex = GetRoadwayOffset(roadId, 0);
-        if (offsetIndex >= 0)
+        int valIndex = GetRoadwayVal(roadId, 0);
+        if (valIndex >= 0)
         {
             int profile = 0;
             int profileType = 0;
-            if (P3EngVcAPI.TM_GetVal(offsetIndex, ref profile, ref profileType, primaryBuffer) == 0)
+            if (P3EngVcAPI.TM_GetVal(valIndex, ref profile, ref profileType, primaryBuffer) == 0)
             {
-                double grade = -9.99e+27;
+                double grade = UndefinedValue;
                 if (P3EngVcAPI.TM_ComputeGradeVal(profile, length, ref profileType, ref elevation, ref grade) == 0)
                     elevation = Document.TMUnitsToMeters(elevation);
             }

@@ -62,24 +62,24 @@ namespace Brimeto.SCS900.Data.ProData
             return result;
         }
 
-        private int GetRoadwayStation(int road, int roadway)
+        private int GetRoadwayHal(int road, int roadway)
         {
             int result = 0;
-            int num = 0;
-            int num2 = 0;
-            if (P3EngVcAPI.TM_GetRoadway(road, roadway, ref result, ref num, ref num, ref num2, ref num, this.primaryBuffer) != 0)
+            int unused = 0;
+            int unused2 = 0;
+            if (P3EngVcAPI.TM_GetRoadway(road, roadway, ref result, ref unused, ref unused, ref unused2, ref unused, this.primaryBuffer) != 0)
             {
                 return -1;
             }
             return result;
         }
 
-        private int GetRoadwayOffset(int road, int roadway)
+        private int GetRoadwayVal(int road, int roadway)
         {
             int result = 0;
-            int num = 0;
-            int num2 = 0;
-            if (P3EngVcAPI.TM_GetRoadway(road, roadway, ref num, ref result, ref num, ref num2, ref num, this.primaryBuffer) != 0)
+            int unused = 0;
+            int unused2 = 0;
+            if (P3EngVcAPI.TM_GetRoadway(road, roadway, ref unused, ref result, ref unused, ref unused2, ref unused, this.primaryBuffer) != 0)
             {
                 return -1;
             }
@@ -88,13 +88,13 @@ namespace Brimeto.SCS900.Data.ProData
 
         public bool HasStationSegments(int hal)
         {
-            int num = 0;
-            return P3EngVcAPI.TM_GetNumberEquations(hal, ref num) == 0 && num > 0;
+            int equationCount = 0;
+            return P3EngVcAPI.TM_GetNumberEquations(hal, ref equationCount) == 0 && equationCount > 0;
         }
 
         public bool HasRoadway(int road)
         {
-            return this.GetRoadwayOffset(road, 0) >= 0;
+            return this.GetRoadwayVal(road, 0) >= 0;
         }
 
         private int GetXsectionCount()
@@ -180,27 +180,27 @@ namespace Brimeto.SCS900.Data.ProData
             return true;
         }
 
-        private bool ComputeStationPoints(bool initMode, int roadIndex, int roadwayIndex, int designIndex, int sectionIndex, ref bool useSections, ref bool snapToSection, ref StationPoint startPoint, ref StationPoint currentPoint, ref StationPoint endPoint, ref StationPoint referencePoint)
+        private bool ComputeStationPoints(bool includeMinor, int roadIndex, int roadwayIndex, int hal, int halPolyseg, ref bool hasXSections, ref bool hasTemplate, ref StationPoint startPoint, ref StationPoint endPoint, ref StationPoint halStartPoint, ref StationPoint halEndPoint)
         {
             double startStation = 0.0;
             double endStation = 0.0;
             double currentStation = 0.0;
-            P3EngVcAPI.TMO_InitStations(initMode, roadIndex, roadwayIndex, designIndex, sectionIndex, ref useSections, ref snapToSection, ref startStation, ref endStation, ref currentStation);
+            P3EngVcAPI.TMO_InitStations(includeMinor, roadIndex, roadwayIndex, hal, halPolyseg, ref hasXSections, ref hasTemplate, ref startStation, ref endStation, ref currentStation);
             NLLocation startLoc = NLLocation.GetInvalidLoc();
             NLLocation currentLoc = NLLocation.GetInvalidLoc();
             NLLocation endLoc = NLLocation.GetInvalidLoc();
-            if (useSections)
+            if (hasXSections)
             {
                 ProXSection section;
-                if (TryGetSectionAtMeters(designIndex, sectionIndex, Document.TMUnitsToMeters(startStation), snapToSection, out section))
+                if (TryGetSectionAtMeters(hal, halPolyseg, Document.TMUnitsToMeters(startStation), hasTemplate, out section))
                 {
                     startLoc = section.StationLoc;
                 }
-                if (TryGetSectionAtMeters(designIndex, sectionIndex, Document.TMUnitsToMeters(currentStation), snapToSection, out section))
+                if (TryGetSectionAtMeters(hal, halPolyseg, Document.TMUnitsToMeters(currentStation), hasTemplate, out section))
                 {
                     currentLoc = section.StationLoc;
                 }
-                if (TryGetSectionAtMeters(designIndex, sectionIndex, Document.TMUnitsToMeters(endStation), snapToSection, out section))
+                if (TryGetSectionAtMeters(hal, halPolyseg, Document.TMUnitsToMeters(endStation), hasTemplate, out section))
                 {
                     endLoc = section.StationLoc;
                 }
@@ -208,14 +208,14 @@ namespace Brimeto.SCS900.Data.ProData
             else
             {
                 double distance;
-                TryLocateStationPoint(roadIndex, designIndex, sectionIndex, Document.TMUnitsToMeters(startStation), out startLoc, out distance);
-                TryLocateStationPoint(roadIndex, designIndex, sectionIndex, Document.TMUnitsToMeters(currentStation), out currentLoc, out distance);
-                TryLocateStationPoint(roadIndex, designIndex, sectionIndex, Document.TMUnitsToMeters(endStation), out endLoc, out distance);
+                TryLocateStationPoint(roadIndex, hal, halPolyseg, Document.TMUnitsToMeters(startStation), out startLoc, out distance);
+                TryLocateStationPoint(roadIndex, hal, halPolyseg, Document.TMUnitsToMeters(currentStation), out currentLoc, out distance);
+                TryLocateStationPoint(roadIndex, hal, halPolyseg, Document.TMUnitsToMeters(endStation), out endLoc, out distance);
             }
             startPoint = new StationPoint(startLoc, Document.TMUnitsToMeters(startStation));
-            currentPoint = new StationPoint(endLoc, Document.TMUnitsToMeters(endStation));
-            endPoint = new StationPoint(startLoc, Document.TMUnitsToMeters(startStation));
-            referencePoint = new StationPoint(endLoc, Document.TMUnitsToMeters(endStation));
+            endPoint = new StationPoint(endLoc, Document.TMUnitsToMeters(endStation));
+            halStartPoint = new StationPoint(startLoc, Document.TMUnitsToMeters(startStation));
+            halEndPoint = new StationPoint(endLoc, Document.TMUnitsToMeters(endStation));
             return true;
         }
 
